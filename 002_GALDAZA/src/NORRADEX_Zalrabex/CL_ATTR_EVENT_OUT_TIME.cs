@@ -1,0 +1,69 @@
+using System;
+
+namespace GaldaZa
+{
+    public class CL_ATTR_EVENT_OUT_TIME
+    {
+        private Int64 ID_BO;
+        private string NAME_BO;
+        private string SHORT_NAME_BO;
+        private string KOD_BO;
+        private int NUMBER_OPERATION;
+        private string DESCRIPTION;
+        private int TYPE_DELAY;
+        private DateTime TERM;
+        private TimeSpan DELAY_MAX;
+        private TimeSpan DELAY_MIN;
+
+        public Int64 propID_BO
+        {
+            set { ID_BO = value; }
+            get { return ID_BO; }
+        }
+        public string propNAME_BO
+        {
+            set { NAME_BO = value; }
+            get { return NAME_BO; }
+        }
+        public string propSHORT_NAME_BO
+        {
+            set { SHORT_NAME_BO = value; }
+            get { return SHORT_NAME_BO; }
+        }
+        public string propKOD_BO
+        {
+            set { KOD_BO = value; }
+            get { return KOD_BO; }
+        }
+        public int propNUMBER_OPERATION
+        {
+            set { NUMBER_OPERATION = value; }
+            get { return NUMBER_OPERATION; }
+        }
+        public string propDESCRIPTION
+        {
+            set { DESCRIPTION = value; }
+            get { return DESCRIPTION; }
+        }
+        public int propTYPE_DELAY
+        {
+            set { TYPE_DELAY = value; }
+            get { return TYPE_DELAY; }
+        }
+        public DateTime propTERM
+        {
+            set { TERM = value; }
+            get { return TERM; }
+        }
+        public TimeSpan propDELAY_MAX
+        {
+            set { DELAY_MAX = value; }
+            get { return DELAY_MAX; }
+        }
+        public TimeSpan propDELAY_MIN
+        {
+            set { DELAY_MIN = value; }
+            get { return DELAY_MIN; }
+        }
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+
+namespace GaldaZa
+{
+    public class CL_ATTR_IF
+    {
+        private Int64 ID_BO;
+        private string NAME_BO;
+        private string SHORT_NAME_BO;
+        private string KOD_BO;
+        private int NUMBER_OPERATION;
+        private string DESCRIPTION;
+        private TimeSpan MIN_TIME;
+        private TimeSpan MAX_TIME;
+        private int PROBABILITY_YES;
+
+        public Int64 propID_BO
+        {
+            set { ID_BO = value; }
+            get { return ID_BO; }
+        }
+        public string propNAME_BO
+        {
+            set { NAME_BO = value; }
+            get { return NAME_BO; }
+        }
+        public string propSHORT_NAME_BO
+        {
+            set { SHORT_NAME_BO = value; }
+            get { return SHORT_NAME_BO; }
+        }
+        public string propKOD_BO
+        {
+            set { KOD_BO = value; }
+            get { return KOD_BO; }
+        }
+        public int propNUMBER_OPERATION
+        {
+            set { NUMBER_OPERATION = value; }
+            get { return NUMBER_OPERATION; }
+        }
+        public string propDESCRIPTION
+        {
+            set { DESCRIPTION = value; }
+            get { return DESCRIPTION; }
+        }
+        public TimeSpan propMIN_TIME
+        {
+            set { MIN_TIME = value; }
+            get { return MIN_TIME; }
+        }
+        public TimeSpan propMAX_TIME
+        {
+            set { MAX_TIME = value; }
+            get { return MAX_TIME; }
+        }
+        public int propPROBABILITY_YES
+        {
+            set { PROBABILITY_YES = value; }
+            get { return PROBABILITY_YES; }
+        }
+
+
+    }
+}
