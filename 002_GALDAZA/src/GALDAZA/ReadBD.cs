@@ -10,7 +10,7 @@ namespace GaldaZa
     using System.Xml;
     using System.Xml.Linq;
     //
-    public class ReadBD
+    public partial class ReadBD
     {
         #region СЧИТАТЬ_КОМПОНЕНТЫ_БО
         // Чтение компонентов для глав.операций, для заполнения ComboBox согласно маршрута,

@@ -482,7 +482,7 @@ namespace GaldaZa
 
                 int count_resurs = ViborCenterRole.count_resource;
                 string name_role = ViborCenterRole.NAME_ROLE;
-                string id_role = ViborCenterRole.ID_ROLE;
+                string id_role = Convert.ToString(ViborCenterRole.ID_ROLE);
                 int result = -1;
                 cSqlExecute = 132;
 

@@ -315,7 +315,7 @@ namespace MelvaLix
                         vID = segment.Attribute("id").Value;
                         vName = segment.Attribute("Name").Value;
                         long IDNODE1 = Convert.ToInt64(vID);
-                        int REZULTWRITEOBJECT = ExchangeBD.WRITE_OBJECT_TO_HB(pConnectionString, IDNODE1, vName, NREFER);
+                        ExchangeBD.WRITE_OBJECT_TO_HB(pConnectionString, IDNODE1, vName, NREFER);
                     
                         
                     }
@@ -379,7 +379,7 @@ namespace MelvaLix
                     vName = segment.Attribute("Name").Value;
 
                     long IDNODE1 = Convert.ToInt64(vID);
-                    int REZULTWRITEOBJECT = ExchangeBD.WRITE_OBJECT_TO_HB(pConnectionString, IDNODE1, vName, NREFER);
+                    ExchangeBD.WRITE_OBJECT_TO_HB(pConnectionString, IDNODE1, vName, NREFER);
 
 
                 }

@@ -11,7 +11,7 @@ using System.Xml.Schema;
 
 namespace GaldaZa
 {
-    public class WriteBD
+    public partial class WriteBD
     {
         public static int RewriteAttrProc(string pConnectionString, clPROCEDURE P_clPROCEDURE)
         {

@@ -981,8 +981,8 @@ namespace MelvaLix
                 //ДОБАВЛЯЕМ ЭЛЕМЕНТЫ           
                 //читаем ссылку на ссылочный список - parObRef
 
-                XElement el = work.Element("paramOb");
-                el2 = el.Attribute("id").Value;
+                XElement elParamOb = work.Element("paramOb");
+                el2 = elParamOb.Attribute("id").Value;
 
                 ParamId = Convert.ToUInt64(el2);
                 Cl_READ_PARAM readPar = new Cl_READ_PARAM();

@@ -4,9 +4,7 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.Linq;
 
-using GaldaZa.CLASS;
 
-using GaldaZa.CL_ExcelReply;
 
 namespace GaldaZa
 {

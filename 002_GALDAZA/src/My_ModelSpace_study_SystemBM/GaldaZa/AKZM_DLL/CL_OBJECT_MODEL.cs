@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 using System.Collections;
 
-using GaldaZa.CLASS;
 
 namespace GaldaZa
 {

@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace GaldaZa
 {
-    public class WriteBD
+    public partial class WriteBD
     {
 
         //valtavanSP_UPDATE_TATTRIB_EVENT_MIDDLE---------------------------------------------------------------------------------------------------------
