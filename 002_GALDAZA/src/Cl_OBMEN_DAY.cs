@@ -775,9 +775,9 @@ namespace GaldaZa
             {
                 string[] words = poleTEXT.Split(':');
 
-                int iHH = Convert.ToInt32(words[0]);
-                int iMM = Convert.ToInt32(words[1]);
-                int iSS = Convert.ToInt32(words[2]);
+                int iHH = Convert.ToInt32(words[1]);
+                int iMM = Convert.ToInt32(words[2]);
+                int iSS = Convert.ToInt32(words[3]);
 
                 if (iMM > 59)
                 {
