@@ -1,0 +1,33 @@
+using System;
+using System.Data.SqlClient;
+
+namespace Tests
+{
+    // The database that ./start-db.sh starts: its connection string comes in ENTERPRISE_CONNECTION (./test.sh sets it).
+    public static class Db
+    {
+        public static string ConnectionString
+        {
+            get
+            {
+                string cs = Environment.GetEnvironmentVariable("ENTERPRISE_CONNECTION");
+                if (string.IsNullOrEmpty(cs))
+                    throw new InvalidOperationException("ENTERPRISE_CONNECTION is not set: run the tests with ./test.sh");
+                return cs;
+            }
+        }
+
+        // SQL text for what no job of the libraries writes or reads; parameters as name, value pairs
+        public static object Scalar(string sql, params object[] parameters)
+        {
+            using (var con = new SqlConnection(ConnectionString))
+            using (var cmd = new SqlCommand(sql, con))
+            {
+                for (int i = 0; i < parameters.Length; i += 2)
+                    cmd.Parameters.AddWithValue((string)parameters[i], parameters[i + 1]);
+                con.Open();
+                return cmd.ExecuteScalar();
+            }
+        }
+    }
+}
