@@ -15,7 +15,7 @@ $SUDO pg_ctlcluster 15 main start >/dev/null 2>&1 || true
 for i in $(seq 30); do pg_isready -q && break; sleep 1; done
 
 # the stand-in of an earlier start holds connections to the database: stop it first
-PIDFILE=stubs/SqlServerStandIn/bin/standin.pid
+PIDFILE=stubs/SqlServerStandIn/bin/standin.pid; LOG=stubs/SqlServerStandIn/bin/standin.log
 if [ -f "$PIDFILE" ]; then kill "$(cat "$PIDFILE")" 2>/dev/null || true; rm -f "$PIDFILE"; fi
 
 as_postgres "psql -q -v ON_ERROR_STOP=1 -h /var/run/postgresql -d postgres" >/dev/null <<SQL
@@ -32,11 +32,11 @@ done
 # the stand-in for SQL Server (TDS on 127.0.0.1:$PORT), handing every call on to PostgreSQL
 dotnet build stubs/SqlServerStandIn -c Release -o stubs/SqlServerStandIn/bin/out -v q -nologo >/dev/null
 STANDIN_PORT=$PORT nohup dotnet stubs/SqlServerStandIn/bin/out/SqlServerStandIn.dll \
-    > stubs/SqlServerStandIn/bin/standin.log 2>&1 &
+    > "$LOG" 2>&1 &
 echo $! > "$PIDFILE"
-for i in $(seq 60); do grep -q listening stubs/SqlServerStandIn/bin/standin.log && break; sleep 0.5; done
-if ! kill -0 "$(cat "$PIDFILE")" 2>/dev/null || ! grep -q listening stubs/SqlServerStandIn/bin/standin.log; then
-    cat stubs/SqlServerStandIn/bin/standin.log >&2; echo "the stand-in did not start" >&2; exit 1
+for i in $(seq 60); do grep -q listening "$LOG" && break; sleep 0.5; done
+if ! kill -0 "$(cat "$PIDFILE")" 2>/dev/null || ! grep -q listening "$LOG"; then
+    cat "$LOG" >&2; echo "the stand-in did not start" >&2; exit 1
 fi
 
 echo "Data Source=127.0.0.1,$PORT;Initial Catalog=$DB;User ID=$ROLE;Password=$PASSWORD;Encrypt=False"
