@@ -1,12 +1,12 @@
 #!/usr/bin/env bash
 # Starts PostgreSQL, loads db/ afresh into the database "enterprise", starts the SQL Server stand-in
 # (stubs/SqlServerStandIn) in the background and prints the connection string that the libraries take.
-# Settings: STANDIN_PORT (default 14330), PGPORT (default 5432).
+# Settings: STANDIN_PORT (default 14330), ENTERPRISE_DB (the database's name, default enterprise), PGPORT (default 5432).
 set -euo pipefail
 cd "$(dirname "$0")"
 PORT=${STANDIN_PORT:-14330}
 export PGHOST=127.0.0.1 PGPORT=${PGPORT:-5432}
-DB=enterprise; ROLE=enterprise; PASSWORD=enterprise
+DB=${ENTERPRISE_DB:-enterprise}; ROLE=enterprise; PASSWORD=enterprise
 as_postgres() { if [ "$(id -u)" -eq 0 ]; then su postgres -c "$1"; else sudo -u postgres sh -c "$1"; fi; }
 SUDO=""; [ "$(id -u)" -ne 0 ] && SUDO=sudo
 

@@ -51,3 +51,122 @@ create table dbo.apmk_journal (
     name_event varchar(300),
     id_user bigint
 );
+
+-- ===== The core entities that every GaldaZa area shares (organisation, users, processes, blocks, plans) =====
+
+-- units (subdivisions) of the organisation plan
+create table dbo.t_unit (
+    id_unit bigint primary key,
+    full_name varchar(1000) not null,
+    short_name varchar(300),
+    date_create timestamp,
+    descript varchar(1500),
+    unit_funct varchar(1000)
+);
+
+-- departments
+create table dbo.t_department (
+    id_department bigint primary key,
+    lname varchar(1000) not null,
+    short_name varchar(300),
+    kod_department varchar(150),
+    fk_id_number_order bigint,
+    date_create timestamp,
+    descript varchar(1500)
+);
+
+-- persons (the people behind employees)
+create table dbo.t_person (
+    id_person bigint primary key,
+    clock_number varchar(100),
+    family varchar(50),
+    name_person varchar(50),
+    patronymic varchar(50),
+    init_name varchar(2),
+    init_patron varchar(2),
+    date_birth date,
+    tel varchar(20),
+    email varchar(100),
+    doc_name varchar(50),
+    doc_series varchar(50),
+    doc_give_org varchar(300),
+    doc_give_date date,
+    educ varchar(200),
+    educ_org varchar(500),
+    educ_god_finish varchar(4),
+    date_create timestamp
+);
+
+-- orders (the documents that found units, departments and posts)
+create table dbo.t_order (
+    id_order bigint primary key,
+    number_order varchar(500),
+    name_order varchar(500),
+    full_name_order varchar(1500),
+    date_order date,
+    descript_order varchar(500),
+    date_create timestamp
+);
+
+-- employees: a person on a post
+create table dbo.t_employee (
+    id_employee bigint primary key,
+    fk_id_post bigint not null,
+    fk_id_person bigint,
+    fk_id_status bigint,
+    fk_id_doc_base bigint,
+    date_create timestamp
+);
+
+-- users of both libraries (MelvaLix's Insert_LOG_USER writes them; GaldaZa logs in with them)
+create table dbo.t_user (
+    id_user bigint primary key,
+    log_user varchar(150) not null unique,
+    password_user varchar(150),
+    id_user_status integer,
+    date_limit timestamp
+);
+
+-- business processes (procedures, tBP), each of a post
+create table dbo.t_bp (
+    id_bp bigint primary key,
+    name_bp varchar(500) not null,
+    full_name_bp varchar(1000),
+    priority integer not null default 0,
+    date_create timestamp,
+    description varchar(1500),
+    fk_id_post bigint,
+    type_bp integer not null default 0
+);
+
+-- blocks of a process (business operations and events, tBO); kod_type_bo: 1 operation, 2/3 decisions, 4-7 events, ...
+create table dbo.t_bo (
+    id_bo bigint primary key,
+    fk_id_bp bigint not null,
+    name_bo varchar(500) not null,
+    kod_type_bo integer not null,
+    pos_left integer,
+    pos_top integer,
+    sygn_y integer,
+    date_create timestamp
+);
+
+-- connections (arrows) between the blocks of a process (tCONNECT)
+create table dbo.t_connect (
+    id_connect bigint primary key,
+    fk_id_bp bigint not null,
+    type_connect integer,
+    id_start_bo bigint not null,
+    id_fin_bo bigint not null,
+    tag_y_n integer,
+    data_figures varchar(1000)
+);
+
+-- stored XML plans: kind_plan ('ORG', 'PROCESS', 'PROCESS_MODEL', 'GRAPH_MODEL', 'GRAPH_INPUT', 'PARTLY_PROCESS'), keyed by kod
+create table dbo.t_plan (
+    kind_plan varchar(30) not null,
+    kod_plan bigint not null,
+    plan xml not null,
+    date_change timestamp not null default localtimestamp,
+    primary key (kind_plan, kod_plan)
+);

@@ -23,3 +23,98 @@ language sql as $$
     select coalesce(pay_from_position, 0)::varchar || '=' || coalesce(pay_from_position_up, 0)::varchar
     from dbo.t_post where id_post = parid_post
 $$;
+
+-- WriteBD.INSERT_UNIT: a new unit; refuses an id that is taken.
+create function dbo.valtavansp_insert_unit(
+    parid_unit bigint, parfull_name varchar, parshort_name varchar, pardate_create timestamp, pardescript varchar,
+    parunit_funct varchar, out parreturn_cod integer)
+language plpgsql as $$
+begin
+    if exists (select 1 from dbo.t_unit where id_unit = parid_unit) then
+        raise exception 'Подразделение с кодом % уже есть', parid_unit;
+    end if;
+    insert into dbo.t_unit (id_unit, full_name, short_name, date_create, descript, unit_funct)
+    values (parid_unit, parfull_name, parshort_name, pardate_create, pardescript, parunit_funct);
+    parreturn_cod := 0;
+end $$;
+
+-- WriteBD.INSERT_DEPARTMENT: a new department; refuses an id that is taken.
+create function dbo.valtavansp_insert_department(
+    parid_department bigint, parlname varchar, parshort_name varchar, parkod_department varchar,
+    parfk_id_number_order bigint, pardate_create timestamp, pardescript varchar, out parreturn_cod integer)
+language plpgsql as $$
+begin
+    if exists (select 1 from dbo.t_department where id_department = parid_department) then
+        raise exception 'Отдел с кодом % уже есть', parid_department;
+    end if;
+    insert into dbo.t_department (id_department, lname, short_name, kod_department, fk_id_number_order, date_create, descript)
+    values (parid_department, parlname, parshort_name, parkod_department, parfk_id_number_order, pardate_create, pardescript);
+    parreturn_cod := 0;
+end $$;
+
+-- WriteBD.INSERT_EMPLOYEE: a person on a post; refuses an id that is taken and a post that is not there.
+create function dbo.valtavansp_insert_employee(
+    parid_employee bigint, parfk_id_post bigint, parfk_id_person bigint, parfk_id_status bigint,
+    parfk_id_doc_base bigint, pardate_create timestamp, out parreturn_cod integer)
+language plpgsql as $$
+begin
+    if exists (select 1 from dbo.t_employee where id_employee = parid_employee) then
+        raise exception 'Сотрудник с кодом % уже есть', parid_employee;
+    end if;
+    if not exists (select 1 from dbo.t_post where id_post = parfk_id_post) then
+        raise exception 'Должности с кодом % нет', parfk_id_post;
+    end if;
+    insert into dbo.t_employee (id_employee, fk_id_post, fk_id_person, fk_id_status, fk_id_doc_base, date_create)
+    values (parid_employee, parfk_id_post, parfk_id_person, parfk_id_status, parfk_id_doc_base, pardate_create);
+    parreturn_cod := 0;
+end $$;
+
+-- WriteBD.UPDATA_EMPLOYEE: the employee's post, person, status and founding document changed.
+create function dbo.valtavansp_updata_employee(
+    parid_employee bigint, parfk_id_post bigint, parfk_id_person bigint, parfk_id_status bigint,
+    parfk_id_doc_base bigint, pardate_create timestamp, out parreturn_cod integer)
+language plpgsql as $$
+begin
+    update dbo.t_employee set fk_id_post = parfk_id_post, fk_id_person = parfk_id_person, fk_id_status = parfk_id_status,
+                              fk_id_doc_base = parfk_id_doc_base, date_create = pardate_create
+    where id_employee = parid_employee;
+    if not found then
+        raise exception 'Сотрудника с кодом % нет', parid_employee;
+    end if;
+    parreturn_cod := 0;
+end $$;
+
+-- WriteBD.INSERT_PERSON: a new person; refuses an id that is taken.
+create function dbo.valtavansp_insert_person(
+    parid_person bigint, parclock_number varchar, parfamily varchar, parname_person varchar, parpatronymic varchar,
+    parinit_name varchar, parinit_patron varchar, pardate_birth date, partel varchar, paremail varchar,
+    pardoc_name varchar, pardoc_series varchar, pardoc_give_org varchar, pardoc_give_date date, pareduc varchar,
+    pareduc_org varchar, pareduc_god_finish varchar, pardate_create timestamp, out parreturn_cod integer)
+language plpgsql as $$
+begin
+    if exists (select 1 from dbo.t_person where id_person = parid_person) then
+        raise exception 'Человек с кодом % уже есть', parid_person;
+    end if;
+    insert into dbo.t_person (id_person, clock_number, family, name_person, patronymic, init_name, init_patron, date_birth,
+                              tel, email, doc_name, doc_series, doc_give_org, doc_give_date, educ, educ_org,
+                              educ_god_finish, date_create)
+    values (parid_person, parclock_number, parfamily, parname_person, parpatronymic, parinit_name, parinit_patron,
+            pardate_birth, partel, paremail, pardoc_name, pardoc_series, pardoc_give_org, pardoc_give_date, pareduc,
+            pareduc_org, pareduc_god_finish, pardate_create);
+    parreturn_cod := 0;
+end $$;
+
+-- WriteBD.INSERT_ORDER: a new order; refuses an id that is taken.
+create function dbo.valtavansp_insert_order(
+    parid_order bigint, parnumber_order varchar, parname_order varchar, parfull_name_order varchar,
+    pardate_order date, pardescript_order varchar, pardate_create timestamp, out parreturn_cod integer)
+language plpgsql as $$
+begin
+    if exists (select 1 from dbo.t_order where id_order = parid_order) then
+        raise exception 'Приказ с кодом % уже есть', parid_order;
+    end if;
+    insert into dbo.t_order (id_order, number_order, name_order, full_name_order, date_order, descript_order, date_create)
+    values (parid_order, parnumber_order, parname_order, parfull_name_order, pardate_order, pardescript_order,
+            pardate_create);
+    parreturn_cod := 0;
+end $$;
