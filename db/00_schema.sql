@@ -118,7 +118,8 @@ create table dbo.t_employee (
     date_create timestamp
 );
 
--- users of both libraries (MelvaLix's Insert_LOG_USER writes them; GaldaZa logs in with them)
+-- users of both libraries (MelvaLix's Insert_LOG_USER writes them; GaldaZa logs in with them).
+-- A GaldaZa user is a person: id_user = t_person.id_person; the user's posts are those of the person's employees.
 create table dbo.t_user (
     id_user bigint primary key,
     log_user varchar(150) not null unique,
