@@ -118,3 +118,59 @@ begin
             pardate_create);
     parreturn_cod := 0;
 end $$;
+
+-- ===== The stored XML plans (ClWriteRootClass writes them; the readers take column 0 as xml) =====
+
+-- writes (or rewrites) one plan of a kind under its code
+create function dbo.f_write_plan(parkind varchar, parkod bigint, parplan text) returns void
+language sql as $$
+    insert into dbo.t_plan (kind_plan, kod_plan, plan) values (parkind, parkod, xmlparse(document parplan))
+    on conflict (kind_plan, kod_plan) do update set plan = excluded.plan, date_change = localtimestamp
+$$;
+
+-- WritePlanOrg: the organisation plan
+create function dbo.valtavansp_write_plan_org(parid_root bigint, parplan_class text) returns void
+language sql as $$ select dbo.f_write_plan('ORG', parid_root, parplan_class) $$;
+
+-- WritePlanProcess: the process plan (1 the common plan, else a user's or a process's)
+create function dbo.valtavansp_write_plan_process(parkod_plan_process bigint, parplan_process text) returns void
+language sql as $$ select dbo.f_write_plan('PROCESS', parkod_plan_process, parplan_process) $$;
+
+-- WritePlanProcessModel: the process plan of the model
+create function dbo.valtavansp_write_plan_process_model(parkod_plan_process_model bigint, parplan_process_model text)
+returns void
+language sql as $$ select dbo.f_write_plan('PROCESS_MODEL', parkod_plan_process_model, parplan_process_model) $$;
+
+-- WritePlanGraphModel: the graph of the model
+create function dbo.valtavansp_write_plan_graph(parkod_graph_model bigint, pargraph_model text) returns void
+language sql as $$ select dbo.f_write_plan('GRAPH_MODEL', parkod_graph_model, pargraph_model) $$;
+
+-- WriteGraphInput: the graph of input elements
+create function dbo.valtavansp_write_graph_input(parkod_graph bigint, pargraph_input text) returns void
+language sql as $$ select dbo.f_write_plan('GRAPH_INPUT', parkod_graph, pargraph_input) $$;
+
+-- WritePlanPartlyProcess: a user's partial process plan
+create function dbo.valtavansp_write_plan_partly_process(parid_user bigint, parplan_process text) returns void
+language sql as $$ select dbo.f_write_plan('PARTLY_PROCESS', parid_user, parplan_process) $$;
+
+-- the plan of a kind under its code: one row, or none
+create function dbo.f_get_plan(parkind varchar, parkod bigint) returns table (plan xml)
+language sql as $$ select p.plan from dbo.t_plan p where p.kind_plan = parkind and p.kod_plan = parkod $$;
+
+create function dbo.valtavansp_get_plan_organization(parid_org bigint) returns table (plan xml)
+language sql as $$ select * from dbo.f_get_plan('ORG', parid_org) $$;
+
+create function dbo.valtavansp_get_plan_processes(parid_process bigint) returns table (plan xml)
+language sql as $$ select * from dbo.f_get_plan('PROCESS', parid_process) $$;
+
+create function dbo.valtavansp_get_plan_processes_model(parid_process bigint) returns table (plan xml)
+language sql as $$ select * from dbo.f_get_plan('PROCESS_MODEL', parid_process) $$;
+
+create function dbo.valtavansp_get_graph_model(parkod_graph_model bigint) returns table (plan xml)
+language sql as $$ select * from dbo.f_get_plan('GRAPH_MODEL', parkod_graph_model) $$;
+
+create function dbo.valtavansp_get_graph_input(parkod_graph bigint) returns table (plan xml)
+language sql as $$ select * from dbo.f_get_plan('GRAPH_INPUT', parkod_graph) $$;
+
+create function dbo.valtavansp_get_plan_partly_processes(parid_user bigint) returns table (plan xml)
+language sql as $$ select * from dbo.f_get_plan('PARTLY_PROCESS', parid_user) $$;
