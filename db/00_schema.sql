@@ -171,3 +171,39 @@ create table dbo.t_plan (
     date_change timestamp not null default localtimestamp,
     primary key (kind_plan, kod_plan)
 );
+
+-- ===== Area K: check list of events =====
+
+-- the event register of the check list (TREG_EVENT): each record is one state of an event of a launched process
+-- (its token) for a post and a user. SOST_EVENT 1 launched, 2 rewritten to a user, 3 paused, 4 resumed,
+-- 5 priority rewrite; PRIZ_TABLE 1 in the post's (team's) list, 2 in a user's list, 0 left (history).
+create table dbo.treg_event (
+    id_aux bigserial primary key,
+    id_role bigint not null,
+    id_user bigint not null default 0,
+    id_bp bigint not null,
+    id_event bigint not null,
+    token varchar(10) not null default '0',
+    sost_event integer not null,
+    id_event_out bigint not null default 0,
+    priz_table integer not null,
+    motive integer not null default 0,
+    date_event timestamp not null default localtimestamp
+);
+
+-- each user's check-list state: MARK_ACTIVE right to rewrite, MARK_FREEDOM the user is free, MOTIVE the pause reason
+create table dbo.t_user_state_checklist (
+    id_user bigint primary key,
+    mark_active integer not null default 0,
+    mark_freedom integer not null default 1,
+    motive integer not null default 0,
+    date_change timestamp not null default localtimestamp
+);
+
+-- reasons (motives) of a pause in the check list
+create table dbo.t_motive (
+    kod_motive integer primary key,
+    name_motive varchar(150) not null
+);
+insert into dbo.t_motive (kod_motive, name_motive) values
+    (1, 'Перерыв'), (2, 'Обед'), (3, 'Совещание'), (4, 'Ожидание документов'), (5, 'Служебное задание');
