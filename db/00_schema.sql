@@ -171,3 +171,117 @@ create table dbo.t_plan (
     date_change timestamp not null default localtimestamp,
     primary key (kind_plan, kod_plan)
 );
+
+-- ===== Area G: objects, documents, tools and modifiers of operations =====
+
+-- documents of operations (technology cards, operation cards): the document's tree is an XML of vroot nodes
+create table dbo.t_document_operation (
+    id_doc bigint primary key,
+    name_doc varchar(500) not null,
+    structure xml not null
+);
+
+-- tools of operations: the tool's tree is an XML of vroot nodes
+create table dbo.t_tool_operation (
+    id_tool bigint primary key,
+    name_tool varchar(500) not null,
+    structure xml not null
+);
+
+-- design parameters of an object (a node id_object of the tree of the object id_main_object) with their bounds
+create table dbo.t_param_object_operation (
+    id_aux bigserial primary key,
+    id_main_object bigint not null,
+    id_object bigint not null,
+    name_param varchar(500) not null,
+    unit_measure varchar(150),
+    max_value double precision,
+    min_value double precision,
+    mark_sum integer not null default 0
+);
+
+-- objects bound to an operation (a block of t_bo): kind_link 0 the main object (one an operation), 1 input, 2 output objects
+create table dbo.t_object_for_operation (
+    id_aux bigserial primary key,
+    id_operation bigint not null,
+    kind_link integer not null,
+    kod_type_event integer,
+    id_main_object bigint not null,
+    id_object bigint not null,
+    name_object varchar(500)
+);
+create unique index t_object_for_operation_main on dbo.t_object_for_operation (id_operation) where kind_link = 0;
+
+-- the document (a node id_doc of the document id_main_doc) of an operation
+create table dbo.t_document_for_operation (
+    id_operation bigint primary key,
+    id_main_doc bigint not null,
+    id_doc bigint not null,
+    name_document varchar(500)
+);
+
+-- the tool (a node id_tool of the tool id_main_tool) of an operation
+create table dbo.t_tool_for_operation (
+    id_operation bigint primary key,
+    id_main_tool bigint not null,
+    id_tool bigint not null,
+    name_tool varchar(500)
+);
+
+-- working parameters of an object for an operation (set up before a run; whole-number bounds)
+create table dbo.t_work_param_operation (
+    id_aux bigserial primary key,
+    id_operation bigint not null,
+    id_main_object bigint not null,
+    id_object bigint not null,
+    name_param varchar(500) not null,
+    unit_measure varchar(150),
+    max_value bigint,
+    min_value bigint,
+    mark_sum integer not null default 0
+);
+
+-- values of object parameters sampled in a modelling run (run key date_time "yyyyMMdd_HHmmss"), one row a token
+create table dbo.t_modeling_work_param (
+    id_aux bigserial primary key,
+    date_time varchar(15) not null,
+    id_proc bigint not null,
+    id_operation bigint not null,
+    id_main_object bigint not null,
+    id_object bigint not null,
+    name_param varchar(500) not null,
+    unit_measure varchar(150),
+    value_param double precision not null,
+    mark_sum integer not null default 0,
+    token bigint
+);
+
+-- values of operation resources sampled in a modelling run, one row a token
+create table dbo.t_modeling_work_resource (
+    id_aux bigserial primary key,
+    date_time varchar(15) not null,
+    id_proc bigint not null,
+    id_operation bigint not null,
+    name_resource varchar(500) not null,
+    unit_measure varchar(150),
+    value_param double precision not null,
+    mark_sum integer not null default 0,
+    token bigint
+);
+
+-- modifiers of intervals: a named (marker) time-of-day curve of multipliers of durations
+create table dbo.t_modifier_interval (
+    id_modifier bigserial primary key,
+    marker varchar(150) not null unique
+);
+
+-- the points (time of day, multiplier) of a modifier, one a time
+create table dbo.t_point_modifier_interval (
+    id_aux bigserial primary key,
+    id_modifier bigint not null references dbo.t_modifier_interval (id_modifier) on delete cascade,
+    hour integer not null,
+    minute integer not null,
+    second integer not null,
+    value_point double precision not null,
+    unique (id_modifier, hour, minute, second)
+);
