@@ -171,3 +171,104 @@ create table dbo.t_plan (
     date_change timestamp not null default localtimestamp,
     primary key (kind_plan, kod_plan)
 );
+
+-- ===== Area D: block attributes =====
+-- The attributes of a block (a t_bo row) by its kind: one table a kind, named as the C# names it (TATTRIB_<kind>),
+-- one row a block keyed by id_bo (dropped with the block). Columns are named after the properties of the C# classes
+-- (CL_ATTR_*, NORRADEX_Zalrabex). Common to most kinds: short_name_bo, kod_bo, number_operation, description.
+-- The block's name (propNAME_BO of every class) is t_bo.name_bo: the attribute writers rename the block, the readers
+-- take the name from there. Durations (min_time, max_time, delay_max, delay_min) are intervals: the valtavanSP_
+-- procedures pass them as time (a TimeSpan under a day), the DAY_ procedures as TimeSpan ticks (bigint); both scales
+-- read and write the same column.
+
+-- operation (CL_ATTR_BO, kod_type_bo 1): norm durations, and the objects of area G that it is linked to
+-- (UPDATE_TATTRIB_BO_FOR_ID_INPUT/OUTPUT/NORM/INSTRUMENT store the object's id and name as the C# passes them)
+create table dbo.tattrib_bo (
+    id_bo bigint primary key references dbo.t_bo (id_bo) on delete cascade,
+    short_name_bo varchar(300), kod_bo varchar(10), number_operation integer, description varchar(1500),
+    min_time interval, max_time interval,
+    fk_id_input_object bigint, name_input_object varchar(500),
+    fk_id_output_object bigint, name_output_object varchar(500),
+    fk_id_norm_object bigint, name_norm_object varchar(500),
+    fk_id_instrumment_object bigint, instrument varchar(500)
+);
+
+-- bunker, collecting orders (CL_ATTR_BUNKER): norm durations and the number of orders it collects
+create table dbo.tattrib_bunker (
+    id_bo bigint primary key references dbo.t_bo (id_bo) on delete cascade,
+    short_name_bo varchar(300), kod_bo varchar(10), number_operation integer, description varchar(1500),
+    min_time interval, max_time interval, number_order_collect integer
+);
+
+-- decision (CL_ATTR_IF, kod_type_bo 2 and 3): durations and the probability (percent) of the answer "yes"
+create table dbo.tattrib_if (
+    id_bo bigint primary key references dbo.t_bo (id_bo) on delete cascade,
+    short_name_bo varchar(300), kod_bo varchar(10), number_operation integer, description varchar(1500),
+    min_time interval, max_time interval, probability_yes integer
+);
+
+-- loop (CL_ATTR_LOOP, kod_type_bo 14 and 15): the parameter that the loop counts and its value
+create table dbo.tattrib_loop (
+    id_bo bigint primary key references dbo.t_bo (id_bo) on delete cascade,
+    short_name_bo varchar(300), kod_bo varchar(10), number_operation integer, description varchar(1500),
+    name_param varchar(300), value_param integer
+);
+
+-- queue condition (Cl_ATTR_IF_QUEUE, kod_type_bo 17): the role (t_post.id_post) whose queue is looked at, and its bounds
+create table dbo.tattrib_if_queue (
+    id_bo bigint primary key references dbo.t_bo (id_bo) on delete cascade,
+    short_name_bo varchar(300), kod_bo varchar(10), number_operation integer, description varchar(1500),
+    id_role bigint, max_value_queue integer, min_value_queue integer
+);
+
+-- zero block (CL_ATTRIB_ZERO_BLOCK): its code only
+create table dbo.tattrib_zero_block (
+    id_bo bigint primary key references dbo.t_bo (id_bo) on delete cascade,
+    kod_bo varchar(10)
+);
+
+-- the kinds with the common attributes only: synchroniser (CL_ATTR_SYNC), input event (CL_ATTR_EVENT_INPUT,
+-- kod_type_bo 4), timed input event (CL_ATTR_EVENT_TIME, kod_type_bo 5), sub-process block, and the input and output
+-- events of a sub-process (CL_ATTR_EVENT_INPUT, kod_type_bo 11 and 12)
+create table dbo.tattrib_sync (
+    id_bo bigint primary key references dbo.t_bo (id_bo) on delete cascade,
+    short_name_bo varchar(300), kod_bo varchar(10), number_operation integer, description varchar(1500)
+);
+create table dbo.tattrib_event_input (like dbo.tattrib_sync including all);
+alter table dbo.tattrib_event_input add foreign key (id_bo) references dbo.t_bo (id_bo) on delete cascade;
+create table dbo.tattrib_event_time (like dbo.tattrib_sync including all);
+alter table dbo.tattrib_event_time add foreign key (id_bo) references dbo.t_bo (id_bo) on delete cascade;
+create table dbo.tattrib_subprocess (like dbo.tattrib_sync including all);
+alter table dbo.tattrib_subprocess add foreign key (id_bo) references dbo.t_bo (id_bo) on delete cascade;
+create table dbo.tattrib_event_input_subprocess (like dbo.tattrib_sync including all);
+alter table dbo.tattrib_event_input_subprocess add foreign key (id_bo) references dbo.t_bo (id_bo) on delete cascade;
+create table dbo.tattrib_event_out_subprocess (like dbo.tattrib_sync including all);
+alter table dbo.tattrib_event_out_subprocess add foreign key (id_bo) references dbo.t_bo (id_bo) on delete cascade;
+
+-- intermediate event (CL_ATTR_EVENT_MIDDLE): the delay of the event
+create table dbo.tattrib_event_middle (
+    id_bo bigint primary key references dbo.t_bo (id_bo) on delete cascade,
+    short_name_bo varchar(300), kod_bo varchar(10), delay_max interval, delay_min interval
+);
+
+-- output event (CL_ATTR_EVENT_OUTPUT, kod_type_bo 6): the delay with which the event is passed on
+create table dbo.tattrib_event_output (
+    id_bo bigint primary key references dbo.t_bo (id_bo) on delete cascade,
+    short_name_bo varchar(300), kod_bo varchar(10), number_operation integer, description varchar(1500),
+    delay_max interval, delay_min interval
+);
+
+-- timed output event (CL_ATTR_EVENT_OUT_TIME, kod_type_bo 7): type_delay 0 a fixed delay, 1 an interval; term, the
+-- date and time the event is due
+create table dbo.tattrib_event_out_time (
+    id_bo bigint primary key references dbo.t_bo (id_bo) on delete cascade,
+    short_name_bo varchar(300), kod_bo varchar(10), number_operation integer, description varchar(1500),
+    type_delay integer, term timestamp, delay_max interval, delay_min interval
+);
+
+-- versions of the product (ASBM): DAY_GET_NAME_VERSION gives the name of the latest
+create table dbo.t_version (
+    id_version serial primary key,
+    name_version varchar(50) not null,
+    date_version timestamp not null default localtimestamp
+);
