@@ -320,6 +320,7 @@ create table dbo.t_point_modifier_interval (
     second integer not null,
     value_point double precision not null,
     unique (id_modifier, hour, minute, second)
+);
 
 -- ===== Area D: block attributes =====
 -- The attributes of a block (a t_bo row) by its kind: one table a kind, named as the C# names it (TATTRIB_<kind>),

@@ -1,5 +1,9 @@
 using System;
 using System.Data.SqlClient;
+using Xunit;
+
+// the tests share one database whose tables some jobs empty (journals, registers, the input graph): one test at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
