@@ -171,3 +171,84 @@ create table dbo.t_plan (
     date_change timestamp not null default localtimestamp,
     primary key (kind_plan, kod_plan)
 );
+
+-- ===== Area A: MelvaLix =====
+-- The object store keeps three XML plans in dbo.t_plan under code 1: kind_plan 'CLASS' (root vclasses: classes with
+-- their param elements Name/id/type), 'OBJECT' (information objects) and 'SYSTEM_OBJ' (system objects); an object plan
+-- holds vobjectes with vobject (id, Name, idCl, type="obj") and paramOb (NameCl, idCl, type, Name, id, timecr) elements.
+-- The values of the parameters are kept in the typed tables below, one row a parameter, by its id and its object.
+
+create table dbo.t_param_int (
+    id_param bigint primary key, date_create timestamp not null, varvalue integer, id_object bigint not null);
+create table dbo.t_param_float (
+    id_param bigint primary key, date_create timestamp not null, varvalue double precision, id_object bigint not null);
+create table dbo.t_param_string (
+    id_param bigint primary key, date_create timestamp not null, varvalue varchar(8000), id_object bigint not null);
+create table dbo.t_param_datetime (
+    id_param bigint primary key, date_create timestamp not null, varvalue timestamp, id_object bigint not null);
+create table dbo.t_param_bit (
+    id_param bigint primary key, date_create timestamp not null, varvalue boolean, id_object bigint not null);
+create table dbo.t_param_text (
+    id_param bigint primary key, date_create timestamp not null, varvalue text, id_object bigint not null);
+-- a file (bin) or a method's body (method): the file's name in type_value, its bytes in varvalue
+create table dbo.t_param_bin (
+    id_param bigint primary key, date_create timestamp not null, type_value varchar(100), varvalue bytea,
+    id_object bigint not null);
+create table dbo.t_param_method (
+    id_param bigint primary key, date_create timestamp not null, type_value varchar(100), varvalue bytea,
+    id_object bigint not null);
+-- a serialized list: type_value 'intList', 'strList' or 'floatList'
+create table dbo.t_param_list (
+    id_param bigint primary key, date_create timestamp not null, type_value varchar(50), varvalue bytea,
+    id_object bigint not null);
+
+-- row-table parameters: many rows a parameter, in the order they were written
+create table dbo.t_param_hbstr (
+    id_row bigserial primary key, id_param bigint not null, date_create timestamp not null,
+    value_1 varchar(100), value_2 varchar(100), id_object bigint not null);
+create table dbo.t_param_hbint (
+    id_row bigserial primary key, id_param bigint not null, date_create timestamp not null,
+    value_1 bigint, value_2 bigint, id_object bigint not null);
+-- a table keyed by value_1 (valtavanSP_WriteParamRow_HT keeps the key unique)
+create table dbo.t_param_ht (
+    id_row bigserial primary key, id_param bigint not null, date_create timestamp not null,
+    value_1 bigint not null, value_2 varchar(200), id_object bigint not null);
+create index on dbo.t_param_hbstr (id_param);
+create index on dbo.t_param_hbint (id_param);
+create index on dbo.t_param_ht (id_param, value_1);
+
+-- data types of parameters (valtavanSP_ListType); kod_type is the code that valtavanSP_Del_Param takes
+create table dbo.t_type_param (
+    kod_type bigint primary key,
+    name_type varchar(50) not null unique
+);
+insert into dbo.t_type_param (kod_type, name_type) values
+    (1, 'int'), (2, 'float'), (3, 'string'), (4, 'bit'), (5, 'text'), (6, 'bin'), (7, 'datetime'), (8, 'method'),
+    (9, 'intList'), (10, 'strList'), (11, 'floatList'), (12, 'hbstr'), (13, 'hbint'), (14, 'ht');
+
+-- statuses of users (t_user.id_user_status); an administrator may log in to the administration (valtavanSPLoginAdmin)
+create table dbo.t_user_status (
+    id_user_status integer primary key,
+    name_status varchar(50) not null,
+    is_admin boolean not null default false
+);
+insert into dbo.t_user_status (id_user_status, name_status, is_admin) values
+    (1, 'Администратор', true), (2, 'Пользователь', false), (3, 'Доступ закрыт', false);
+
+-- handbooks: flat id/name lists of the information objects and of the system objects, rebuilt from the plans
+create table dbo.t_hb_inform_object (id_object bigint primary key, name_object varchar(500) not null);
+create table dbo.t_hb_system_object (id_object bigint primary key, name_object varchar(500) not null);
+
+-- links: application - functional subsystem (ФП), user - database, work - functional subsystem
+create table dbo.t_app_fp (id_app bigint not null, id_fp bigint not null, primary key (id_app, id_fp));
+create table dbo.t_user_bd (id_user bigint not null, id_bd bigint not null, primary key (id_user, id_bd));
+create table dbo.t_work_fp (id_work bigint not null, id_fp bigint not null, primary key (id_work, id_fp));
+
+-- the queue of sounds that the sound server plays (valtavanSP_WriteQueueSound), to the address and port named
+create table dbo.t_queue_sound (
+    id_queue bigserial primary key,
+    number_sound integer not null,
+    port integer,
+    ip_address varchar(20),
+    date_queue timestamp not null default localtimestamp
+);

@@ -102,7 +102,7 @@ namespace MelvaLix
 
                 {
                     CTransferRoll CTransfer_C1 = new CTransferRoll(connectionString);
-                    var list_works = CTransfer_C1.ReadRollWork(Id_Spisok_rabot);
+                    var list_works = CTransfer_C1.ReadRollWork(ID_MASTER_LIST);
                     p = 16;
                     dataGridView1.AutoGenerateColumns = true;
                     dataGridView1.DataSource = GetDataSet(list_works);

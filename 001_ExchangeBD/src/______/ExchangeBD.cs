@@ -594,7 +594,7 @@ public static void CLEAR_HAND_BOOK(string rConnectionString, int KindObject)
                     case "method":
                         flag3 = 158;
 
-                        String TypeStringMethod = GetTypeBinParam(rConnectionString, pIdObSource);
+                        String TypeStringMethod = GetTypeMethodParam(rConnectionString, pIdObSource);
                         byte[] ByteArryMethod = Cl_READ_PARAM.ViborParamBodyMethod(rConnectionString, pIdObSource);
 
                         flag1 = Cl_WRITE_PARAM.WRITE_PARAM_METHOD(
