@@ -1,4 +1,4 @@
--- MelvaLix: users and their logins.
+-- MelvaLix: users and their logins, the object store (plans, parameter values, row tables, handbooks), the sound queue, links.
 
 -- Cl_RELATE_LOG_USER.Insert_LOG_USER: the login, password, status and time limit of a user; a user's row is rewritten.
 create function dbo.valtavansp_insert_log_user(
@@ -542,7 +542,7 @@ language sql as $$
     select r.date_create from dbo.t_param_ht r where r.id_param = parid_param order by r.id_row desc limit 1
 $$;
 
--- ===== Journal helpers, sound queue, links =====
+-- ===== Connection test, sound queue, links =====
 
 -- Test_Connect: the server's id of this session (as @@SPID), never 0 when the database answers
 create function dbo.valtavansp_test_connect() returns table (id_session bigint)
