@@ -421,6 +421,8 @@ create table dbo.t_version (
     id_version serial primary key,
     name_version varchar(50) not null,
     date_version timestamp not null default localtimestamp
+);
+
 -- ===== Area A: MelvaLix =====
 -- The object store keeps three XML plans in dbo.t_plan under code 1: kind_plan 'CLASS' (root vclasses: classes with
 -- their param elements Name/id/type), 'OBJECT' (information objects) and 'SYSTEM_OBJ' (system objects); an object plan
