@@ -41,10 +41,10 @@ namespace GaldaZa
             objSqlCommand.Parameters["@parDATE_BIRTH"].Value = pCL_PERSON.propDATE_BIRTH;
 
             objSqlCommand.Parameters.Add(new SqlParameter("@parTEL", SqlDbType.VarChar, 20));
-            objSqlCommand.Parameters["@parTEL"].Value = pCL_PERSON.propCLOCK_NUMBER;
+            objSqlCommand.Parameters["@parTEL"].Value = pCL_PERSON.propTEL;
 
             objSqlCommand.Parameters.Add(new SqlParameter("@parEMAIL", SqlDbType.VarChar, 100));
-            objSqlCommand.Parameters["@parEMAIL"].Value = pCL_PERSON.propFAMILY;
+            objSqlCommand.Parameters["@parEMAIL"].Value = pCL_PERSON.propEMAIL;
 
             objSqlCommand.Parameters.Add(new SqlParameter("@parDOC_NAME", SqlDbType.VarChar, 50));
             objSqlCommand.Parameters["@parDOC_NAME"].Value = pCL_PERSON.propDOC_NAME;
@@ -59,13 +59,13 @@ namespace GaldaZa
             objSqlCommand.Parameters["@parDOC_GIVE_DATE"].Value = pCL_PERSON.propDOC_GIVE_DATE;
 
             objSqlCommand.Parameters.Add(new SqlParameter("@parEDUC", SqlDbType.VarChar, 200));
-            objSqlCommand.Parameters["@parEDUC"].Value = pCL_PERSON.propPATRONYMIC;
+            objSqlCommand.Parameters["@parEDUC"].Value = pCL_PERSON.propEDUC;
 
             objSqlCommand.Parameters.Add(new SqlParameter("@parEDUC_ORG", SqlDbType.VarChar, 500));
-            objSqlCommand.Parameters["@parEDUC_ORG"].Value = pCL_PERSON.propINIT_NAME;
+            objSqlCommand.Parameters["@parEDUC_ORG"].Value = pCL_PERSON.propEDUC_ORG;
 
             objSqlCommand.Parameters.Add(new SqlParameter("@parEDUC_GOD_FINISH", SqlDbType.VarChar, 4));
-            objSqlCommand.Parameters["@parEDUC_GOD_FINISH"].Value = pCL_PERSON.propINIT_PATRON;
+            objSqlCommand.Parameters["@parEDUC_GOD_FINISH"].Value = pCL_PERSON.propEDUC_GOD_FINISH;
 
             objSqlCommand.Parameters.Add(new SqlParameter("@parDATE_CREATE", SqlDbType.DateTime, 8));
             objSqlCommand.Parameters["@parDATE_CREATE"].Value = pCL_PERSON.propDATE_CREATE;
@@ -106,7 +106,7 @@ namespace GaldaZa
             objSqlCommand.Parameters["@parID_ORDER"].Value = pCL_ORDER.propID_ORDER;
 
             objSqlCommand.Parameters.Add(new SqlParameter("@parNUMBER_ORDER", SqlDbType.VarChar, 500));
-            objSqlCommand.Parameters["@parNUMBER_ORDER"].Value = pCL_ORDER.propNAME_ORDER;
+            objSqlCommand.Parameters["@parNUMBER_ORDER"].Value = pCL_ORDER.propNUMBER_ORDER;
 
             objSqlCommand.Parameters.Add(new SqlParameter("@parNAME_ORDER", SqlDbType.VarChar, 500));
             objSqlCommand.Parameters["@parNAME_ORDER"].Value = pCL_ORDER.propNAME_ORDER;
