@@ -428,6 +428,10 @@ namespace Tests
             // states are written by area C's INSERT_STATE, not yet in db/
             Db.Scalar("INSERT INTO T_STATE (ID_STATE, NAME_STATE) VALUES (@id, 'В отпуске')", "@id", state);
             Assert.Contains(new Cl_Roll_State(Cs).ReadRollState(), r => r.propIdObj == state && r.propNameObj == "В отпуске");
+            List<Cl_RowNameId> combo = Cl_Roll_State.ReadRollStateForCombobox(Cs);
+            Assert.Equal("Выбор состояния", combo[0].propNameObj);
+            Assert.Equal(0L, combo[0].propIdObj);
+            Assert.Contains(combo, r => r.propIdObj == state);
             Assert.Equal("В отпуске", ReadBD.TAKE_STATUS_ELEMENT(Cs, state));
             Assert.Equal("Отсутствует", ReadBD.TAKE_STATUS_ELEMENT(Cs, NewId()));
 
@@ -492,6 +496,7 @@ namespace Tests
             string dir = Path.Combine(Path.GetTempPath(), "galdaza_site_" + NewId()) + "/";
             Directory.CreateDirectory(dir);
             // as an ASP.NET host does: the application's folder in the domain, a request over it
+            object appPath = AppDomain.CurrentDomain.GetData(".appPath");
             AppDomain.CurrentDomain.SetData(".appPath", dir);
             HttpContext.Current = new HttpContext(new SimpleWorkerRequest("/", dir, "default.aspx", "", new StringWriter()));
             try
@@ -518,6 +523,7 @@ namespace Tests
             finally
             {
                 HttpContext.Current = null;
+                AppDomain.CurrentDomain.SetData(".appPath", appPath);
                 Directory.Delete(dir, true);
             }
         }
