@@ -108,14 +108,16 @@ create table dbo.t_order (
     date_create timestamp
 );
 
--- employees: a person on a post
+-- employees: a person on a post; a dismissed employee keeps the row with the order and date of dismissal (_miss)
 create table dbo.t_employee (
     id_employee bigint primary key,
     fk_id_post bigint not null,
     fk_id_person bigint,
     fk_id_status bigint,
     fk_id_doc_base bigint,
-    date_create timestamp
+    date_create timestamp,
+    fk_id_doc_base_miss bigint,
+    date_miss timestamp
 );
 
 -- users of both libraries (MelvaLix's Insert_LOG_USER writes them; GaldaZa logs in with them).
@@ -128,7 +130,8 @@ create table dbo.t_user (
     date_limit timestamp
 );
 
--- business processes (procedures, tBP), each of a post
+-- business processes (procedures, tBP), each of a post; a procedure of a sub-process has fk_id_sub_process, one of
+-- the main process plan has none
 create table dbo.t_bp (
     id_bp bigint primary key,
     name_bp varchar(500) not null,
@@ -137,7 +140,8 @@ create table dbo.t_bp (
     date_create timestamp,
     description varchar(1500),
     fk_id_post bigint,
-    type_bp integer not null default 0
+    type_bp integer not null default 0,
+    fk_id_sub_process bigint
 );
 
 -- blocks of a process (business operations and events, tBO); kod_type_bo: 1 operation, 2/3 decisions, 4-7 events, ...
@@ -170,4 +174,25 @@ create table dbo.t_plan (
     plan xml not null,
     date_change timestamp not null default localtimestamp,
     primary key (kind_plan, kod_plan)
+);
+
+-- ===== Area C: processes, blocks and connections =====
+
+-- the program's journal (WriteBD.INSERT_JOURNAL): one record a line
+create table dbo.t_journal (
+    id_record bigserial primary key,
+    date_record timestamp not null default localtimestamp,
+    record varchar(1500)
+);
+
+-- states of posts (tState: WriteBD.INSERT_STATE / UPDATE_STATE / DELETE_STATE, Cl_Roll_State reads them)
+create table dbo.t_state (
+    id_state bigint primary key,
+    name_state varchar(250) not null
+);
+
+-- firms (ReadBD.ReadRollFirmForCombobox)
+create table dbo.t_firm (
+    id_firm integer primary key,
+    name_firm varchar(500) not null
 );

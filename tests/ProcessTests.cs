@@ -1,0 +1,484 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using GaldaZa;
+using Xunit;
+
+namespace Tests
+{
+    // The jobs below read and write the stored plans under the fixed code 1 and build them from every process of the
+    // database: their tests run after the others, one at a time.
+    [CollectionDefinition("Processes and plans", DisableParallelization = true)]
+    public class ProcessesAndPlansCollection
+    {
+    }
+
+    // GaldaZa business processes, their blocks (operations, decisions, events) and the connections between them
+    [Collection("Processes and plans")]
+    public class ProcessTests
+    {
+        private static readonly string Cs = Db.ConnectionString;
+
+        private static long NewId()
+        {
+            return (long)Cl_CommonFunc.GetIdentifier(Cs);
+        }
+
+        private static long NewPost(string name)
+        {
+            long id = NewId();
+            Assert.Equal(0, WriteBD.INSERT_POST(Cs, new CL_POST { propID_POST = id, propKOD_POST = "П", propNAME_POST = name,
+                propSHORT_NAME_POST = name, propDATE_CREATE = DateTime.Now, propNUMBER_VACANCY = 1 }));
+            return id;
+        }
+
+        private static clPROCEDURE Procedure(long id, string name, long post)
+        {
+            return new clPROCEDURE { propID_BP = id, propNAME_BP = name, propFULL_NAME_BP = name, propPRIORITY = 3,
+                propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = post };
+        }
+
+        private static long NewProc(string name, long post)
+        {
+            long id = NewId();
+            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(id, name, post)));
+            return id;
+        }
+
+        private static long AddBo(long bp, int kind, string name, int left = 10, int top = 20, int sygn = 0)
+        {
+            long id = NewId();
+            Assert.Equal(0, WriteBD.INSERT_BO(Cs, new clOPERATION { propID_BO = id, propFK_ID_BP = bp, propNAME_BO = name,
+                propKOD_TYPE_BO = kind, propPOS_LEFT = left, propPOS_TOP = top, propSYGN_Y = sygn, propDATE_CREATE = DateTime.Now }));
+            return id;
+        }
+
+        // start event -> operation -> finish event, joined by connectors; the ids of the blocks
+        private static long[] Chain(long bp, string start, string finish)
+        {
+            long[] b = { AddBo(bp, 4, start), AddBo(bp, 1, "Работа"), AddBo(bp, 6, finish) };
+            Assert.Equal(0, ObmenBD.PROC_INSERT_CONNECT(Cs, bp,
+                NewId() + ":1:" + b[0] + ":" + b[1] + ":0:" + "*" + NewId() + ":1:" + b[1] + ":" + b[2] + ":0:"));
+            return b;
+        }
+
+        private static string StoredPlan(string kind, long kod)
+        {
+            return (string)Db.Scalar("SELECT CAST(PLAN AS TEXT) FROM T_PLAN WHERE KIND_PLAN = @k AND KOD_PLAN = @c", "@k", kind, "@c", kod);
+        }
+
+        [Fact]
+        public void BlocksOfProcessAreListedByKind()
+        {
+            long bp = NewProc("Приёмка", NewPost("Кладовщик"));
+            long op = AddBo(bp, 1, "Пересчёт"), yes = AddBo(bp, 2, "Есть брак?"), no = AddBo(bp, 3, "Всё ли?");
+            long fin = AddBo(bp, 6, "Принято"), timed = AddBo(bp, 7, "Акт к сроку");
+            AddBo(bp, 4, "Поставка");
+
+            Assert.Equal(new[] { op }, Cl_FORMATION_LIST.ReadRollBO_TYPE_1(bp.ToString(), Cs).Select(r => r.propIdObj));
+            Assert.Equal(new[] { no, yes }, Cl_FORMATION_LIST.ReadRollBO_TYPE_2_3(bp.ToString(), Cs).Select(r => r.propIdObj));
+            List<Cl_RowNameIdKod> outs = Cl_FORMATION_LIST.ReadRollBO_TYPE_6_7(bp.ToString(), Cs);
+            Assert.Equal(new[] { "Акт к сроку:7", "Принято:6" }, outs.Select(r => r.propNameObj + ":" + r.propKodObj));
+            Assert.Equal(new[] { timed, fin }, outs.Select(r => r.propIdObj));
+
+            Assert.Equal("Пересчёт", ReadBD.ReadRollBO_TYPE_1(bp.ToString(), Cs).Single().propNameObj);
+            Assert.Equal(new[] { "Всё ли?", "Есть брак?" }, ReadBD.ReadRollBO_TYPE_2_3(bp.ToString(), Cs).Select(r => r.propNameObj));
+            Assert.Equal(new[] { timed, fin }, ReadBD.ReadRollBO_TYPE_6_7(bp.ToString(), Cs).Select(r => r.propIdObj));
+            // an id that is not a number reads process 0, which has no blocks
+            Assert.Empty(Cl_FORMATION_LIST.ReadRollBO_TYPE_1("нет", Cs));
+        }
+
+        [Fact]
+        public void BlocksOfProcessAndOfSubprocessProcedureAreListed()
+        {
+            long post = NewPost("Технолог");
+            long bp = NewProc("Раскрой", post);
+            long start = AddBo(bp, 4, "Заказ", sygn: 1), cut = AddBo(bp, 1, "Резка");
+
+            var roll = new Cl_RollBO(Cs);
+            Assert.Equal(new[] { "Заказ", "Резка" }, roll.ReadRollBO(bp).Select(r => r.propNameObj));
+            Assert.Equal(new[] { start, cut }, roll.ReadRollBO_par_str(bp.ToString()).Select(r => r.propIdObj));
+            Cl_Name_Id_Kod_Sygn first = roll.ReadRollBO_ADD(bp).First();
+            Assert.Equal(new object[] { "Заказ", start, 4, 1 },
+                new object[] { first.propNAME_BO, first.propID_BO, first.propKOD_TYPE_BO, first.propSYGN_Y });
+            Assert.Empty(roll.ReadRollBO_SUBPROCESS(bp));
+
+            // a procedure of a sub-process: written once, refused without a sub-process, listed only by its own readers
+            long sub = NewId(), subProc = NewId();
+            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, Procedure(subProc, "Заточка", post), sub));
+            Assert.Equal(1, WriteBD.INSERT_BP_SUBPROCESS(Cs, Procedure(subProc, "Заточка", post), sub));
+            Assert.Equal(3, WriteBD.INSERT_BP_SUBPROCESS(Cs, Procedure(NewId(), "Без подпроцесса", post), 0));
+            long grind = AddBo(subProc, 1, "Шлифовка", sygn: 2);
+            Assert.Equal(grind, roll.ReadRollBO_SUBPROCESS(subProc).Single().propIdObj);
+            Assert.Equal(2, roll.ReadRollBO_ADD_SUBPROCESS(subProc).Single().propSYGN_Y);
+            Assert.DoesNotContain(ReadBD.GET_LIST_BP(Cs), p => p.propIdProc == subProc);
+            Assert.Contains(ReadBD.GET_LIST_BP(Cs), p => p.propIdProc == bp);
+        }
+
+        [Fact]
+        public void ConnectorsAreSavedReadAndDeleted()
+        {
+            long bp = NewProc("Отгрузка", NewPost("Логист"));
+            long a = AddBo(bp, 2, "Срочно?"), b = AddBo(bp, 1, "Курьер"), c = AddBo(bp, 1, "Почта");
+            long yes = NewId(), no = NewId();
+            Assert.Equal(0, ObmenBD.PROC_INSERT_CONNECT(Cs, bp, yes + ":2:" + a + ":" + b + ":1:10,20:30,40*" + no + ":3:" + a + ":" + c + ":0:"));
+
+            Assert.Equal(yes + ":2:" + a + ":" + b + ":1:10,20:30,40#" + no + ":3:" + a + ":" + c + ":0:", ReadBD.GetDataConnection(Cs, bp));
+            List<CL_CONNECT_OPER> links = CLASS_MISC_FUNC.GetConnectionOperation(Cs, bp);
+            Assert.Equal(new[] { b, c }, links.Select(l => l.propID_FIN_BO));
+            Assert.Equal(new[] { 1, 0 }, links.Select(l => l.propTAG_Y_N));
+
+            // the same connector again, and one to a block of another process
+            var again = new clCONNECTION { propID_CONNECT = yes, propFK_ID_BP = bp, propID_START_BO = a, propID_FIN_BO = b, propDATA_FIGURES = "" };
+            Assert.Equal(1, WriteBD.INSERT_CONNECT(Cs, again));
+            long alien = AddBo(NewProc("Чужой", 0), 1, "Чужая");
+            var bad = new clCONNECTION { propID_CONNECT = NewId(), propFK_ID_BP = bp, propID_START_BO = a, propID_FIN_BO = alien, propDATA_FIGURES = "" };
+            Assert.Equal(4, WriteBD.INSERT_CONNECT(Cs, bad));
+
+            WriteBD.DELETE_CONNECT(Cs, bp);
+            Assert.Equal("", ReadBD.GetDataConnection(Cs, bp));
+        }
+
+        [Fact]
+        public void DiagramOfProcedureIsReadAsStrings()
+        {
+            long post = NewPost("Начальник участка");
+            long bp = NewProc("Обработка накладной", post);
+            long s = AddBo(bp, 5, "Накладная", 15, 25, 0), op = AddBo(bp, 1, "Проверка", 115, 25, 1), f = AddBo(bp, 7, "Проведено", 215, 25, 0);
+
+            Assert.Equal(s + ":Накладная:5:15:25:0#" + op + ":Проверка:1:115:25:1#" + f + ":Проведено:7:215:25:0",
+                ReadBD.GetDataProcedure(Cs, bp));
+            Assert.Equal("Начальник участка#Обработка накладной", ReadBD.GetInformProcedure(Cs, bp));
+            Assert.Equal("Накладная#" + s, ReadBD.READ_FIRST_BO(Cs, bp));
+            Assert.Equal(new[] { s + "=5", f + "=7" }, ReadBD.ReadRoll_ID_ID(Cs, bp).Select(r => r.propID1 + "=" + r.propID2));
+            Assert.Equal(new[] { 5, 1, 7 }, CLASS_MISC_FUNC.ReadRollBO_AUX(Cs, bp).Select(r => r.propKOD_TYPE_BO));
+            Assert.Equal("", ReadBD.GetDataProcedure(Cs, NewId()));
+        }
+
+        [Fact]
+        public void ConnectivityOfProcessIsChecked()
+        {
+            long bp = NewProc("Сборка", NewPost("Сборщик"));
+            long[] b = Chain(bp, "Детали", "Изделие");
+            Assert.Equal(0, CLASS_MISC_FUNC.FuncCheckConnectionOperationNew(Cs, bp));
+            Assert.Equal(b[0] + "--" + b[1] + "--" + b[2] + "--===1===1", CLASS_MISC_FUNC.CheckConnectionOperation(Cs, bp));
+
+            // a second finish event that nothing leads to
+            AddBo(bp, 6, "Брак");
+            Assert.Equal(-1, CLASS_MISC_FUNC.FuncCheckConnectionOperationNew(Cs, bp));
+            Assert.EndsWith("===2===1", CLASS_MISC_FUNC.CheckConnectionOperation(Cs, bp));
+        }
+
+        [Fact]
+        public void OperationsWithModelAttributesAreRead()
+        {
+            // blocks whose kinds have no timing attributes: the start event and the small square
+            long bp = NewProc("Перекладка", NewPost("Диспетчер"));
+            long start = AddBo(bp, 4, "Сигнал", sygn: 1), square = AddBo(bp, 8, "Узел");
+            List<Cl_BO_for_Model> list = CLASS_MISC_FUNC.ReadRollBO_WITH_ATTR(Cs, bp);
+            Assert.Equal(new[] { start, square }, list.Select(o => o.propID_BO));
+            Assert.Equal(new[] { 1, 0 }, list.Select(o => o.propSYGN_Y));
+            Assert.Equal(8, list[1].propKOD_TYPE_BO);
+            Assert.Equal(0, list[1].propMAX_DURATION);
+        }
+
+        [Fact]
+        public void PriorityOfProcessIsReadAndUnknownProcessRefused()
+        {
+            long bp = NewProc("Срочный ремонт", NewPost("Механик"));
+            Assert.Equal(3, CLASS_MISC_FUNC.Get_priority_proc_by_IdProc(Cs, bp));
+
+            long unknown = NewId();
+            var ex = Assert.Throws<ApplicationException>(() => CLASS_MISC_FUNC.Get_priority_proc_by_IdProc(Cs, unknown));
+            Assert.StartsWith("Get_priority_proc_by_IdProc error. Процесса с кодом " + unknown + " нет", ex.Message);
+        }
+
+        [Fact]
+        public void ProcessesAreListedWithTheirPosts()
+        {
+            long post = NewPost("Менеджер " + NewId());
+            long first = NewProc("Архивация", post), second = NewProc("Выдача", post);
+            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = NewId(), propNAME_BP = "Вызов подпроцесса",
+                propFULL_NAME_BP = "-", propDESCRIPTION = "-", propDATE_CREATE = DateTime.Now, propFK_ID_POST = post, propTYPE_BP = 10 }));
+
+            CL_NAME_ROLE_ID row = ReadBD.GET_LIST_BP(Cs).Single(p => p.propIdProc == first);
+            Assert.Equal("Архивация", row.propNameProc);
+            Assert.StartsWith("Менеджер", row.propRoleProc);
+            Cl_NameProc_IdP_NamePost_IdR call = ReadBD.GET_LIST_BP_WITH_POST(Cs).Single(p => p.propIdPost == post && p.propTypeBP == 10);
+            Assert.Equal("Вызов подпроцесса", call.propNameProc);
+            Assert.Equal(new[] { "Архивация", "Выдача", "Вызов подпроцесса" }, ReadBD.GET_LIST_BP_BY_POST(Cs, post).Select(p => p.propNameProc));
+            Assert.Equal(3, ReadBD.GET_LIST_BP_FOR_POST(Cs, post).Count);
+            Assert.Contains(second, ReadBD.GET_LIST_BP_FOR_POST(Cs, post));
+            Assert.Empty(ReadBD.GET_LIST_BP_FOR_POST(Cs, NewId()));
+        }
+
+        [Fact]
+        public void StartAndFinishEventsAndTheirDictionaryCoverEveryProcess()
+        {
+            string tag = " " + NewId();
+            long post = NewPost("Оператор");
+            long bp = NewProc("Приём заявки", post);
+            long[] b = Chain(bp, "Звонок" + tag, "Заявка" + tag);
+            long timed = AddBo(bp, 5, "Утро" + tag);
+
+            CL_PROC_EVENT_ID start = ReadBD.GET_LIST_PROC_START_EVENT_WITH_ID(Cs).Single(e => e.propID_EVENT == b[0]);
+            Assert.Equal(bp, start.propIdProc);
+            Assert.Equal(4, start.propKOD_TYPE_BO);
+            Assert.Equal(new[] { "Звонок" + tag + ":4", "Утро" + tag + ":5" },
+                ReadBD.GET_LIST_PROC_START_EVENT(Cs).Where(e => e.propIdProc == bp).Select(e => e.propEVENT + ":" + e.propKOD_TYPE_BO));
+            Assert.Equal(Cl_CommonFunction.GetMd5Hash("Утро" + tag),
+                ReadBD.GET_LIST_PROC_START_EVENT_HASH(Cs).Single(e => e.propEVENT == "Утро" + tag).propHASH_EVENT);
+            Assert.Equal("Заявка" + tag, ReadBD.GET_LIST_PROC_FIN_EVENT(Cs).Single(e => e.propIdProc == bp).propEVENT);
+            Assert.Equal(b[2], ReadBD.GET_LIST_PROC_FIN_EVENT_WITH_ID(Cs).Single(e => e.propIdProc == bp).propID_EVENT);
+            Assert.Equal(6, ReadBD.GET_LIST_PROC_FIN_EVENT_HASH(Cs).Single(e => e.propIdProc == bp).propKOD_TYPE_BO);
+            Assert.Equal(new[] { "Звонок" + tag + ">" + "Заявка" + tag, "Утро" + tag + ">" + "Заявка" + tag },
+                new Cl_RollBP(Cs).ReadRollBusinessProc().Where(p => p.propID_BP == bp).Select(p => p.propNAME_START_EVENT + ">" + p.propNAME_FIN_EVENT));
+
+            // every event name once, with keys 0..n-1, the same in both directions
+            var byName = ReadBD.ReadHB_EVENT(Cs);
+            var byKey = ReadBD.ReadHB_EVENT_REVERSE(Cs);
+            Assert.Equal(Enumerable.Range(0, byKey.Count), byKey.Keys.Cast<int>().OrderBy(k => k));
+            Assert.Equal("Заявка" + tag, byKey[(int)byName["Заявка" + tag]]);
+
+            // the events of a sub-process procedure stay out of the main plan's lists
+            long subProc = NewId();
+            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, Procedure(subProc, "Внутренний", post), NewId()));
+            AddBo(subProc, 4, "Внутреннее" + tag);
+            Assert.False(ReadBD.ReadHB_EVENT(Cs).ContainsKey("Внутреннее" + tag));
+            Assert.DoesNotContain(ReadBD.GET_LIST_PROC_START_EVENT(Cs), e => e.propIdProc == subProc);
+        }
+        [Fact]
+        public void ProcessPlanIsBuiltFromEventChainsAndItsThreadsListed()
+        {
+            string tag = " " + NewId();
+            long post = NewPost("Кассир");
+            long pay = NewProc("Оплата", post), check = NewProc("Чек", post);
+            Chain(pay, "Покупка" + tag, "Оплачено" + tag);
+            Chain(check, "Оплачено" + tag, "Чек выдан" + tag);
+            ClWriteRootClass.WritePlanProcess(Cs, 1, "<root />");
+
+            Assert.Equal(0, WriteBD.BUILD_PROCESS(Cs));
+            XElement plan = XElement.Parse(ReadBD.READ_PLAN_PROCESS(Cs));
+            XElement thread = plan.Elements("thread").Single(t => t.Descendants("proc").Any(p => (string)p.Attribute("id") == pay.ToString()));
+            var keys = ReadBD.ReadHB_EVENT(Cs);
+            Func<XElement, string> text = e => e.Name + ":" + (string)e.Attribute("Name") + ":" + (string)e.Attribute("type") + ":" +
+                (string)e.Attribute("idp") + ":" + (string)e.Attribute("id");
+            Assert.Equal(new[] { "proc:Оплата::" + ":" + pay, "event:Покупка" + tag + ":in:" + pay + ":" + keys["Покупка" + tag],
+                    "event:Оплачено" + tag + ":out:" + pay + ":" + keys["Оплачено" + tag] },
+                thread.Elements("layer").Single(l => (string)l.Attribute("id") == "1").Elements().Select(text));
+            XElement second = thread.Elements("layer").Single(l => (string)l.Attribute("id") == "2");
+            Assert.Equal(new[] { "event:Оплачено" + tag + ":in", "proc:Чек:", "event:Чек выдан" + tag + ":out" },
+                second.Elements().Select(e => e.Name + ":" + (string)e.Attribute("Name") + ":" + (string)e.Attribute("type")));
+            Assert.Equal("Кассир", (string)second.Element("proc").Attribute("Role"));
+            // the second process follows the first: it starts no thread of its own
+            Assert.DoesNotContain(plan.Elements("thread"), t => (string)t.Element("layer").Element("proc").Attribute("id") == check.ToString());
+
+            List<Cl_RowNameId> threads = new Cl_Roll_Process(Cs).ReadRollProcess();
+            Assert.Equal(plan.Elements("thread").Count(), threads.Count);
+            Assert.Contains(threads, t => t.propNameObj == "Процесс №" + (string)thread.Attribute("id"));
+        }
+
+        [Fact]
+        public void ChainsOfProcessesAreSavedAndReadAsExecutedProcess()
+        {
+            string tag = " " + NewId();
+            long post = NewPost("Начальник цеха");
+            long store = NewProc("Складирование", post), ship = NewProc("Отпуск", post);
+            Chain(store, "Приход" + tag, "На складе" + tag);
+            Chain(ship, "На складе" + tag, "Отпущено" + tag);
+            ClWriteRootClass.WritePlanProcess(Cs, 1, "<root />");
+
+            Assert.Equal(0, WriteBD.MAKE_LIST_PROCESS(Cs));
+            XElement process = XElement.Parse(ReadBD.READ_PLAN_PROCESS(Cs)).Elements("vroot")
+                .Single(v => (string)v.Element("leaf").Attribute("id") == store.ToString());
+            Assert.Equal("process", (string)process.Attribute("type"));
+            Assert.Equal(new[] { store, ship }, process.Elements("leaf").Select(l => (long)l.Attribute("id")));
+
+            Assert.Equal("Начальник цеха:Складирование:" + store + "#Начальник цеха:Отпуск:" + ship,
+                ReadBD.ReadRollProcForProcess(Cs, (string)process.Attribute("id")));
+            Assert.Equal("", ReadBD.ReadRollProcForProcess(Cs, "0"));
+        }
+
+        private const string LayerPlan =
+            "<vroot><layer id='1'><proc id='11'/><event type='out' idp='11' id='102' kind='6' Name='Выпущено'/>" +
+            "<event type='out' idp='11' id='103' kind='7' Name='К сроку'/></layer>" +
+            "<layer id='2'><proc id='12'/><event type='in' idp='12' id='104' kind='4' Name='Выпущено'/>" +
+            "<event type='in' idp='12' id='105' kind='5' Name='К сроку'/><event type='out' idp='12' id='106' kind='6' Name='Итог'/></layer></vroot>";
+
+        private static string KindOf(string plan, string id)
+        {
+            return (string)XElement.Parse(plan).Descendants("event").Single(e => (string)e.Attribute("id") == id).Attribute("kind");
+        }
+
+        [Fact]
+        public void MatchedEventsOfStoredPlansAreMarked()
+        {
+            long user = NewId();
+            ClWriteRootClass.WritePlanPartlyProcess(Cs, user, LayerPlan);
+            Assert.Equal(0, ReadBD.PaintMatchEventPlanPartlyProcess(Cs, user));
+            Assert.Equal("8", KindOf(StoredPlan("PARTLY_PROCESS", user), "102"));
+            Assert.Equal("7", KindOf(StoredPlan("PARTLY_PROCESS", user), "103"));
+            Assert.Equal(0, ReadBD.PaintMatchEventTimePlanPartlyProcess(Cs, user));
+            Assert.Equal("9", KindOf(StoredPlan("PARTLY_PROCESS", user), "103"));
+
+            ClWriteRootClass.WritePlanProcess(Cs, 1, LayerPlan);
+            Assert.Equal(0, ReadBD.PaintMatchEventTimePlanProcess(Cs));
+            Assert.Equal("9", KindOf(StoredPlan("PROCESS", 1), "103"));
+            Assert.Equal("6", KindOf(StoredPlan("PROCESS", 1), "102"));
+            // the incidence string of the same plan: its inputs, then its outputs, layer by layer
+            Assert.Equal("&p11:e102&p11:e103&e104:p12&e105:p12&p12:e106", ReadBD.MAKING_STRING_JOIN(Cs));
+        }
+
+        [Fact]
+        public void EventNumbersOfGraphModelAreUnified()
+        {
+            ClWriteRootClass.WritePlanGraphModel(Cs, 1,
+                "<vroot><layer><event Name='Пуск' num='1'/><event Name='Стоп' num='2'/></layer><layer><event Name='Пуск' num='7'/></layer></vroot>");
+            Assert.Equal(0, ReadBD.СorrectEventPlanGraph(Cs));
+            Assert.Equal(new[] { "1", "2", "1" },
+                XElement.Parse(StoredPlan("GRAPH_MODEL", 1)).Descendants("event").Select(e => (string)e.Attribute("num")));
+        }
+
+        [Fact]
+        public void PathToNodeOfInputGraphIsListed()
+        {
+            ClWriteRootClass.WriteGraphInput(Cs, 1, "<vroot id='0' Name='Входы'><vroot id='5' Name='Цех'>" +
+                "<vroot id='6' Name='Участок'><vroot id='7' Name='Станок'/></vroot></vroot></vroot>");
+            Assert.Equal("Цех/Участок/Станок", ReadBD.LIST_PARENT_NODE_FROM_GRAPH(Cs, "7"));
+            Assert.Equal("Цех", ReadBD.LIST_PARENT_NODE_FROM_GRAPH(Cs, "5"));
+        }
+
+        [Fact]
+        public void BlocksAreFoundByPartOfTheirName()
+        {
+            string tag = NewId().ToString();
+            long bp = NewProc("Механообработка", NewPost("Фрезеровщик"));
+            long body = AddBo(bp, 1, "Фрезеровка" + tag + " корпуса"), cover = AddBo(bp, 1, "фрезеровка" + tag + " крышки");
+            Assert.Equal("Фрезеровка" + tag + " корпуса:1:Механообработка$фрезеровка" + tag + " крышки:1:Механообработка",
+                ReadBD.StringListOperation(Cs, "резеровка" + tag));
+            Assert.Equal("", ReadBD.StringListOperation(Cs, "нет такого " + tag));
+        }
+
+        [Fact]
+        public void GraphIsDrawnAsStringsFromPlanXml()
+        {
+            string plan = "<vroot><layer id='1'><proc id='11' Name='Приём' Role='Секретарь' type='1'/>" +
+                "<event type='in' idp='11' Name='Заявка' id='101' kind='4' h_kod='1'/>" +
+                "<event type='out' idp='11' Name='Принято' id='102' kind='7' h_kod='2'/></layer>" +
+                "<layer id='2'><proc id='12' Name='Проверка' Role='Инженер' type='0'/>" +
+                "<event type='in' idp='12' Name='Принято' id='103' kind='5' h_kod='2'/>" +
+                "<event type='out' idp='12' Name='Готово' id='104' kind='6' h_kod='3'/></layer></vroot>";
+            // the event that joins the layers is drawn once, as a joint (e9999)
+            Assert.Equal("e4:1_101:Заявка#p11:Приём:Секретарь:1#e9999:2_103:Принято#p12:Проверка:Инженер:0#e6:3_104:Готово" +
+                "%e1_101:p0_11&p0_11:e2_102&e2_103:p0_12&p0_12:e3_104", CONNECT_GRAF.MAKING_STRING_CONNECT_GRAF(Cs, plan));
+            Assert.Equal("e1_101:p1_11&p1_11:e2_102&e2_103:p0_12&p0_12:e3_104", CONNECT_GRAF.MAKING_STRING_CONNECT_GRAF_NEW(Cs, plan));
+        }
+
+        [Fact]
+        public void OperationAndProcedureAreDeleted()
+        {
+            long post = NewPost("Фасовщик");
+            long bp = NewProc("Фасовка", post);
+            long[] b = Chain(bp, "Сырьё", "Пачка");
+            Assert.Equal(0, Cl_OBJECT_OPERATION.INSERT_RESOURCE_OPERATION(Cs, bp, b[1], "Весы", "шт", 1, 1, 0));
+
+            WriteBD.DELETE_OPERATION_FROM_TOPERATION(Cs, b[1]);
+            Assert.Equal(new[] { b[0], b[2] }, CLASS_MISC_FUNC.ReadRollBO_AUX(Cs, bp).Select(o => o.propID_BO));
+            Assert.Equal("", ReadBD.GetDataConnection(Cs, bp));
+            Assert.Equal("", Cl_OBJECT_OPERATION.StringListRESOURCE_OPERATION(Cs, b[1].ToString()));
+
+            // a procedure whose blocks are gone is deleted; its sub-process variant leaves a main process alone
+            WriteBD.DELETE_OPERATION_FROM_TOPERATION(Cs, b[0]);
+            WriteBD.DELETE_OPERATION_FROM_TOPERATION(Cs, b[2]);
+            WriteBD.DeleteSelectedProcSubprocess(Cs, bp);
+            Assert.Contains(ReadBD.GET_LIST_BP(Cs), p => p.propIdProc == bp);
+            WriteBD.DeleteSelectedProc(Cs, bp);
+            Assert.DoesNotContain(ReadBD.GET_LIST_BP(Cs), p => p.propIdProc == bp);
+
+            long subProc = NewId(), sub = NewId();
+            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, Procedure(subProc, "Упаковка", post), sub));
+            WriteBD.DeleteSelectedProcSubprocess(Cs, subProc);
+            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, Procedure(subProc, "Упаковка", post), sub));
+        }
+
+        [Fact]
+        public void JournalRecordIsWritten()
+        {
+            string record = "Пересчитан план " + NewId();
+            WriteBD.INSERT_JOURNAL(Cs, record);
+            Assert.Equal(1L, Convert.ToInt64(Db.Scalar("SELECT COUNT(*) FROM T_JOURNAL WHERE RECORD = @r", "@r", record)));
+        }
+
+        [Fact]
+        public void StatesOfPostsAreAddedRenamedAndDeleted()
+        {
+            long id = NewId();
+            Assert.Equal(0, WriteBD.INSERT_STATE(Cs, id, "Вакантна"));
+            Assert.Equal(1, WriteBD.INSERT_STATE(Cs, id, "Вакантна"));
+            Assert.Equal(3, WriteBD.INSERT_STATE(Cs, NewId(), " "));
+            Assert.Equal(0, WriteBD.UPDATE_STATE(Cs, id, "Занята"));
+            Assert.Equal("Занята", Db.Scalar("SELECT NAME_STATE FROM T_STATE WHERE ID_STATE = @id", "@id", id));
+            Assert.Equal(2, WriteBD.UPDATE_STATE(Cs, NewId(), "Нет такой"));
+            Assert.Equal(0, WriteBD.DELETE_STATE(Cs, id));
+            Assert.Equal(2, WriteBD.DELETE_STATE(Cs, id));
+        }
+
+        private static long Count(string table, string key, long id)
+        {
+            return Convert.ToInt64(Db.Scalar("SELECT COUNT(*) FROM " + table + " WHERE " + key + " = @id", "@id", id));
+        }
+
+        [Fact]
+        public void StaffAndUsersAreAdministered()
+        {
+            long order = NewId(), dismissal = NewId(), department = NewId(), employee = NewId(), user = NewId();
+            Assert.Equal(0, WriteBD.INSERT_ORDER(Cs, new CL_ORDER { propID_ORDER = order, propNUMBER_ORDER = "1", propNAME_ORDER = "Приём",
+                propFULL_NAME_ORDER = "Приказ о приёме", propDESCRIPT_ORDER = "-", propDATE_ORDER = DateTime.Today, propDATE_CREATE = DateTime.Now }));
+            Assert.Equal(0, WriteBD.INSERT_DEPARTMENT(Cs, new CL_DEPARTMENT { propID_DEPARTMENT = department, propLNAME = "Отдел кадров",
+                propSHORT_NAME = "ОК", propKOD_DEPARTMENT = "01", propDESCRIPT = "-", propDATE_CREATE = DateTime.Now }));
+            long post = NewPost("Кадровик");
+            Assert.Equal(0, WriteBD.INSERT_EMPLOYEE(Cs, new CL_EMPLOYEE { propID_EMPLOYEE = employee, propFK_ID_POST = post,
+                propFK_ID_PERSON = NewId(), propFK_ID_DOC_BASE = order, propDATE_CREATE = DateTime.Now }));
+
+            Assert.Equal(0, WriteBD.DISMISS_EMPLOYEE(Cs, employee.ToString(), dismissal.ToString()));
+            Assert.Equal(dismissal, Convert.ToInt64(Db.Scalar("SELECT FK_ID_DOC_BASE_MISS FROM T_EMPLOYEE WHERE ID_EMPLOYEE = @id", "@id", employee)));
+            Assert.Equal(order, Convert.ToInt64(Db.Scalar("SELECT FK_ID_DOC_BASE FROM T_EMPLOYEE WHERE ID_EMPLOYEE = @id", "@id", employee)));
+            long unknown = NewId();
+            var ex = Assert.Throws<ApplicationException>(() => WriteBD.DISMISS_EMPLOYEE(Cs, unknown.ToString(), order.ToString()));
+            Assert.StartsWith("valtavanSP_DISMISS_EMPLOYEE error. Сотрудника с кодом " + unknown + " нет", ex.Message);
+
+            WriteBD.DELETE_UNIT_FROM_BD(Cs, department);
+            WriteBD.DELETE_POST_FROM_BD(Cs, post);
+            WriteBD.DELETE_ORDER_FROM_BD(Cs, order);
+            Assert.Equal(0L, Count("T_DEPARTMENT", "ID_DEPARTMENT", department) + Count("T_POST", "ID_POST", post) + Count("T_ORDER", "ID_ORDER", order));
+
+            MelvaLix.Cl_RELATE_LOG_USER.Insert_LOG_USER(Cs, (ulong)user, "kadry" + user, "секрет", 1, DateTime.Today.AddYears(1));
+            Assert.Equal(0, WriteBD.BLOCKING_USER_FROM_BD(Cs, user));
+            Assert.Equal("блок", Db.Scalar("SELECT PASSWORD_USER FROM T_USER WHERE ID_USER = @id", "@id", user));
+            Assert.Equal(1, WriteBD.BLOCKING_USER_FROM_BD(Cs, NewId()));
+        }
+
+        [Fact]
+        public void FirmsAndReportTemplatesFillComboBoxes()
+        {
+            int firm = (int)NewId();
+            // no job of the libraries writes firms
+            Db.Scalar("INSERT INTO T_FIRM (ID_FIRM, NAME_FIRM) VALUES (@id, @name)", "@id", firm, "@name", "Вектор");
+            List<Cl_Name_Id> firms = ReadBD.ReadRollFirmForCombobox(Cs);
+            Assert.Equal("Все фирмы", firms[0].propNameObj);
+            Assert.Contains(firms, f => f.propIdObj == firm && f.propNameObj == "Вектор");
+
+            // a site's folder with the shipped list of templates in its ReportPatterns folder
+            string site = Path.Combine(Path.GetTempPath(), "site" + NewId()) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(site + "ReportPatterns");
+            string repo = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(repo, "002_GALDAZA"))) repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
+            File.Copy(Path.Combine(repo, "002_GALDAZA", "ReportPatterns", "Patterns.xml"), Path.Combine(site, "ReportPatterns", "Patterns.xml"));
+            Assert.Equal(new[] { "Выбор отчета:0", "Описание процедуры:1" },
+                ReadBD.ReadRollReportForCombobox(Cs, site, "0").Select(r => r.propNameObj + ":" + r.propIdObj));
+            Directory.Delete(site, true);
+        }
+    }
+}
