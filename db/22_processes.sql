@@ -144,8 +144,8 @@ $$;
 create function dbo.valtavansp_get_list_bp_by_post(parid_post bigint)
 returns table (name_bp varchar, name_post varchar, id_bp bigint)
 language sql stable as $$
-    select p.name_bp, r.name_post, p.id_bp
-    from dbo.t_bp p join dbo.t_post r on r.id_post = p.fk_id_post
+    select p.name_bp, coalesce(r.name_post, '')::varchar, p.id_bp
+    from dbo.t_bp p left join dbo.t_post r on r.id_post = p.fk_id_post
     where p.fk_id_post = parid_post and p.fk_id_sub_process is null order by p.name_bp, p.id_bp
 $$;
 

@@ -8,17 +8,17 @@ using Xunit;
 
 namespace Tests
 {
-    // The jobs below read and write the stored plans under the fixed code 1 and build them from every process of the
-    // database: their tests run after the others, one at a time.
-    [CollectionDefinition("Processes and plans", DisableParallelization = true)]
-    public class ProcessesAndPlansCollection
-    {
-    }
-
-    // GaldaZa business processes, their blocks (operations, decisions, events) and the connections between them
+    // GaldaZa business processes, their blocks (operations, decisions, events) and the connections between them.
+    // The plan jobs read and write the stored plans under the fixed code 1 and build them from every process of the
+    // database: these tests run after the others, one at a time.
     [Collection("Processes and plans")]
     public class ProcessTests
     {
+        [CollectionDefinition("Processes and plans", DisableParallelization = true)]
+        public class Sequential
+        {
+        }
+
         private static readonly string Cs = Db.ConnectionString;
 
         private static long NewId()
@@ -72,15 +72,16 @@ namespace Tests
         [Fact]
         public void BlocksOfProcessAreListedByKind()
         {
+            string tag = " " + NewId();
             long bp = NewProc("Приёмка", NewPost("Кладовщик"));
             long op = AddBo(bp, 1, "Пересчёт"), yes = AddBo(bp, 2, "Есть брак?"), no = AddBo(bp, 3, "Всё ли?");
-            long fin = AddBo(bp, 6, "Принято"), timed = AddBo(bp, 7, "Акт к сроку");
-            AddBo(bp, 4, "Поставка");
+            long fin = AddBo(bp, 6, "Принято" + tag), timed = AddBo(bp, 7, "Акт к сроку" + tag);
+            AddBo(bp, 4, "Поставка" + tag);
 
             Assert.Equal(new[] { op }, Cl_FORMATION_LIST.ReadRollBO_TYPE_1(bp.ToString(), Cs).Select(r => r.propIdObj));
             Assert.Equal(new[] { no, yes }, Cl_FORMATION_LIST.ReadRollBO_TYPE_2_3(bp.ToString(), Cs).Select(r => r.propIdObj));
             List<Cl_RowNameIdKod> outs = Cl_FORMATION_LIST.ReadRollBO_TYPE_6_7(bp.ToString(), Cs);
-            Assert.Equal(new[] { "Акт к сроку:7", "Принято:6" }, outs.Select(r => r.propNameObj + ":" + r.propKodObj));
+            Assert.Equal(new[] { "Акт к сроку" + tag + ":7", "Принято" + tag + ":6" }, outs.Select(r => r.propNameObj + ":" + r.propKodObj));
             Assert.Equal(new[] { timed, fin }, outs.Select(r => r.propIdObj));
 
             Assert.Equal("Пересчёт", ReadBD.ReadRollBO_TYPE_1(bp.ToString(), Cs).Single().propNameObj);
@@ -146,9 +147,9 @@ namespace Tests
         {
             long post = NewPost("Начальник участка");
             long bp = NewProc("Обработка накладной", post);
-            long s = AddBo(bp, 5, "Накладная", 15, 25, 0), op = AddBo(bp, 1, "Проверка", 115, 25, 1), f = AddBo(bp, 7, "Проведено", 215, 25, 0);
+            long s = AddBo(bp, 5, "Накладная", 15, 25, 0), op = AddBo(bp, 1, "Проверка", 115, 25, 1), f = AddBo(bp, 7, "Проведено " + s, 215, 25, 0);
 
-            Assert.Equal(s + ":Накладная:5:15:25:0#" + op + ":Проверка:1:115:25:1#" + f + ":Проведено:7:215:25:0",
+            Assert.Equal(s + ":Накладная:5:15:25:0#" + op + ":Проверка:1:115:25:1#" + f + ":Проведено " + s + ":7:215:25:0",
                 ReadBD.GetDataProcedure(Cs, bp));
             Assert.Equal("Начальник участка#Обработка накладной", ReadBD.GetInformProcedure(Cs, bp));
             Assert.Equal("Накладная#" + s, ReadBD.READ_FIRST_BO(Cs, bp));
@@ -161,7 +162,7 @@ namespace Tests
         public void ConnectivityOfProcessIsChecked()
         {
             long bp = NewProc("Сборка", NewPost("Сборщик"));
-            long[] b = Chain(bp, "Детали", "Изделие");
+            long[] b = Chain(bp, "Детали " + bp, "Изделие " + bp);
             Assert.Equal(0, CLASS_MISC_FUNC.FuncCheckConnectionOperationNew(Cs, bp));
             Assert.Equal(b[0] + "--" + b[1] + "--" + b[2] + "--===1===1", CLASS_MISC_FUNC.CheckConnectionOperation(Cs, bp));
 
@@ -381,7 +382,7 @@ namespace Tests
         {
             long post = NewPost("Фасовщик");
             long bp = NewProc("Фасовка", post);
-            long[] b = Chain(bp, "Сырьё", "Пачка");
+            long[] b = Chain(bp, "Сырьё " + bp, "Пачка " + bp);
             Assert.Equal(0, Cl_OBJECT_OPERATION.INSERT_RESOURCE_OPERATION(Cs, bp, b[1], "Весы", "шт", 1, 1, 0));
 
             WriteBD.DELETE_OPERATION_FROM_TOPERATION(Cs, b[1]);
