@@ -33,8 +33,8 @@ namespace GaldaZa
         {
             int nError = 0;
             int nRes = 0;
-            List<Int32> lNumVertexStart = null;
-            List<Int32> lNumVertexEnd = null;
+            List<Int32> lNumVertexStart = new List<Int32>();
+            List<Int32> lNumVertexEnd = new List<Int32>();
 
             //Общий список БО и людей
             Cl_RollBO clRollBO = new Cl_RollBO(connectionString);
@@ -115,7 +115,7 @@ namespace GaldaZa
                         string sKOD_CONNECTION = Convert.ToString(reader.GetInt32(1));
                         Int64 ID_PARENT = reader.GetInt64(2);
                         Int64 ID_CHILD = reader.GetInt64(3);
-                        string sKOD_TYPE_OBJECT_FROM = reader.GetString(4);
+                        string sKOD_TYPE_OBJECT_FROM = Convert.ToString(reader.GetInt32(4));
                         int PARENT, CHILD;
                         PARENT = (Int32)hashProc[ID_PARENT];
                         CHILD = (Int32)hashProc[ID_CHILD];
@@ -150,7 +150,7 @@ namespace GaldaZa
                 }
 
                 //Вычитка номеров вершин графа для стартовых и конечных БО-проц (тип 6,7)
-                var elStart = lElement.Where(elNameId => elNameId.propKOD_TYPE_BO == 6 && elNameId.propKOD_TYPE_BO == 7);
+                var elStart = lElement.Where(elNameId => elNameId.propKOD_TYPE_BO == 6 || elNameId.propKOD_TYPE_BO == 7);
                 foreach (var elSt in elStart)
                 {
                     Int64 lnKey = elSt.propID_BO;
@@ -158,7 +158,7 @@ namespace GaldaZa
                     lNumVertexEnd.Add(iV);
                 }
                 //Вычитка номеров вершин графа для стартовых и конечных БО-событий (тип 4,5)
-                var elFinish = lElement.Where(elNameId => elNameId.propKOD_TYPE_BO == 4 && elNameId.propKOD_TYPE_BO == 5);
+                var elFinish = lElement.Where(elNameId => elNameId.propKOD_TYPE_BO == 4 || elNameId.propKOD_TYPE_BO == 5);
                 foreach (var elFin in elFinish)
                 {
                     Int64 lnKey = elFin.propID_BO;
@@ -178,7 +178,7 @@ namespace GaldaZa
                         ind = matrS[VertX, j];
                         if (ind == 1)
                         {
-                            VertX = ind;
+                            VertX = j;
                             flag = 1;
                         }
                     }
