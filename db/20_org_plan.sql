@@ -394,6 +394,15 @@ language sql as $$
                      from dbo.t_bp b left join dbo.t_post p on p.id_post = b.fk_id_post where b.id_bp = parid_bp), '#@$')
 $$;
 
+-- GET_NAME_ROLE_BY_ID_BP_FOR_SUBPROCESS: the same for a procedure of a sub-process (a t_bp row with fk_id_sub_process);
+-- '#@$' for one that is not there or is a procedure of the main plan.
+create function dbo.valtavansp_get_name_role_by_id_bp_for_subprocess(parid_bp bigint, out parname_role varchar)
+language sql as $$
+    select coalesce((select coalesce(p.name_post, '') || '#@$' || b.name_bp
+                     from dbo.t_bp b left join dbo.t_post p on p.id_post = b.fk_id_post
+                     where b.id_bp = parid_bp and b.fk_id_sub_process is not null), '#@$')
+$$;
+
 -- ===== Selections of a user: units (TSELECT) and processes (TSELECT_PROC) =====
 
 -- INSERT_USER_UNIT_TO_TSELECT_UNIT: a unit into the user's selection (once).
@@ -469,9 +478,13 @@ language sql as $$ select (select s.name_state from dbo.t_state s where s.id_sta
 
 -- ===== Report lists and lookups of processes and blocks =====
 
--- ReadRollBPForReport: the processes of a post (name, id).
-create function dbo.valtavansp_read_roll_bp(parfk_id_post bigint) returns table (name_bp varchar, id_bp bigint)
-language sql as $$ select b.name_bp, b.id_bp from dbo.t_bp b where b.fk_id_post = parfk_id_post order by b.name_bp, b.id_bp $$;
+-- ReadRollBPForReport, Cl_RollBP.ReadRollBP: the processes of a post (name, id); ReadRollBPForCombobox names no post:
+-- every process.
+create function dbo.valtavansp_read_roll_bp(parfk_id_post bigint default null) returns table (name_bp varchar, id_bp bigint)
+language sql as $$
+    select b.name_bp, b.id_bp from dbo.t_bp b
+    where parfk_id_post is null or b.fk_id_post = parfk_id_post order by b.name_bp, b.id_bp
+$$;
 
 -- ReadRollBO_TYPE_4_5_ForReport: the blocks of types 4 and 5 of a process (name, id, type).
 create function dbo.valtavansp_read_roll_bo_type_4_5(parfk_id_bp bigint)

@@ -93,6 +93,39 @@ begin
     end if;
 end $$;
 
+-- WriteBD.DeleteAttributeBO: the attributes of a block, from the table of its kind (tattrib_*, area D's). The kinds with
+-- a fixed code: 1 operation, 2/3 decision, 4 input event, 5 timed input event, 6 output event, 7 timed output event,
+-- 11/12 entry into and exit from a sub-process, 14/15 loop, 17 queue condition; a block of any other kind has its
+-- attributes in one of the tables of the kinds without a fixed code (bunker, synchroniser, zero block, sub-process
+-- block, intermediate event). The block itself stays.
+create function dbo.valtavansp_delete_attrib_from_bd(parid_bo bigint, parkod_type_bo integer) returns void
+language plpgsql as $$
+begin
+    case
+        when parkod_type_bo = 1 then delete from dbo.tattrib_bo where id_bo = parid_bo;
+        when parkod_type_bo in (2, 3) then delete from dbo.tattrib_if where id_bo = parid_bo;
+        when parkod_type_bo = 4 then delete from dbo.tattrib_event_input where id_bo = parid_bo;
+        when parkod_type_bo = 5 then delete from dbo.tattrib_event_time where id_bo = parid_bo;
+        when parkod_type_bo = 6 then delete from dbo.tattrib_event_output where id_bo = parid_bo;
+        when parkod_type_bo = 7 then delete from dbo.tattrib_event_out_time where id_bo = parid_bo;
+        when parkod_type_bo = 11 then delete from dbo.tattrib_event_input_subprocess where id_bo = parid_bo;
+        when parkod_type_bo = 12 then delete from dbo.tattrib_event_out_subprocess where id_bo = parid_bo;
+        when parkod_type_bo in (14, 15) then delete from dbo.tattrib_loop where id_bo = parid_bo;
+        when parkod_type_bo = 17 then delete from dbo.tattrib_if_queue where id_bo = parid_bo;
+        else
+            delete from dbo.tattrib_bunker where id_bo = parid_bo;
+            delete from dbo.tattrib_sync where id_bo = parid_bo;
+            delete from dbo.tattrib_zero_block where id_bo = parid_bo;
+            delete from dbo.tattrib_subprocess where id_bo = parid_bo;
+            delete from dbo.tattrib_event_middle where id_bo = parid_bo;
+    end case;
+end $$;
+
+-- WriteBD.DeleteAttributeBO_SUBPROCESS: the same for a block of a procedure of a sub-process (its blocks and their
+-- attributes are kept in the same tables)
+create function dbo.valtavansp_delete_attrib_operation_subprocess(parid_bo bigint, parkod_type_bo integer) returns void
+language sql as $$ select dbo.valtavansp_delete_attrib_from_bd(parid_bo, parkod_type_bo) $$;
+
 -- WriteBD.DeleteSelectedProc (after the attributes of its blocks): the process with its blocks, their resources and
 -- its connections.
 create function dbo.valtavansp_delete_selected_proc(parid_bp bigint) returns void
@@ -147,6 +180,13 @@ language sql stable as $$
     select p.name_bp, coalesce(r.name_post, '')::varchar, p.id_bp
     from dbo.t_bp p left join dbo.t_post r on r.id_post = p.fk_id_post
     where p.fk_id_post = parid_post and p.fk_id_sub_process is null order by p.name_bp, p.id_bp
+$$;
+
+-- ReadBD.GET_LIST_UNIT_PARTLY: the units of the organisation plan that a user selected (TSELECT).
+create function dbo.valtavansp_get_list_unit_partly(parid_user bigint)
+returns table (id_unit bigint)
+language sql stable as $$
+    select s.id_unit from dbo.t_select_unit s where s.id_user = parid_user order by s.id_unit
 $$;
 
 -- ReadBD.GET_LIST_BP_FOR_POST: the ids of the processes of a post.
@@ -219,6 +259,24 @@ language sql stable as $$
     from (select distinct e.name_bo from dbo.f_proc_events() e) n
 $$;
 
+-- ReadDB.GET_PARTLY_LIST_PROC_START_EVENT / _FIN_EVENT: the same lists for the processes of a user's selection
+-- (TSELECT_PROC, rebuilt from the user's units by ReadBD.CREAT_PARTLY_LIST_PROC).
+create function dbo.valtavansp_get_partly_list_proc_start_event(parid_user bigint)
+returns table (id_proc bigint, name_event varchar, kod_type_bo integer)
+language sql stable as $$
+    select e.id_bp, e.name_bo, e.kod_type_bo from dbo.f_proc_events() e
+    join dbo.t_select_proc s on s.id_proc = e.id_bp and s.id_user = parid_user
+    where e.direction = 'in' order by e.id_bp, e.id_bo
+$$;
+
+create function dbo.valtavansp_get_partly_list_proc_fin_event(parid_user bigint)
+returns table (id_proc bigint, name_event varchar, kod_type_bo integer)
+language sql stable as $$
+    select e.id_bp, e.name_bo, e.kod_type_bo from dbo.f_proc_events() e
+    join dbo.t_select_proc s on s.id_proc = e.id_bp and s.id_user = parid_user
+    where e.direction = 'out' order by e.id_bp, e.id_bo
+$$;
+
 -- Cl_RollBP.ReadRollBusinessProc: every process with a start and a finish event, one row a pair of them.
 create function dbo.valtavansp_get_list_proc_with_event()
 returns table (name_bp varchar, name_start_event varchar, name_fin_event varchar, id_bp bigint)
@@ -247,6 +305,17 @@ language sql stable as $$
 $$;
 
 -- ===== Blocks =====
+
+-- ReadBD.ReadRoll_NOT_ACTIVE_BO: the blocks of a process that are no longer on its diagram, i.e. not among the
+-- operations received from the editor (TOPERATION_RECEIVE), with their kinds.
+create function dbo.valtavansp_get_list_not_active_bo(parfk_id_bp bigint)
+returns table (id_bo bigint, kod_type_bo bigint)
+language sql stable as $$
+    select o.id_bo, o.kod_type_bo::bigint from dbo.t_bo o
+    where o.fk_id_bp = parfk_id_bp
+      and not exists (select 1 from dbo.t_operation_receive r where r.id_bo = o.id_bo and r.fk_id_bp = parfk_id_bp)
+    order by o.id_bo
+$$;
 
 -- Cl_RollBO.ReadRollBO: the blocks of a process, by name.
 create function dbo.valtavansp_read_roll_bo(parfk_id_bp bigint)

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Web;
 using System.Web.Hosting;
@@ -329,6 +331,12 @@ namespace Tests
             Assert.Equal("Конструктор", Cl_CommonFunc.GetNameCurrentRole(Cs, post));
             Assert.Equal("Конструктор#@$Разработка чертежа", Cl_CommonFunc.GET_NAME_ROLE_BY_ID_BP(Cs, bp));
             Assert.Equal("", Cl_CommonFunc.GetNameCurrentRole(Cs, NewId()));
+            // a procedure of a sub-process has its own reader; it knows no procedure of the main plan
+            long sub = NewId();
+            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, new clPROCEDURE { propID_BP = sub, propNAME_BP = "Обводка",
+                propFULL_NAME_BP = "-", propDATE_CREATE = DateTime.Now, propDESCRIPTION = "", propFK_ID_POST = post }, NewId()));
+            Assert.Equal("Конструктор#@$Обводка", Cl_CommonFunc.GET_NAME_ROLE_BY_ID_BP_FOR_SUBPROCESS(Cs, sub));
+            Assert.Equal("#@$", Cl_CommonFunc.GET_NAME_ROLE_BY_ID_BP_FOR_SUBPROCESS(Cs, bp));
 
             string stranger = "nobody" + NewId();
             var ex = Assert.Throws<ApplicationException>(() => Cl_CommonFunc.WriteCurrentProc(Cs, stranger, bp));
@@ -391,6 +399,42 @@ namespace Tests
         }
 
         [Fact]
+        public void UserSelectsUnitOfOrgPlanAndGetsProcessesOfItsPosts()
+        {
+            Org o = WriteOrgPlan();
+            long design = Process(o.Engineer, "Проектирование"), setup = Process(o.Technician, "Наладка"), rule = Process(o.Director, "Руководство");
+            string login = User(new long[0]);
+            long user = IdOfLogin(login);
+
+            // the unit with every unit below it
+            Assert.Equal(0, Cl_CommonFunc.WriteSelectUnit(Cs, login, o.Unit));
+            Assert.Equal(new[] { o.Unit, o.Sector }, new Cl_ReadRoll_Unit(Cs).ReadRollSelectedUnit(user.ToString()).Select(u => u.propIdObj));
+            Assert.Equal(-11, Cl_CommonFunc.WriteSelectUnit(Cs, "nobody" + NewId(), o.Unit));
+
+            // the user's processes rebuilt: those of the posts right under the units chosen, an earlier one dropped
+            Assert.Equal(0, WriteBD.INSERT_USER_PROC_TO_TSELECT_PROC(Cs, user, rule));
+            Assert.Equal(0, ReadBD.CREAT_PARTLY_LIST_PROC(Cs, user));
+            Assert.Equal(1, WriteBD.INSERT_USER_PROC_TO_TSELECT_PROC(Cs, user, design));
+            Assert.Equal(1, WriteBD.INSERT_USER_PROC_TO_TSELECT_PROC(Cs, user, setup));
+            Assert.Equal(0, WriteBD.INSERT_USER_PROC_TO_TSELECT_PROC(Cs, user, rule));
+        }
+
+        [Fact]
+        public void TimesOfOperationAreReadAndItsAttributesDropped()
+        {
+            long bp = Process(Post("Сварщик", 0, 1), "Сварка"), op = NewId();
+            Assert.Equal(0, WriteBD.INSERT_BO(Cs, Block(op, bp, "Шов", 1)));
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BO(Cs, new CL_ATTR_BO { propID_BO = op, propNAME_BO = "Шов", propSHORT_NAME_BO = "Ш",
+                propKOD_BO = "S1", propNUMBER_OPERATION = 1, propDESCRIPTION = "", propMIN_TIME = TimeSpan.FromMinutes(2),
+                propMAX_TIME = TimeSpan.FromMinutes(5) }));
+            Assert.Equal("2-5", ReadBD.TAKE_ATTRIB_BO_TIME_SUBPROCESS(Cs, op, 2));
+            Assert.Equal("120-300", ReadBD.TAKE_ATTRIB_BO_TIME_SUBPROCESS(Cs, op, 1));
+            WriteBD.DELETE_OPERATION_WHITH_ATTR(Cs, op);
+            Assert.Equal("0-0", ReadBD.TAKE_ATTRIB_BO_TIME_SUBPROCESS(Cs, op, 2));
+            Assert.Equal(1, ReadBD.GET_KOD_TYPE_BO(Cs, op));
+        }
+
+        [Fact]
         public void BlocksOfProcessAreWrittenChangedListedAndDeleted()
         {
             long post = Post("Технолог", 0, 1);
@@ -425,8 +469,7 @@ namespace Tests
             long post = Post("Кладовщик", 0, 1), state = NewId();
             Assert.Contains(new Cl_RollRole(Cs).ReadRollRole(), r => r.propIdObj == post && r.propNameObj == "Кладовщик");
 
-            // states are written by area C's INSERT_STATE, not yet in db/
-            Db.Scalar("INSERT INTO T_STATE (ID_STATE, NAME_STATE) VALUES (@id, 'В отпуске')", "@id", state);
+            Assert.Equal(0, WriteBD.INSERT_STATE(Cs, state, "В отпуске"));
             Assert.Contains(new Cl_Roll_State(Cs).ReadRollState(), r => r.propIdObj == state && r.propNameObj == "В отпуске");
             List<Cl_RowNameId> combo = Cl_Roll_State.ReadRollStateForCombobox(Cs);
             Assert.Equal("Выбор состояния", combo[0].propNameObj);
@@ -491,12 +534,38 @@ namespace Tests
         }
 
         [Fact]
+        public void LayerStringOfThreadIsMadeFromBuiltPlan()
+        {
+            string tag = " " + NewId();
+            long post = Post("Кассир", 0, 1);
+            long pay = Process(post, "Оплата"), check = Process(post, "Чек");
+            long[] events = { NewId(), NewId(), NewId(), NewId() };
+            WriteBD.INSERT_BO(Cs, Block(events[0], pay, "Покупка" + tag, 4));
+            WriteBD.INSERT_BO(Cs, Block(events[1], pay, "Оплачено" + tag, 6));
+            WriteBD.INSERT_BO(Cs, Block(events[2], check, "Оплачено" + tag, 4));
+            WriteBD.INSERT_BO(Cs, Block(events[3], check, "Чек выдан" + tag, 6));
+            ClWriteRootClass.WritePlanProcess(Cs, 1, "<root />");
+            WriteBD.BUILD_PROCESS(Cs);
+            string thread = (string)XElement.Parse(ReadBD.READ_PLAN_PROCESS(Cs)).Elements("thread")
+                .Single(t => t.Descendants("proc").Any(p => (string)p.Attribute("id") == pay.ToString())).Attribute("id");
+            var keys = ReadBD.ReadHB_EVENT(Cs);
+
+            // each layer: its processes, then its output events
+            Assert.Equal("p" + pay + ":Оплата:Кассир$e:" + pay + ":Оплачено" + tag + ":" + keys["Оплачено" + tag] +
+                "#p" + check + ":Чек:Кассир$e:" + check + ":Чек выдан" + tag + ":" + keys["Чек выдан" + tag], ReadBD.MAKING_STRING_LAYER(Cs, thread));
+            Assert.Equal("", ReadBD.MAKING_STRING_LAYER(Cs, "0"));
+        }
+
+        [Fact]
         public void LogFilesAreWrittenIntoSiteFolder()
         {
             string dir = Path.Combine(Path.GetTempPath(), "galdaza_site_" + NewId()) + "/";
             Directory.CreateDirectory(dir);
             // as an ASP.NET host does: the application's folder in the domain, a request over it
             object appPath = AppDomain.CurrentDomain.GetData(".appPath");
+            // the ASP.NET runtime takes the domain's configuration over (Mono's WebConfigurationManager): given back after
+            FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            object config = configSystem.GetValue(null);
             AppDomain.CurrentDomain.SetData(".appPath", dir);
             HttpContext.Current = new HttpContext(new SimpleWorkerRequest("/", dir, "default.aspx", "", new StringWriter()));
             try
@@ -524,6 +593,7 @@ namespace Tests
             {
                 HttpContext.Current = null;
                 AppDomain.CurrentDomain.SetData(".appPath", appPath);
+                configSystem.SetValue(null, config);
                 Directory.Delete(dir, true);
             }
         }

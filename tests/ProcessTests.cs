@@ -76,9 +76,13 @@ namespace Tests
             long bp = NewProc("Приёмка", NewPost("Кладовщик"));
             long op = AddBo(bp, 1, "Пересчёт"), yes = AddBo(bp, 2, "Есть брак?"), no = AddBo(bp, 3, "Всё ли?");
             long fin = AddBo(bp, 6, "Принято" + tag), timed = AddBo(bp, 7, "Акт к сроку" + tag);
-            AddBo(bp, 4, "Поставка" + tag);
+            long supply = AddBo(bp, 4, "Поставка" + tag), morning = AddBo(bp, 5, "Утро" + tag);
 
             Assert.Equal(new[] { op }, Cl_FORMATION_LIST.ReadRollBO_TYPE_1(bp.ToString(), Cs).Select(r => r.propIdObj));
+            Assert.Equal(new[] { "Поставка" + tag + ":4", "Утро" + tag + ":5" },
+                new Cl_RollBP(Cs).ReadRollBO_TYPE_4_5(bp.ToString()).Select(r => r.propNameObj + ":" + r.propKodObj));
+            Assert.Equal(new[] { supply, morning }, Cl_FORMATION_LIST.ReadRollBO_TYPE_4_5(bp.ToString(), Cs).Select(r => r.propIdObj));
+            Assert.Equal(new[] { supply, morning }, ReadBD.ReadRollBO_TYPE_4_5(bp.ToString(), Cs).Select(r => r.propIdObj));
             Assert.Equal(new[] { no, yes }, Cl_FORMATION_LIST.ReadRollBO_TYPE_2_3(bp.ToString(), Cs).Select(r => r.propIdObj));
             List<Cl_RowNameIdKod> outs = Cl_FORMATION_LIST.ReadRollBO_TYPE_6_7(bp.ToString(), Cs);
             Assert.Equal(new[] { "Акт к сроку" + tag + ":7", "Принято" + tag + ":6" }, outs.Select(r => r.propNameObj + ":" + r.propKodObj));
@@ -172,17 +176,40 @@ namespace Tests
             Assert.EndsWith("===2===1", CLASS_MISC_FUNC.CheckConnectionOperation(Cs, bp));
         }
 
+        private static TimeSpan Min(int minutes)
+        {
+            return TimeSpan.FromMinutes(minutes);
+        }
+
         [Fact]
         public void OperationsWithModelAttributesAreRead()
         {
-            // blocks whose kinds have no timing attributes: the start event and the small square
-            long bp = NewProc("Перекладка", NewPost("Диспетчер"));
-            long start = AddBo(bp, 4, "Сигнал", sygn: 1), square = AddBo(bp, 8, "Узел");
+            // each kind with its attributes, written by their write jobs; the durations in seconds
+            string tag = " " + NewId();
+            long bp = NewProc("Перекладка", NewPost("Диспетчер")), role = NewId();
+            long start = AddBo(bp, 4, "Сигнал" + tag, sygn: 1), square = AddBo(bp, 8, "Узел"), op = AddBo(bp, 1, "Погрузка"),
+                 choice = AddBo(bp, 3, "Есть место?"), loop = AddBo(bp, 14, "Повтор"), queue = AddBo(bp, 17, "Очередь"),
+                 timed = AddBo(bp, 7, "Отгружено к сроку" + tag);
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BO(Cs, new CL_ATTR_BO { propID_BO = op, propNAME_BO = "Погрузка", propSHORT_NAME_BO = "П",
+                propKOD_BO = "1", propNUMBER_OPERATION = 1, propDESCRIPTION = "-", propMIN_TIME = Min(2), propMAX_TIME = Min(4) }));
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_IF(Cs, new CL_ATTR_IF { propID_BO = choice, propNAME_BO = "Есть место?", propSHORT_NAME_BO = "М",
+                propKOD_BO = "2", propNUMBER_OPERATION = 2, propDESCRIPTION = "-", propMIN_TIME = Min(1), propMAX_TIME = Min(3), propPROBABILITY_YES = 70 }));
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_LOOP(Cs, new CL_ATTR_LOOP { propID_BO = loop, propNAME_BO = "Повтор", propSHORT_NAME_BO = "Р",
+                propKOD_BO = "3", propNUMBER_OPERATION = 3, propDESCRIPTION = "-", propNAME_PARAM = "Ящики", propVALUE_PARAM = 5 }));
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_IF_QUEUE(Cs, new Cl_ATTR_IF_QUEUE { propID_BO = queue, propNAME_BO = "Очередь", propSHORT_NAME_BO = "О",
+                propKOD_BO = "4", propNUMBER_OPERATION = 4, propDESCRIPTION = "-", propID_ROLE = role, propMAX_VALUE_QUEUE = 9, propMIN_VALUE_QUEUE = 2 }));
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_EVENT_OUT_TIME(Cs, new CL_ATTR_EVENT_OUT_TIME { propID_BO = timed, propNAME_BO = "Отгружено к сроку" + tag,
+                propSHORT_NAME_BO = "С", propKOD_BO = "5", propNUMBER_OPERATION = 5, propDESCRIPTION = "-", propTYPE_DELAY = 1,
+                propTERM = new DateTime(2025, 3, 5, 14, 30, 0), propDELAY_MAX = Min(20), propDELAY_MIN = Min(10) }));
+
             List<Cl_BO_for_Model> list = CLASS_MISC_FUNC.ReadRollBO_WITH_ATTR(Cs, bp);
-            Assert.Equal(new[] { start, square }, list.Select(o => o.propID_BO));
-            Assert.Equal(new[] { 1, 0 }, list.Select(o => o.propSYGN_Y));
-            Assert.Equal(8, list[1].propKOD_TYPE_BO);
-            Assert.Equal(0, list[1].propMAX_DURATION);
+            Assert.Equal(new[] { start, square, op, choice, loop, queue, timed }, list.Select(o => o.propID_BO));
+            Assert.Equal(new[] { 1, 0, 0, 0, 0, 0, 0 }, list.Select(o => o.propSYGN_Y));
+            Assert.Equal(new[] { "0-0", "0-0", "120-240", "60-180", "0-0", "0-0", "600-1200" },
+                list.Select(o => o.propMIN_DURATION + "-" + o.propMAX_DURATION));
+            Assert.Equal(70, list[3].propPROBABILITY_YES);
+            Assert.Equal("Ящики=5", list[4].propNAME_PARAM + "=" + list[4].propVALUE_PARAM);
+            Assert.Equal(new object[] { role, 9, 2 }, new object[] { list[5].propID_ROLE, list[5].propMAX_VALUE_QUEUE, list[5].propMIN_VALUE_QUEUE });
         }
 
         [Fact]
@@ -213,6 +240,51 @@ namespace Tests
             Assert.Equal(3, ReadBD.GET_LIST_BP_FOR_POST(Cs, post).Count);
             Assert.Contains(second, ReadBD.GET_LIST_BP_FOR_POST(Cs, post));
             Assert.Empty(ReadBD.GET_LIST_BP_FOR_POST(Cs, NewId()));
+        }
+
+        [Fact]
+        public void ProcessesOfPostAreListedForComboBoxes()
+        {
+            long post = NewPost("Бухгалтер"), other = NewPost("Кассир");
+            long salary = NewProc("Зарплата", post), tax = NewProc("Налоги", post), cash = NewProc("Касса", other);
+            Assert.Equal(new[] { "Зарплата", "Налоги" }, new Cl_RollBP(Cs).ReadRollBP(post.ToString()).Select(r => r.propNameObj));
+            Assert.Equal(new[] { salary, tax }, Cl_Read_List_From_BD.ReadRollBP(Cs, post.ToString()).Select(r => r.propIdObj));
+            // the combo box names no post: every process
+            List<Cl_RowNameId> all = Cl_RollBP.ReadRollBPForCombobox(Cs);
+            Assert.Contains(all, r => r.propIdObj == cash && r.propNameObj == "Касса");
+            Assert.Contains(all, r => r.propIdObj == tax);
+
+            // the posts (roles): a list, and a string "name@id$..."
+            Assert.Contains(new Cl_Roll_Process(Cs).ReadRollRole(), r => r.propIdObj == other && r.propNameObj == "Кассир");
+            Assert.Contains("$Бухгалтер@" + post + "$", "$" + CLASS_MISC_FUNC.StringListRole(Cs) + "$");
+        }
+
+        [Fact]
+        public void EventsAndProcessesOfUserComeFromUnitsUserSelected()
+        {
+            string tag = " " + NewId();
+            long user = NewId(), shop = NewId(), store = NewId(), other = NewId();
+            long master = NewPost("Мастер"), keeper = NewPost("Кладовщик"), guard = NewPost("Охранник");
+            long repair = NewProc("Ремонт", master), issue = NewProc("Выдача", keeper), patrol = NewProc("Обход", guard);
+            Chain(repair, "Поломка" + tag, "Отремонтировано" + tag);
+            Chain(issue, "Требование" + tag, "Выдано" + tag);
+            Chain(patrol, "Смена" + tag, "Обход завершён" + tag);
+            Func<long, string, string, object, XElement> V = (id, name, type, children) =>
+                new XElement("vroot", new XAttribute("id", id), new XAttribute("Name", name), new XAttribute("type", type), children);
+            ClWriteRootClass.WritePlanOrg(Cs, 1, V(NewId(), "Завод", "org", new object[] {
+                V(shop, "Цех", "unit", new object[] { V(master, "Мастер", "post", null), V(store, "Склад", "unit", V(keeper, "Кладовщик", "post", null)) }),
+                V(other, "Охрана", "unit", V(guard, "Охранник", "post", null)) }).ToString());
+            WriteBD.INSERT_USER_UNIT_TO_TSELECT_UNIT(Cs, user, store);
+            WriteBD.INSERT_USER_UNIT_TO_TSELECT_UNIT(Cs, user, shop);
+
+            Assert.Equal(new[] { Math.Min(shop, store), Math.Max(shop, store) }, ReadBD.GET_LIST_UNIT_PARTLY(Cs, user));
+            // the posts right under the units chosen, and their processes
+            Assert.Equal(new[] { repair, issue }, ReadBD.GET_LIST_BP_PARTLY(Cs, user).Select(p => p.propIdProc).OrderBy(id => id));
+            Assert.Equal(new[] { "Поломка" + tag, "Требование" + tag },
+                ReadBD.GET_PARTLY_LIST_PROC_START_EVENT(Cs, user).Select(e => e.propEVENT));
+            Assert.Equal(new[] { repair + ":Отремонтировано" + tag + ":6", issue + ":Выдано" + tag + ":6" },
+                ReadBD.GET_PARTLY_LIST_PROC_FIN_EVENT(Cs, user).Select(e => e.propIdProc + ":" + e.propEVENT + ":" + e.propKOD_TYPE_BO));
+            Assert.Empty(ReadBD.GET_LIST_UNIT_PARTLY(Cs, NewId()));
         }
 
         [Fact]
@@ -375,6 +447,99 @@ namespace Tests
             Assert.Equal("e4:1_101:Заявка#p11:Приём:Секретарь:1#e9999:2_103:Принято#p12:Проверка:Инженер:0#e6:3_104:Готово" +
                 "%e1_101:p0_11&p0_11:e2_102&e2_103:p0_12&p0_12:e3_104", CONNECT_GRAF.MAKING_STRING_CONNECT_GRAF(Cs, plan));
             Assert.Equal("e1_101:p1_11&p1_11:e2_102&e2_103:p0_12&p0_12:e3_104", CONNECT_GRAF.MAKING_STRING_CONNECT_GRAF_NEW(Cs, plan));
+
+            // an output event (kind 6) whose event some process waits for: a joint with a delay (its attributes) or without
+            string tag = " " + NewId();
+            long bp = NewProc("Сортировка", NewPost("Сортировщик"));
+            long delayed = AddBo(bp, 6, "Сдано" + tag), plain = AddBo(bp, 6, "Возврат" + tag);
+            Assert.Equal(0, Cl_OBMEN_DAY.UPDATE_TATTRIB_EVENT_OUTPUT_DAY(Cs, new CL_ATTR_EVENT_OUTPUT { propID_BO = delayed,
+                propNAME_BO = "Сдано" + tag, propSHORT_NAME_BO = "С", propKOD_BO = "6", propNUMBER_OPERATION = 1, propDESCRIPTION = "-",
+                propDELAY_MIN = Min(5), propDELAY_MAX = Min(15) }));
+            string joined = "<vroot><layer id='1'><proc id='21' Name='Сортировка' Role='Сортировщик' type='0'/>" +
+                "<event type='in' idp='21' Name='Возврат' id='201' kind='4' h_kod='7'/>" +
+                "<event type='in' idp='21' Name='Сдано' id='202' kind='4' h_kod='8'/>" +
+                "<event type='out' idp='21' Name='Сдано' id='" + delayed + "' kind='6' h_kod='8'/>" +
+                "<event type='out' idp='21' Name='Возврат' id='" + plain + "' kind='6' h_kod='7'/></layer></vroot>";
+            Assert.Equal("#p21:Сортировка:Сортировщик:0#e9999:8_" + delayed + ":Сдано&e8888:7_" + plain + ":Возврат" +
+                "%e7_201:p0_21&e8_202:p0_21&p0_21:e8_" + delayed + "&p0_21:e7_" + plain, CONNECT_GRAF.MAKING_STRING_CONNECT_GRAF(Cs, joined));
+        }
+
+        [Fact]
+        public void ProcedureDrawnInEditorIsSavedUpdatedAndPrunedOfBlocks()
+        {
+            // the editor's blocks "kind>NAMEid<id>l<left>t<top>s_y<sign>"; the procedure becomes the session's current one
+            // of the editor's fixed login "555" (a user written by MelvaLix's own job)
+            if (ReadBD.GET_ID_USER_BY_LOGIN(Cs, "555") == 0)
+                MelvaLix.Cl_RELATE_LOG_USER.Insert_LOG_USER(Cs, (ulong)NewId(), "555", "555", 2, DateTime.Today.AddYears(1));
+            string tag = " " + NewId();
+            long post = NewPost("Конструктор"), bp = NewId(), start = NewId(), work = NewId(), check = NewId(), fin = NewId();
+            Func<int, string, long, string, string> B = (kind, name, id, place) => kind + ">" + name + "id" + id + place;
+            Assert.Equal(0, ObmenBD.PROC_INSERT_BO(Cs, bp, " Чертёж ", B(4, "Заказ" + tag, start, "l10t20s_y0") + "*" +
+                B(1, "Черчение", work, "l110.4t20s_y1") + "*" + B(2, "Проверка", check, "l210t20s_y0"), post));
+            Assert.Equal("Конструктор#Чертёж", ReadBD.GetInformProcedure(Cs, bp));
+            Assert.Equal(start + ":Заказ" + tag + ":4:10:20:0#" + work + ":Черчение:1:111:20:1#" + check + ":Проверка:2:210:20:0",
+                ReadBD.GetDataProcedure(Cs, bp));
+            Assert.Equal(bp, Cl_CommonFunc.GetCurrentProcedure(Cs, "555"));
+
+            // the blocks that the editor did not send back are the inactive ones, with their kinds
+            WriteBD.TRUNCATE_TOPERATION_RECEIVE(Cs);
+            WriteBD.INSERT_BO_TO_OPERATION_RECEIV(Cs, work, bp);
+            Assert.Equal(new[] { start + ":4", check + ":2" }, ReadBD.ReadRoll_NOT_ACTIVE_BO(Cs, bp).Select(r => r.propID1 + ":" + r.propID2));
+
+            // the decision is gone from the diagram (with its attributes), the operation moved, a finish event added
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_IF(Cs, new CL_ATTR_IF { propID_BO = check, propNAME_BO = "Проверка", propSHORT_NAME_BO = "П",
+                propKOD_BO = "2", propNUMBER_OPERATION = 2, propDESCRIPTION = "-", propMIN_TIME = Min(1), propMAX_TIME = Min(2), propPROBABILITY_YES = 50 }));
+            Assert.Equal(0, ObmenBD.PROC_UPDATA_BO(Cs, bp, "Чертёж", B(4, "Заказ" + tag, start, "l10t20s_y0") + "*" +
+                B(1, "Черчение", work, "l150t40s_y1") + "*" + B(6, "Чертёж готов" + tag, fin, "l250t20s_y0")));
+            Assert.Equal(start + ":Заказ" + tag + ":4:10:20:0#" + work + ":Черчение:1:150:40:1#" + fin + ":Чертёж готов" + tag + ":6:250:20:0",
+                ReadBD.GetDataProcedure(Cs, bp));
+            Assert.Null(ReadBD.TAKE_ATTRIB_IF(Cs, check).propNAME_BO);
+
+            // a block that the editor's string does not describe
+            var ex = Assert.Throws<ApplicationException>(() => ObmenBD.PROC_INSERT_BO(Cs, NewId(), "Пусто", "1>Без кода", post));
+            Assert.StartsWith("PROC_INSERT_BO: 2 error", ex.Message);
+        }
+
+        [Fact]
+        public void ProcedureIsDeletedWithBlocksAndAttributesByTheirKinds()
+        {
+            string tag = " " + NewId();
+            long post = NewPost("Упаковщик");
+            long bp = NewProc("Упаковка", post);
+            long[] b = Chain(bp, "Товар" + tag, "Упаковано" + tag);
+            long choice = AddBo(bp, 2, "Хрупкое?");
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BO(Cs, new CL_ATTR_BO { propID_BO = b[1], propNAME_BO = "Работа", propSHORT_NAME_BO = "Р",
+                propKOD_BO = "1", propNUMBER_OPERATION = 1, propDESCRIPTION = "-", propMIN_TIME = Min(2), propMAX_TIME = Min(4) }));
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_IF(Cs, new CL_ATTR_IF { propID_BO = choice, propNAME_BO = "Хрупкое?", propSHORT_NAME_BO = "Х",
+                propKOD_BO = "2", propNUMBER_OPERATION = 2, propDESCRIPTION = "-", propMIN_TIME = Min(1), propMAX_TIME = Min(2), propPROBABILITY_YES = 10 }));
+
+            // the attributes of a kind: those of another kind stay, the block stays
+            WriteBD.DeleteAttributeBO(Cs, b[1], 2);
+            Assert.Equal("2-4", ReadBD.TAKE_ATTRIB_BO_TIME(Cs, b[1], 2));
+            WriteBD.DeleteAttributeBO(Cs, b[1], 1);
+            Assert.Equal("0-0", ReadBD.TAKE_ATTRIB_BO_TIME(Cs, b[1], 2));
+            Assert.Equal(1, ReadBD.GET_KOD_TYPE_BO(Cs, b[1]));
+
+            WriteBD.DeleteSelectedProc(Cs, bp);
+            Assert.DoesNotContain(ReadBD.GET_LIST_BP(Cs), p => p.propIdProc == bp);
+            Assert.Equal("", ReadBD.GetDataProcedure(Cs, bp));
+            Assert.Equal("", ReadBD.TAKE_ATTRIB_IF_TIME(Cs, choice, 2));
+
+            // a procedure of a sub-process: its block renamed, its attributes dropped, then the procedure deleted
+            long subProc = NewId();
+            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, Procedure(subProc, "Обвязка", post), NewId()));
+            long tie = AddBo(subProc, 1, "Вязка"), knot = AddBo(subProc, 1, "Узел");
+            foreach (long op in new[] { tie, knot })
+                Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BO(Cs, new CL_ATTR_BO { propID_BO = op, propNAME_BO = "Вязка", propSHORT_NAME_BO = "В",
+                    propKOD_BO = "1", propNUMBER_OPERATION = 1, propDESCRIPTION = "-", propMIN_TIME = Min(3), propMAX_TIME = Min(5) }));
+            Assert.Equal(0, WriteBD.RewriteAttrOperationSubprocess(Cs, tie, "Вязка лентой"));
+            Assert.Equal("Вязка лентой", ReadBD.TAKE_ATTRIB_BO(Cs, tie).propNAME_BO);
+            Assert.Equal(1, WriteBD.RewriteAttrOperationSubprocess(Cs, NewId(), "Нет"));
+            WriteBD.DeleteAttributeBO_SUBPROCESS(Cs, knot, 1);
+            Assert.Equal("0-0", ReadBD.TAKE_ATTRIB_BO_TIME(Cs, knot, 2));
+            WriteBD.DeleteSelectedProcSubprocess(Cs, subProc);
+            Assert.Empty(new Cl_RollBO(Cs).ReadRollBO_SUBPROCESS(subProc));
+            Assert.Null(ReadBD.TAKE_ATTRIB_BO(Cs, tie).propNAME_BO);
         }
 
         [Fact]
@@ -459,6 +624,11 @@ namespace Tests
             Assert.Equal(0, WriteBD.BLOCKING_USER_FROM_BD(Cs, user));
             Assert.Equal("блок", Db.Scalar("SELECT PASSWORD_USER FROM T_USER WHERE ID_USER = @id", "@id", user));
             Assert.Equal(1, WriteBD.BLOCKING_USER_FROM_BD(Cs, NewId()));
+
+            WriteBD.DELETE_USER_FROM_BD(Cs, user);
+            Assert.Equal(0L, ReadBD.GET_ID_USER_BY_LOGIN(Cs, "kadry" + user));
+            Assert.Contains("Пользователя с кодом " + user + " нет",
+                Assert.Throws<ApplicationException>(() => WriteBD.DELETE_USER_FROM_BD(Cs, user)).Message);
         }
 
         [Fact]
