@@ -605,3 +605,34 @@ create table dbo.t_firm (
     id_firm integer primary key,
     name_firm varchar(500) not null
 );
+
+-- ===== Area F: sub-processes =====
+-- A sub-process is a named catalogue entry; its procedures are t_bp rows with fk_id_sub_process, their blocks and
+-- connections t_bo / t_connect rows (area C). A procedure that calls a sub-process has an entry event (kind 11) named
+-- "<sub-process name><->event" and exit events (kind 12) named "<finish event of the sub-process><->event".
+
+-- the catalogue of sub-processes (valtavanSP_INSERT_SUBPROCESS); a name names one sub-process
+create table dbo.t_subprocess (
+    id_sub_process bigint primary key,
+    name_sub_process varchar(500) not null unique,
+    date_create timestamp not null default localtimestamp
+);
+
+-- the start (type_bo 4) and finish (type_bo 6) events of a sub-process, registered from its layered plan
+-- (Cl_SUBPROCESS_DOP.CREATE_START_FIN_EVENT): the event block of one of its procedures with its name, in their order
+create table dbo.t_subprocess_event (
+    id_aux bigserial primary key,
+    id_sub_process bigint not null references dbo.t_subprocess (id_sub_process) on delete cascade,
+    id_bo bigint not null,
+    type_bo integer not null check (type_bo in (4, 6)),
+    name_bo varchar(300) not null,
+    unique (id_sub_process, id_bo)
+);
+
+-- the work list of the processes of a run with their codes (TableListProcRun): InsertProcRun writes it from the
+-- table-valued parameter dbo.ProcRunType
+create table dbo.t_list_proc_run (
+    id_aux bigserial primary key,
+    id_proc bigint not null,
+    h_kod integer
+);

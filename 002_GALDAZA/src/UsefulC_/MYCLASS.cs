@@ -18,7 +18,7 @@ namespace GaldaZa {
             ref List<VxodEvent> par_list_VxodEvent,
             ref List<Center> par_list_Center,
             ref List<Cl_Proc_Center> par_listProc_Center) {
-            string mysubProces_sp = Cl_SUBPROCESS_DOP.MAKE_XML_PLAN_FOR_SUBPRCESS_DBL(connectionString, IdSubprocess);
+            string mysubProces_sp = Cl_SUBPROCESS_DOP.MAKE_XML_PLAN_FOR_SUBPRCESS_BY_ID(connectionString, IdSubprocess);
             XElement xDoc_Subprocess = XElement.Parse(mysubProces_sp);
             //---------------
             List<Center> list_Center = new List<Center>();
