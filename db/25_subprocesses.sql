@@ -11,15 +11,13 @@
 create function dbo.f_subprocess_of_proc(parid_bp bigint) returns bigint
 language sql stable as $$ select p.fk_id_sub_process from dbo.t_bp p where p.id_bp = parid_bp $$;
 
--- the sub-process that a procedure calls: the one that its first entry event (kind 11) names; name_event is the
--- entry event's whole name, id_sub_process NULL when the catalogue has no such name
-create function dbo.f_subprocess_called(parid_bp bigint)
-returns table (id_sub_process bigint, name_sub_process varchar, name_event varchar)
+-- the sub-process that a procedure calls: the one that its first entry event (kind 11, "<sub-process><->event") names;
+-- NULL when it has no entry event. The name is not checked against the catalogue here: a graph that shows such a call
+-- is built all the same, and the call is refused where the sub-process is looked up (GET_ID_SUBPROCESS_BY_NAME).
+create function dbo.f_subprocess_called(parid_bp bigint) returns varchar
 language sql stable as $$
-    select s.id_sub_process, s.name_sub_process, o.name_bo
-    from dbo.t_bo o left join dbo.t_subprocess s on s.name_sub_process = trim(split_part(o.name_bo, '<->', 1))
-    where o.fk_id_bp = parid_bp and o.kod_type_bo = 11
-    order by o.id_bo limit 1
+    select trim(split_part(o.name_bo, '<->', 1))::varchar from dbo.t_bo o
+    where o.fk_id_bp = parid_bp and o.kod_type_bo = 11 order by o.id_bo limit 1
 $$;
 
 -- the start ('in': kinds 4, 5, 11) and finish ('out': kinds 6, 7, 12) events of the procedures of one sub-process
@@ -292,14 +290,10 @@ end $$;
 -- GET_NAME_SUBPROCESS_BY_ID_PROC: the sub-process that a procedure (of the main plan or of a sub-process) calls
 create function dbo.valtavansp_get_name_subprocess_by_id_proc(parfk_id_bp bigint, out parname_subprocess varchar)
 language plpgsql as $$
-declare
-    v_event varchar;
 begin
-    select c.name_sub_process, c.name_event into parname_subprocess, v_event from dbo.f_subprocess_called(parfk_id_bp) c;
-    if v_event is null then
+    parname_subprocess := dbo.f_subprocess_called(parfk_id_bp);
+    if parname_subprocess is null then
         raise exception 'Процедура % не вызывает подпроцесс (нет события входа в подпроцесс)', parfk_id_bp;
-    elsif parname_subprocess is null then
-        raise exception 'Подпроцесса «%» (событие «%») нет', trim(split_part(v_event, '<->', 1)), v_event;
     end if;
 end $$;
 

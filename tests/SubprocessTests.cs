@@ -291,6 +291,11 @@ namespace Tests
             Assert.Equal(s.Name, Cl_SUBPROCESS_DOP.GET_NAME_SUBPROCESS_BY_ID_PROC(Cs, s.M));
             Assert.Equal(s.Name, Cl_SUBPROCESS_DOP.GET_NAME_SUBPROCESS_BY_ID_PROC_MAIN_PROCESS(Cs, s.M));
             Assert.Equal(s.TName, Cl_SUBPROCESS_DOP.GetNameSubprocess(Cs, s.T));
+            // a call of a sub-process that the catalogue lacks is named as its entry event names it; its id is refused
+            long q = NewSubProc(s.T, "Вызов", s.PostA);
+            AddSubBo(q, 11, "Неизвестный" + s.Tag + " <->Старт" + s.Tag);
+            Assert.Equal("Неизвестный" + s.Tag, Cl_SUBPROCESS_DOP.GET_NAME_SUBPROCESS_BY_ID_PROC(Cs, q));
+            Assert.Throws<ApplicationException>(() => Cl_MAKE_GRAPH_WITH_SUBPROCESS.GET_ID_SUBPROCESS_BY_NAME(Cs, "Неизвестный" + s.Tag));
             // the start event of a sub-process is known once its events are registered
             Assert.Throws<ApplicationException>(() => Cl_SUBPROCESS_DOP.GET_ID_START_EVENT_FOR_SUBPROCESS(Cs, s.Id));
             Registered(s);
