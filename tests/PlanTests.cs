@@ -127,8 +127,7 @@ namespace Tests
             Assert.Empty(XElement.Parse(ReadBD.READ_PLAN_PROCESS(Cs)).Descendants("proc"));
         }
 
-        // passes with the three procedures it waits for written as their callers read them (tried so)
-        [Fact(Skip = "waiting for valtavanSP_GET_LIST_UNIT_PARTLY, _GET_PARTLY_LIST_PROC_START_EVENT and _FIN_EVENT (areas B/C)")]
+        [Fact]
         public void PartialPlanOfUserIsBuiltFromProcessesOfSelectedUnits()
         {
             long unit = NewId(), user = NewId(), post = NewPost("Мастер");
