@@ -153,10 +153,10 @@ namespace Tests
                     Assert.True(Dark(b, 90, 250));  // the rounded box's top edge
                     Assert.False(Dark(b, 95, 320)); // inside it
                 }
-                File.Delete(dir + "\\picture1.png");
             }
             finally
             {
+                File.Delete(dir + "\\picture1.png");
                 Directory.Delete(dir, true);
             }
 
