@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
@@ -77,18 +75,7 @@ namespace Tests
             }
             cwd = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(site);
-            AppConfigSettings();
             return site;
-        }
-
-        // Once a test has set up an HttpContext (OrganisationTests), Mono's System.Web has put its own configuration
-        // system in place for the whole process, and that one reads no App.config: the client one is put back
-        private static void AppConfigSettings()
-        {
-            FieldInfo system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            if (system != null && system.GetValue(null).GetType().Name == "HttpConfigurationSystem")
-                system.SetValue(null, Activator.CreateInstance(
-                    typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
         }
 
         private static void LeaveSite(string site, string cwd)
