@@ -605,3 +605,78 @@ create table dbo.t_firm (
     id_firm integer primary key,
     name_firm varchar(500) not null
 );
+
+-- ===== Area H: simulation =====
+-- A modelling run (CL_NEW_MODELING_RUN.ModelingRun, Cl_MODEL_WITH_SUBPROCESS.RunModelSite) is keyed by its head's
+-- DATE_TIME ("yyyyMMdd_HHmmss", t_modeling_head above); its rows below belong to the head and go with it
+-- (valtavanSP_DELETE_SELECTED_RUN_MODELING). Times are whole units of the run's scale (t_modeling_head.sign_unit_time,
+-- 1 seconds), counted from the run's start (0); a token (H_KOD) is one arrival of the start event, numbered 1, 2, ...
+-- in the order of arrival.
+
+-- the centres of a run (WriteBD.INSERT_MODELING_POST_FOR_RUN): each post (role) whose processes the run's plan holds,
+-- once, with the number of its workplaces (the post's vacancies when the run started)
+create table dbo.t_modeling_post (
+    id_aux bigserial primary key,
+    date_time varchar(15) not null references dbo.t_modeling_head (date_time) on delete cascade,
+    fk_id_post bigint not null,           -- the post (t_post.id_post), the centre's role (ID_ROLE of the other tables)
+    short_name_post varchar(500),         -- the post's name as the run wrote it
+    number_vacancy integer not null,      -- workplaces (resources) of the centre: ITEM_RES runs 0 .. number_vacancy-1
+    unique (date_time, fk_id_post)
+);
+
+-- the run's trace (WriteBD.INSERT_MODELING_DATA): one row a step of a token at a centre, in the order the simulator
+-- took the steps (id_aux; the simulator takes its events in the order of their time).
+-- kind_event, what happened at int_time:
+--   '4' / '5'   the token's input event reached the process id_proc (id_event the start event of the process)
+--   '11'        a sub-process block was reached (the sub-process starts at the same time)
+--   '50'        the token was put into the queue of the centre id_role (every workplace busy)
+--   '-5'        the token took the free workplace item_res at once: the work starts
+--   '-6'        the token was taken from the queue by the workplace item_res just freed: the work starts
+--   'Perfom'    the work done for the token: int_time is a DURATION (the time of the procedure's blocks without the
+--               delay of its end event); id_event, name_event the end event reached (h_kod 55555: a bunker's work)
+--   '60'        the event name_event was served: a procedure's input event (written with the work's start, int_time
+--               the start), a bunker's output event (int_time the release)
+--   '6'         the token's end event id_event of the process happened (int_time the finish, item_res its workplace)
+--   '-4'        the workplace item_res of the centre was freed (name_event 'Free_Center', h_kod 0)
+--   '70' / '72' the token entered a bunker (collecting orders) / left it with the full batch
+--   '73'        a token of the batch goes on into the process after the bunker
+-- item_res: the workplace (0-based), -1 none yet, -999 none (a bunker, a synchroniser)
+create table dbo.t_modeling_data (
+    id_aux bigserial primary key,
+    date_time varchar(15) not null references dbo.t_modeling_head (date_time) on delete cascade,
+    id_role bigint,                       -- the centre (post) of the step
+    name_role varchar(500),
+    item_res integer,
+    name_proc varchar(1000),
+    id_proc bigint,                       -- the process (t_bp.id_bp)
+    name_event varchar(1000),
+    id_event bigint,                      -- the event's block (t_bo.id_bo); 0 or negative for the simulator's own marks
+    h_kod integer,                        -- the token
+    int_time integer,                     -- the time of the step (a duration for 'Perfom')
+    kind_event varchar(20)                -- what happened (above)
+);
+create index on dbo.t_modeling_data (date_time, h_kod);
+
+-- the time line of the centres (WriteBD.INSERT_MODELING_TIME_LINE): the state of a centre after each change, in the
+-- order written (id_aux): its busy workplaces and the length of its queue, with the queue itself
+create table dbo.t_modeling_time_line (
+    id_aux bigserial primary key,
+    date_time varchar(15) not null references dbo.t_modeling_head (date_time) on delete cascade,
+    time_point integer not null,          -- when (the run's time)
+    id_role bigint not null,              -- the centre (post)
+    busy_res integer not null,            -- busy workplaces from then on
+    event_tail integer not null,          -- tokens waiting in the centre's queue from then on
+    xml_queue xml                         -- the queue (Cl_SerializeQueue: ArrayOfEvent_from_queue_serialized with
+                                          -- Id_Proc, NameEvent, Id_Event, token, time_event (when queued), priority_proc)
+);
+create index on dbo.t_modeling_time_line (date_time, id_role, time_point);
+
+-- the counters of the parameter (loop) blocks of a run (Cl_RUN_TIME_PROC, AGSP_*): passes left of a block
+-- (tattrib_loop.value_param at the first pass) for a run and a process; AGSP_DROP_PARAM starts the count again
+create table dbo.t_modeling_param_operation (
+    date_time varchar(15) not null,
+    id_proc bigint not null,
+    id_bo bigint not null,
+    value_param integer not null,
+    primary key (date_time, id_proc, id_bo)
+);

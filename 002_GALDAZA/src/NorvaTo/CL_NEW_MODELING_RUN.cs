@@ -1406,6 +1406,7 @@ namespace GaldaZa
                                         GUIDQ = 0;
                                     }
                                     guid_record_item_list = receive_item.NameEvent;
+                                    vibName_for_Event = receive_item.NameEvent;
                                     vib_subprocess = receive_item.subprocess;
                                     vib_label_subprocess = receive_item.label_subprocess;
                                     vib_label_calling_subprocess = receive_item.label_calling_subprocess;
