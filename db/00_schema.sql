@@ -630,14 +630,16 @@ create table dbo.t_modeling_post (
 --   '4' / '5'   the token's input event reached the process id_proc (id_event the start event of the process)
 --   '11'        a sub-process block was reached (the sub-process starts at the same time)
 --   '50'        the token was put into the queue of the centre id_role (every workplace busy)
---   '-5'        the token took the free workplace item_res at once: the work starts
+--   '-5'        the token took a free workplace at once: the work starts (item_res -1 here; the workplace is on the
+--               'Perfom' row that follows)
 --   '-6'        the token was taken from the queue by the workplace item_res just freed: the work starts
 --   'Perfom'    the work done for the token: int_time is a DURATION (the time of the procedure's blocks without the
 --               delay of its end event); id_event, name_event the end event reached (h_kod 55555: a bunker's work)
 --   '60'        the event name_event was served: a procedure's input event (written with the work's start, int_time
---               the start), a bunker's output event (int_time the release)
+--               the start, item_res -1), a bunker's output event (int_time the release)
 --   '6'         the token's end event id_event of the process happened (int_time the finish, item_res its workplace)
---   '-4'        the workplace item_res of the centre was freed (name_event 'Free_Center', h_kod 0)
+--   '-4'        the workplace item_res of the centre was freed (name_event 'Free_Center', h_kod 0; id_event 0, or
+--               negative after a bunker's work)
 --   '70' / '72' the token entered a bunker (collecting orders) / left it with the full batch
 --   '73'        a token of the batch goes on into the process after the bunker
 -- item_res: the workplace (0-based), -1 none yet, -999 none (a bunker, a synchroniser)

@@ -1533,7 +1533,7 @@ namespace GaldaZa
                                         fRRR2.propITEM_RES = number_ev;
                                         fRRR2.propNAME_PROC = NAME_PROC1;
                                         fRRR2.propID_PROC = vibProc_for_Event;
-                                        fRRR2.propNAME_EVENT = vibName_for_Event;
+                                        fRRR2.propNAME_EVENT = vibName_for_Event_quey;
                                         fRRR2.propID_EVENT = vibId_Event;
                                         fRRR2.propH_KOD = (int)vibToken_for_Event;
                                         fRRR2.propINT_TIME = current_tim_event;
