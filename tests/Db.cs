@@ -1,4 +1,9 @@
 using System;
+using System.Configuration;
+using System.IO;
+using System.Reflection;
+using System.Web;
+using System.Web.Hosting;
 using System.Data.SqlClient;
 using Xunit;
 
@@ -31,6 +36,27 @@ namespace Tests
                     cmd.Parameters.AddWithValue((string)parameters[i], parameters[i + 1]);
                 con.Open();
                 return cmd.ExecuteScalar();
+            }
+        }
+
+        // a request over the site's folder, as an ASP.NET host makes it. Mono's first HttpContext puts the site's
+        // (web.config) settings in place of the test program's App.config for good: they are put back after it.
+        public static void InSite(string dir, Action action)
+        {
+            object appPath = AppDomain.CurrentDomain.GetData(".appPath");
+            FieldInfo settings = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            object programSettings = settings.GetValue(null);
+            AppDomain.CurrentDomain.SetData(".appPath", dir);
+            HttpContext.Current = new HttpContext(new SimpleWorkerRequest("/", dir, "default.aspx", "", new StringWriter()));
+            try
+            {
+                action();
+            }
+            finally
+            {
+                HttpContext.Current = null;
+                AppDomain.CurrentDomain.SetData(".appPath", appPath);
+                settings.SetValue(null, programSettings);
             }
         }
     }

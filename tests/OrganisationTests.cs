@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Text;
-using System.Web;
-using System.Web.Hosting;
 using System.Xml.Linq;
 using GaldaZa;
 using Cl_RELATE_LOG_USER = MelvaLix.Cl_RELATE_LOG_USER;
@@ -561,14 +557,7 @@ namespace Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "galdaza_site_" + NewId()) + "/";
             Directory.CreateDirectory(dir);
-            // as an ASP.NET host does: the application's folder in the domain, a request over it
-            object appPath = AppDomain.CurrentDomain.GetData(".appPath");
-            // the ASP.NET runtime takes the domain's configuration over (Mono's WebConfigurationManager): given back after
-            FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            object config = configSystem.GetValue(null);
-            AppDomain.CurrentDomain.SetData(".appPath", dir);
-            HttpContext.Current = new HttpContext(new SimpleWorkerRequest("/", dir, "default.aspx", "", new StringWriter()));
-            try
+            Db.InSite(dir, () =>
             {
                 Assert.Equal(0, Cl_CommonFunc.WriteLogbook("Вход пользователя"));
                 Assert.EndsWith(" ### Вход пользователя", File.ReadAllLines(dir + "Logbook\\log_register.txt").Single());
@@ -581,21 +570,15 @@ namespace Tests
                 Assert.Equal(0, Cl_CommonFunc.WriteLogLine("вторая", dir + "text.txt"));
                 Assert.Equal(new[] { "первая", "вторая" }, File.ReadAllLines(dir + "text.txt"));
                 var line = new Cl_LogModeling { name_ev = "Заявка", name_proc = "Прием", name_subprocess = "", type_event = "in",
-                    time_on_scale = "00:01:00", role = "Оператор", num_hold_resources = "1", count_free_resources = "0", token = "7" };
+                time_on_scale = "00:01:00", role = "Оператор", num_hold_resources = "1", count_free_resources = "0", token = "7" };
                 Assert.Equal(0, Cl_CommonFunc.WriteLogModeling(line, dir + "model.txt"));
                 string[] fields = File.ReadAllText(dir + "model.txt").TrimEnd().Split('|');
                 Assert.Equal(new[] { 30, 30, 30, 22, 20, 30, 20, 20, 7 }, fields.Skip(1).Take(9).Select(f => f.Length));
                 Assert.Equal("Заявка", fields[1].Trim());
                 // a folder that is not there
                 Assert.Equal(-1, Cl_CommonFunc.WriteTextLine("x", dir + "none/none/text.txt"));
-            }
-            finally
-            {
-                HttpContext.Current = null;
-                AppDomain.CurrentDomain.SetData(".appPath", appPath);
-                configSystem.SetValue(null, config);
-                Directory.Delete(dir, true);
-            }
+            });
+            Directory.Delete(dir, true);
         }
     }
 }

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Web;
-using System.Web.Hosting;
 using System.Xml.Linq;
 using GaldaZa;
 using Xunit;
@@ -17,12 +13,6 @@ namespace Tests
     // parameter blocks, queues and the signal file
     public class SimulationTests
     {
-        // the run builds its plan from every process of the database: it names its events through area E's
-        // valtavanSP_GET_NAME_EVENT_BY_ID and, for a sub-process's input event in a main process (AttributeTests writes
-        // one), names the sub-process through area F's valtavanSP_GET_NAME_SUBPROCESS_BY_ID_PROC_FROM_MAIN_PROCESS
-        private const string WaitsForAreasEAndF =
-            "waits for valtavanSP_GET_NAME_EVENT_BY_ID (area E) and valtavanSP_GET_NAME_SUBPROCESS_BY_ID_PROC_FROM_MAIN_PROCESS (area F)";
-
         private static readonly string Cs = Db.ConnectionString;
 
         private static long NewId()
@@ -119,7 +109,7 @@ namespace Tests
             return Db.Scalar("SELECT MARK_RUN FROM T_MODELING_HEAD WHERE DATE_TIME = @k", "@k", key);
         }
 
-        [Fact(Skip = WaitsForAreasEAndF)]
+        [Fact]
         public void ModellingRunWritesItsCentresTraceAndTimeLine()
         {
             string tag = NewId().ToString();
@@ -144,7 +134,7 @@ namespace Tests
             Assert.Equal(3, MarkOf(late));
         }
 
-        [Fact(Skip = WaitsForAreasEAndF)]
+        [Fact]
         public void SiteRunKeysItsRunByTimeAndWritesTheSameTrace()
         {
             string tag = NewId().ToString();
@@ -457,33 +447,12 @@ namespace Tests
             Assert.Equal(-1, Cl_RUN_TIME_PROC.FETCH_VALUE_PARAM_FOR_OPERATION(Cs, run, bp, bare));
         }
 
-        // a request over the site's folder, as an ASP.NET host makes it. Mono's first HttpContext puts the site's
-        // (web.config) settings in place of the test program's App.config for good: they are put back after it.
-        private static void InSite(string dir, Action action)
-        {
-            object appPath = AppDomain.CurrentDomain.GetData(".appPath");
-            FieldInfo settings = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
-            object programSettings = settings.GetValue(null);
-            AppDomain.CurrentDomain.SetData(".appPath", dir);
-            HttpContext.Current = new HttpContext(new SimpleWorkerRequest("/", dir, "default.aspx", "", new StringWriter()));
-            try
-            {
-                action();
-            }
-            finally
-            {
-                HttpContext.Current = null;
-                AppDomain.CurrentDomain.SetData(".appPath", appPath);
-                settings.SetValue(null, programSettings);
-            }
-        }
-
         [Fact]
         public void SignalFileIsAppendedInSiteFolder()
         {
             string dir = Path.Combine(Path.GetTempPath(), "galdaza_site_" + NewId()) + "/";
             Directory.CreateDirectory(dir);
-            InSite(dir, () =>
+            Db.InSite(dir, () =>
             {
                 Assert.Equal(0, Cl_NEW_RUN.WriteSignalFile("прогон 1"));
                 Assert.Equal(0, Cl_NEW_RUN.WriteSignalFile("прогон 2"));
@@ -491,7 +460,7 @@ namespace Tests
             Assert.Equal(new[] { "прогон 1", "прогон 2" }, File.ReadAllLines(dir + "Signalbook\\Signal_file.txt"));
             Directory.Delete(dir, true);
             // a site whose folder is not there
-            InSite(dir + "none/", () => Assert.Equal(-1, Cl_NEW_RUN.WriteSignalFile("прогон 3")));
+            Db.InSite(dir + "none/", () => Assert.Equal(-1, Cl_NEW_RUN.WriteSignalFile("прогон 3")));
         }
     }
 }
