@@ -21,13 +21,13 @@ namespace Tests
         }
 
         // a run's key, "yyyyMMdd_HHmmss" in form, unique by a new identifier
-        private static string NewKey()
+        internal static string NewKey()
         {
             long id = NewId();
             return "19" + (id % 1000000).ToString("000000") + "_" + (id / 1000000 % 1000000).ToString("000000");
         }
 
-        private static long NewPost(string name, int vacancies)
+        internal static long NewPost(string name, int vacancies)
         {
             long id = NewId();
             Assert.Equal(0, WriteBD.INSERT_POST(Cs, new CL_POST { propID_POST = id, propKOD_POST = "М", propNAME_POST = name,
@@ -35,7 +35,7 @@ namespace Tests
             return id;
         }
 
-        private static long NewProc(string name, long post)
+        internal static long NewProc(string name, long post)
         {
             long id = NewId();
             Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = id, propNAME_BP = name, propFULL_NAME_BP = name,
@@ -43,7 +43,7 @@ namespace Tests
             return id;
         }
 
-        private static long AddBo(long bp, int kind, string name)
+        internal static long AddBo(long bp, int kind, string name)
         {
             long id = NewId();
             Assert.Equal(0, WriteBD.INSERT_BO(Cs, new clOPERATION { propID_BO = id, propFK_ID_BP = bp, propNAME_BO = name,
@@ -52,19 +52,19 @@ namespace Tests
         }
 
         // arrows "from>to>tag" (tag 0 plain, 1 yes, 2 no) between blocks of the process
-        private static void Connect(long bp, params long[][] arrows)
+        internal static void Connect(long bp, params long[][] arrows)
         {
             Assert.Equal(0, ObmenBD.PROC_INSERT_CONNECT(Cs, bp,
                 string.Join("*", arrows.Select(a => NewId() + ":1:" + a[0] + ":" + a[1] + ":" + a[2] + ":"))));
         }
 
-        private static void Operation(long bo, string name, int seconds)
+        internal static void Operation(long bo, string name, int seconds)
         {
             Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BO(Cs, new CL_ATTR_BO { propID_BO = bo, propNAME_BO = name, propSHORT_NAME_BO = name,
                 propKOD_BO = "OP", propDESCRIPTION = "-", propMIN_TIME = TimeSpan.FromSeconds(seconds), propMAX_TIME = TimeSpan.FromSeconds(seconds) }));
         }
 
-        private static void OutputDelay(long bo, string name, int minSeconds, int maxSeconds)
+        internal static void OutputDelay(long bo, string name, int minSeconds, int maxSeconds)
         {
             Assert.Equal(0, WriteBD.UPDATE_TATTRIB_EVENT_OUTPUT(Cs, new CL_ATTR_EVENT_OUTPUT { propID_BO = bo, propNAME_BO = name,
                 propSHORT_NAME_BO = name, propKOD_BO = "E", propDESCRIPTION = "-",
@@ -73,7 +73,7 @@ namespace Tests
 
         // a post of one workplace with its process: input event -> operation (60 s) -> output event (delay 10 s);
         // the ids of the post, the process and the blocks
-        private static long[] Model(string tag)
+        internal static long[] Model(string tag)
         {
             long post = NewPost("Контролёр " + tag, 1);
             long bp = NewProc("Контроль " + tag, post);
@@ -84,7 +84,7 @@ namespace Tests
             return new[] { post, bp, start, check, finish };
         }
 
-        private static void Head(string key, long startEvent, string centres)
+        internal static void Head(string key, long startEvent, string centres)
         {
             Assert.Equal(0, WriteBD.INSERT_MODELING_HEAD(Cs, new Cl_MODELING_HEAD { propDATE_TIME = key, propNUMBER_EVENT = 3,
                 propPERIOD = 500, propSTRING_EVENT = "10=20=30=", propTYPE_STREAM = 2, propSIGN_UNIT_TIME = 1,
