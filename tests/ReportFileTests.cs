@@ -239,6 +239,46 @@ namespace Tests
         }
 
         [Fact]
+        public void RunHistogramIsDrawnToJpeg()
+        {
+            string jpg = Path.Combine(Path.GetTempPath(), "galdaza_hist_" + NewId() + ".jpg");
+            try
+            {
+                // ten spans from 0 to 100: 2 of the 8 values (25 %) in the first, 1 (12 %) in the sixth, 5 (62 %) in the last
+                Assert.Equal(0, Cl_DRAW_GRAF.BaseDrawHistogram(jpg, "0=5=55=95=100=100=100=100=", "Время в очереди"));
+                using (var b = new Bitmap(jpg))
+                {
+                    Assert.Equal(new Size(444, 500), b.Size);
+                    Assert.Equal(ImageFormat.Jpeg.Guid, b.RawFormat.Guid);
+                    Func<int, int, bool> column = (x, y) => { Color c = b.GetPixel(x, y); return c.B > c.R + 60; };
+                    Func<int, int, bool> red = (x, y) => { Color c = b.GetPixel(x, y); return c.R > c.G + 80 && c.R > c.B + 80; };
+                    // the columns' foot: the lowest row that they fill; along it, left to right, their heights
+                    int foot = Enumerable.Range(0, 500).Last(y => Enumerable.Range(0, 444).Any(x => column(x, y))) - 2;
+                    var heights = new List<int>();
+                    for (int x = 0; x < 444; x++)
+                    {
+                        if (!column(x, foot)) continue;
+                        int end = x;
+                        while (end < 443 && column(end + 1, foot)) end++;
+                        int middle = (x + end) / 2, top = foot;
+                        while (top > 0 && column(middle, top - 1)) top--;
+                        heights.Add(foot - top);
+                        x = end;
+                    }
+                    Assert.Equal(3, heights.Count);
+                    Assert.InRange(heights[0] / 25.0, heights[1] / 12.0 * 0.9, heights[1] / 12.0 * 1.1);
+                    Assert.InRange(heights[2] / 62.0, heights[0] / 25.0 * 0.9, heights[0] / 25.0 * 1.1);
+                    // the axis' title in red under the columns
+                    Assert.Contains(Enumerable.Range(foot, 500 - foot), y => Enumerable.Range(0, 444).Any(x => red(x, y)));
+                }
+            }
+            finally
+            {
+                File.Delete(jpg);
+            }
+        }
+
+        [Fact]
         public void UserLogIsExportedToTextFile()
         {
             ulong user = (ulong)NewId();
