@@ -350,17 +350,23 @@ $$;
 
 -- ===== Queues (CL_MODELING, Cl_REPORT_AUX_DOP) =====
 
--- GET_TIME_QUEUE_CHAIN: each wait of a token in the queue of a centre, in the order the tokens were taken
+-- GET_TIME_QUEUE_CHAIN: each wait of a token in the queue of a centre, in the order the tokens were taken; one 0 when
+-- no token waited (the chart of the queue, Cl_DRAW_GRAF.DrawHistogramQueue, reads "0" as no queue)
 create function dbo.valtavansp_get_time_queue_chain(parid_run varchar) returns table (time_queue integer)
-language sql stable as $$
-    select w.wait from dbo.f_queue_wait(parid_run) w where not w.bunker order by w.id_aux
-$$;
+language plpgsql stable as $$
+begin
+    return query select w.wait from dbo.f_queue_wait(parid_run) w where not w.bunker order by w.id_aux;
+    if not found then time_queue := 0; return next; end if;
+end $$;
 
--- GET_TIME_QUEUE_BUNKER: each delay of a token in a bunker until its batch was collected, in the order they left
+-- GET_TIME_QUEUE_BUNKER: each delay of a token in a bunker until its batch was collected, in the order they left; one
+-- 0 when no token was delayed (Cl_DRAW_GRAF.DrawHistogramDelayBunker reads "0" as no delay)
 create function dbo.valtavansp_get_time_queue_bunker(parid_run varchar) returns table (time_queue integer)
-language sql stable as $$
-    select w.wait from dbo.f_queue_wait(parid_run) w where w.bunker order by w.id_aux
-$$;
+language plpgsql stable as $$
+begin
+    return query select w.wait from dbo.f_queue_wait(parid_run) w where w.bunker order by w.id_aux;
+    if not found then time_queue := 0; return next; end if;
+end $$;
 
 -- GSP_GET_LIST_QUEUE_SIZE_TO_ROLE_CHAIN: for each centre (post) of the processes of a chain (ProcRunType), in the
 -- order the run first used it: its id, its code, the longest its queue got in the run, and the longest a token of

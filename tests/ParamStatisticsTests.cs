@@ -27,13 +27,13 @@ namespace Tests
         // the run: A (Партия -> Проверка -> Проверено) then B (Проверено -> Упаковка -> Упаковано).
         // Per token: Масса (summed) 5 kg in A, 3 kg in B; Температура (not summed) 20 C in A, 26 C for token 3;
         // Сварщик (summed) 2 h in A, 1 h in B; Загрузка (not summed) 80 % in A, 50 % for token 3.
-        private class Run
+        internal class Run
         {
             public string Key;
             public long ProcA, ProcB, InA, OpA, OutA, InB, OpB, OutB, Obj;
         }
 
-        private static Run MakeRun()
+        internal static Run MakeRun()
         {
             string tag = NewId().ToString();
             long[] m = SimulationTests.Model(tag);

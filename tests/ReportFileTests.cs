@@ -238,6 +238,111 @@ namespace Tests
             }
         }
 
+        // a histogram of a run (JPEG) of the given size: its columns, left to right, stand in the places of the given bins
+        // (of ten, equally wide) and are as high as the given percentages; the axis' title in red under them
+        private static void AssertHistogram(string jpg, Size size, int[] bins, int[] percents)
+        {
+            using (var b = new Bitmap(jpg))
+            {
+                Assert.Equal(size, b.Size);
+                Assert.Equal(ImageFormat.Jpeg.Guid, b.RawFormat.Guid);
+                int w = size.Width, h = size.Height;
+                Func<int, int, bool> column = (x, y) => { Color c = b.GetPixel(x, y); return c.B > c.R + 60; };
+                Func<int, int, bool> red = (x, y) => { Color c = b.GetPixel(x, y); return c.R > c.G + 80 && c.R > c.B + 80; };
+                // the columns' foot: the lowest row that they fill; along it, left to right, their middles and heights
+                int foot = Enumerable.Range(0, h).Last(y => Enumerable.Range(0, w).Any(x => column(x, y))) - 2;
+                var middles = new List<int>();
+                var heights = new List<int>();
+                for (int x = 0; x < w; x++)
+                {
+                    if (!column(x, foot)) continue;
+                    int end = x;
+                    while (end < w - 1 && column(end + 1, foot)) end++;
+                    int middle = (x + end) / 2, top = foot;
+                    while (top > 0 && column(middle, top - 1)) top--;
+                    middles.Add(middle);
+                    heights.Add(foot - top);
+                    x = end;
+                }
+                Assert.Equal(bins.Length, heights.Count);
+                // a column of 100 % reaches the top of the y axis (the longest dark line from top to bottom)
+                if (percents[0] == 100)
+                {
+                    int axis = Enumerable.Range(0, w).OrderByDescending(x => Enumerable.Range(0, h).Count(y => Black(b, x, y))).First();
+                    int axisTop = Enumerable.Range(0, h).First(y => Black(b, axis, y));
+                    Assert.InRange(foot - heights[0], axisTop - 3, axisTop + 3);
+                }
+                for (int i = 1; i < bins.Length; i++)
+                {
+                    Assert.InRange(heights[i] / (double)percents[i], heights[0] / (double)percents[0] * 0.9, heights[0] / (double)percents[0] * 1.1);
+                    double place = (bins[i] - bins[0]) / (double)(bins.Last() - bins[0]);
+                    Assert.InRange((middles[i] - middles[0]) / (double)(middles.Last() - middles[0]), place - 0.03, place + 0.03);
+                }
+                Assert.Contains(Enumerable.Range(foot, h - foot), y => Enumerable.Range(0, w).Any(x => red(x, y)));
+            }
+        }
+
+        private static bool Black(Bitmap b, int x, int y)
+        {
+            Color c = b.GetPixel(x, y);
+            return c.R < 110 && c.G < 110 && c.B < 110;
+        }
+
+        // a line chart of a run (JPEG, 660 x 390) from its first value at the left to its last at the right: red markers
+        // at both ends, as high over the x axis (the longest dark row) as their values, and the green line straight between
+        private static void AssertLine(string jpg, double first, double last)
+        {
+            using (var b = new Bitmap(jpg))
+            {
+                Assert.Equal(new Size(660, 390), b.Size);
+                Assert.Equal(ImageFormat.Jpeg.Guid, b.RawFormat.Guid);
+                var red = new List<Point>();
+                for (int x = 0; x < 660; x++)
+                    for (int y = 0; y < 390; y++)
+                    {
+                        Color c = b.GetPixel(x, y);
+                        if (c.R > c.G + 80 && c.R > c.B + 80) red.Add(new Point(x, y));
+                    }
+                int left = red.Min(p => p.X), right = red.Max(p => p.X);
+                Assert.All(red, p => Assert.True(p.X <= left + 4 || p.X >= right - 4));
+                double yLeft = red.Where(p => p.X <= left + 4).Average(p => p.Y), yRight = red.Where(p => p.X >= right - 4).Average(p => p.Y);
+                int foot = Enumerable.Range(0, 390).OrderByDescending(y => Enumerable.Range(0, 660).Count(x => Black(b, x, y))).First();
+                Assert.InRange((foot - yLeft) / (foot - yRight), first / last * 0.95, first / last * 1.05);
+                int middle = (left + right) / 2;
+                double green = Enumerable.Range(0, 390).Where(y => { Color c = b.GetPixel(middle, y); return c.G > c.R + 20 && c.G > c.B + 60; }).Average();
+                Assert.InRange(green, (yLeft + yRight) / 2 - 2, (yLeft + yRight) / 2 + 2);
+            }
+        }
+
+        // a folder for the charts of a test
+        private static string ChartFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "galdaza_charts_" + NewId()) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        // orders every 30 s (four) into a bunker that collects them in pairs (30 s of work) and lets each pair go on as a
+        // batch to the shipping (one workplace, 20 s): the batches leave at 90 and 150, the shipping ends 110, 130, 170,
+        // 190. The ids of the order event, the bunker's batch event and the shipping's end event; the run's key
+        private static string BunkerRun(out long order, out long batch, out long shipped)
+        {
+            string tag = NewId().ToString();
+            long post = SimulationTests.NewPost("Кладовщик " + tag, 1), bunker = NewId();
+            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = bunker, propNAME_BP = "Накопление " + tag, propFULL_NAME_BP = "Накопление",
+                propPRIORITY = 1, propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = post, propTYPE_BP = 2 }));
+            order = SimulationTests.AddBo(bunker, 4, "Заказ " + tag);
+            long block = SimulationTests.AddBo(bunker, 9, "Бункер");
+            batch = SimulationTests.AddBo(bunker, 6, "Партия " + tag);
+            SimulationTests.Connect(bunker, new[] { order, block, 0L }, new[] { block, batch, 0L });
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BUNKER(Cs, new CL_ATTR_BUNKER { propID_BO = block, propNAME_BO = "Сбор", propSHORT_NAME_BO = "Сбор",
+                propKOD_BO = "B", propDESCRIPTION = "-", propMIN_TIME = TimeSpan.FromSeconds(30), propMAX_TIME = TimeSpan.FromSeconds(30), propNUMBER_ORDER_COLLECT = 2 }));
+            shipped = StatisticsTests.Step("Экспедитор " + tag, "Отгрузка " + tag, "Партия " + tag, "Отгрузка", 20, "Отгружено " + tag, 0)[4];
+            string key = SimulationTests.NewKey();
+            Assert.Equal("ok", CL_NEW_MODELING_RUN.ModelingRun(Cs, key, order, 1000, 2, 30, 4, 1, "0", 1));
+            return key;
+        }
+
         [Fact]
         public void RunHistogramIsDrawnToJpeg()
         {
@@ -246,35 +351,145 @@ namespace Tests
             {
                 // ten spans from 0 to 100: 2 of the 8 values (25 %) in the first, 1 (12 %) in the sixth, 5 (62 %) in the last
                 Assert.Equal(0, Cl_DRAW_GRAF.BaseDrawHistogram(jpg, "0=5=55=95=100=100=100=100=", "Время в очереди"));
-                using (var b = new Bitmap(jpg))
-                {
-                    Assert.Equal(new Size(444, 500), b.Size);
-                    Assert.Equal(ImageFormat.Jpeg.Guid, b.RawFormat.Guid);
-                    Func<int, int, bool> column = (x, y) => { Color c = b.GetPixel(x, y); return c.B > c.R + 60; };
-                    Func<int, int, bool> red = (x, y) => { Color c = b.GetPixel(x, y); return c.R > c.G + 80 && c.R > c.B + 80; };
-                    // the columns' foot: the lowest row that they fill; along it, left to right, their heights
-                    int foot = Enumerable.Range(0, 500).Last(y => Enumerable.Range(0, 444).Any(x => column(x, y))) - 2;
-                    var heights = new List<int>();
-                    for (int x = 0; x < 444; x++)
-                    {
-                        if (!column(x, foot)) continue;
-                        int end = x;
-                        while (end < 443 && column(end + 1, foot)) end++;
-                        int middle = (x + end) / 2, top = foot;
-                        while (top > 0 && column(middle, top - 1)) top--;
-                        heights.Add(foot - top);
-                        x = end;
-                    }
-                    Assert.Equal(3, heights.Count);
-                    Assert.InRange(heights[0] / 25.0, heights[1] / 12.0 * 0.9, heights[1] / 12.0 * 1.1);
-                    Assert.InRange(heights[2] / 62.0, heights[0] / 25.0 * 0.9, heights[0] / 25.0 * 1.1);
-                    // the axis' title in red under the columns
-                    Assert.Contains(Enumerable.Range(foot, 500 - foot), y => Enumerable.Range(0, 444).Any(x => red(x, y)));
-                }
+                AssertHistogram(jpg, new Size(444, 500), new[] { 0, 5, 9 }, new[] { 25, 12, 62 });
             }
             finally
             {
                 File.Delete(jpg);
+            }
+        }
+
+        [Fact]
+        public void RunEventIntervalHistogramsAreDrawnToJpeg()
+        {
+            long order, batch, shipped;
+            string key = BunkerRun(out order, out batch, out shipped), dir = ChartFolder();
+            try
+            {
+                // the orders come every 30 s: all in the last span
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogram(Cs, key, dir + "start.jpg", order));
+                AssertHistogram(dir + "start.jpg", new Size(444, 500), new[] { 9 }, new[] { 100 });
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramEventStart(Cs, key, dir + "start2.jpg", order));
+                Assert.Equal(File.ReadAllBytes(dir + "start.jpg"), File.ReadAllBytes(dir + "start2.jpg"));
+                // the shipping ends 20, 40, 20 s apart: two of three in the first span, one in the last
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramEventFinish(Cs, key, dir + "finish.jpg", shipped));
+                AssertHistogram(dir + "finish.jpg", new Size(444, 500), new[] { 0, 9 }, new[] { 67, 33 });
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramEventOut(Cs, key, shipped, dir + "out.jpg"));
+                AssertHistogram(dir + "out.jpg", new Size(384, 300), new[] { 0, 9 }, new[] { 67, 33 });
+                // the orders reach the shipping two at once, at 90 and 150: 0, 60, 0 s apart
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramEventInterim(Cs, key, batch, dir + "interim.jpg"));
+                AssertHistogram(dir + "interim.jpg", new Size(384, 300), new[] { 0, 9 }, new[] { 67, 33 });
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // the control's "Проверено" goes to the packing (20 s + 5 s) and to the weighing (40 s); a synchroniser waits
+        // for both. Five batches 30 s apart wait at the control 0, 40, .., 160 s
+        [Fact]
+        public void RunPerformanceHistogramsAreDrawnToJpeg()
+        {
+            string tag = NewId().ToString(), dir = ChartFolder();
+            long[] a = SimulationTests.Model(tag);
+            long[] b = StatisticsTests.Step("Упаковщик " + tag, "Упаковка " + tag, "Проверено " + tag, "Упаковка", 20, "Упаковано " + tag, 5);
+            StatisticsTests.Step("Весовщик " + tag, "Взвешивание " + tag, "Проверено " + tag, "Взвешивание", 40, "Взвешено " + tag, 0);
+            long sync = NewId(), post = SimulationTests.NewPost("Отправитель " + tag, 1);
+            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = sync, propNAME_BP = "Сборка " + tag, propFULL_NAME_BP = "Сборка",
+                propPRIORITY = 1, propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = post, propTYPE_BP = 1 }));
+            long fromPacking = SimulationTests.AddBo(sync, 4, "Упаковано " + tag);
+            SimulationTests.AddBo(sync, 4, "Взвешено " + tag);
+            SimulationTests.AddBo(sync, 6, "Готово " + tag);
+            string key = SimulationTests.NewKey();
+            Assert.Equal("ok", CL_NEW_MODELING_RUN.ModelingRun(Cs, key, a[2], 1000, 2, 30, 5, 1, "0", 1));
+            try
+            {
+                // through the chain 95, 135, .., 255 s: one in each of the spans 1, 3, 6, 8, 10
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramPerfomChain(Cs, key, dir + "chain.jpg", a[2], b[4]));
+                AssertHistogram(dir + "chain.jpg", new Size(444, 500), new[] { 0, 2, 5, 7, 9 }, new[] { 20, 20, 20, 20, 20 });
+                // from the control's input to the packing's: 110, 150, 190, 230 (the first token left out)
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramTimePerfom(Cs, key, a[2], b[2], 1, dir + "perfom.jpg"));
+                AssertHistogram(dir + "perfom.jpg", new Size(384, 300), new[] { 0, 3, 6, 9 }, new[] { 25, 25, 25, 25 });
+                // the packing to its end, 25 s; to the synchroniser's release, 40 s; the synchroniser every 70 s
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramTimePerfom(Cs, key, b[2], b[4], 0, dir + "toEnd.jpg"));
+                AssertHistogram(dir + "toEnd.jpg", new Size(384, 300), new[] { 9 }, new[] { 100 });
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramTimePerfom(Cs, key, b[2], fromPacking, 2, dir + "sync.jpg"));
+                AssertHistogram(dir + "sync.jpg", new Size(384, 300), new[] { 9 }, new[] { 100 });
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramEventInterimSynch(Cs, key, b[4], dir + "interimSync.jpg"));
+                AssertHistogram(dir + "interimSync.jpg", new Size(384, 300), new[] { 9 }, new[] { 100 });
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void RunQueueHistogramsAreDrawnToJpeg()
+        {
+            StatisticsTests.Chain c = StatisticsTests.NewChain();
+            long order, batch, shipped;
+            string bunker = BunkerRun(out order, out batch, out shipped), dir = ChartFolder();
+            try
+            {
+                // the control's batches wait 40, 80, 120, 160 s
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramQueue(Cs, c.Key, dir + "queue.jpg"));
+                AssertHistogram(dir + "queue.jpg", new Size(444, 500), new[] { 0, 3, 6, 9 }, new[] { 25, 25, 25, 25 });
+                // the first order of each pair waits 30 s in the bunker, the second none
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramDelayBunker(Cs, bunker, dir + "bunker.jpg"));
+                AssertHistogram(dir + "bunker.jpg", new Size(444, 500), new[] { 0, 9 }, new[] { 50, 50 });
+                // no bunker in the chain, no queue in a run of one batch: refused, nothing drawn
+                Assert.Equal(-99, Cl_DRAW_GRAF.DrawHistogramDelayBunker(Cs, c.Key, dir + "none.jpg"));
+                Assert.Equal(-99, Cl_DRAW_GRAF.DrawHistogramQueue(Cs, StatisticsTests.NewChain(1).Key, dir + "none.jpg"));
+                Assert.False(File.Exists(dir + "none.jpg"));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // the run of ParamStatisticsTests: per token Масса 8, 8, 5 kg, Сварщик 3, 3, 2 h (summed along the chain),
+        // Температура 20, 20, 26 C, Загрузка 80, 80, 50 % (not summed)
+        [Fact]
+        public void RunSumHistogramsAreDrawnToJpeg()
+        {
+            ParamStatisticsTests.Run r = ParamStatisticsTests.MakeRun();
+            string dir = ChartFolder();
+            try
+            {
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramSumParam(Cs, r.Key, dir + "param.jpg", r.InA, r.OutB, "Масса", "кг"));
+                AssertHistogram(dir + "param.jpg", new Size(425, 330), new[] { 0, 9 }, new[] { 33, 67 });
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramSumResource(Cs, r.Key, dir + "resource.jpg", r.InA, r.OutB, "Сварщик", "ч", r.ProcA + "=" + r.ProcB));
+                AssertHistogram(dir + "resource.jpg", new Size(425, 330), new[] { 0, 9 }, new[] { 33, 67 });
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramNonSumParam(Cs, r.Key, dir + "nonsum.jpg", r.ProcA, r.OpA, r.Obj, "Температура", "C"));
+                AssertHistogram(dir + "nonsum.jpg", new Size(384, 300), new[] { 0, 9 }, new[] { 67, 33 });
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawHistogramNonSumResource(Cs, r.Key, dir + "nonsumres.jpg", r.ProcA, r.OpA, "Загрузка", "%"));
+                AssertHistogram(dir + "nonsumres.jpg", new Size(384, 300), new[] { 0, 9 }, new[] { 33, 67 });
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void RunSumLineChartsAreDrawnToJpeg()
+        {
+            ParamStatisticsTests.Run r = ParamStatisticsTests.MakeRun();
+            string dir = ChartFolder();
+            try
+            {
+                // x: how many values were summed for a token; y: their sum. Token 3 had one (5 kg, 2 h), the others two (8 kg, 3 h)
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawGrafSumParam(Cs, r.Key, dir + "param.jpg", "Масса", "кг"));
+                AssertLine(dir + "param.jpg", 5, 8);
+                Assert.Equal(0, Cl_DRAW_GRAF.DrawGrafSumResource(Cs, r.Key, dir + "resource.jpg", "Сварщик", "ч", r.ProcA + "=" + r.ProcB));
+                AssertLine(dir + "resource.jpg", 2, 3);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
             }
         }
 

@@ -22,7 +22,7 @@ namespace Tests
 
         // a process of one workplace of its own post: input event -> operation -> output event with a delay;
         // the ids of the post, the process, the input event, the operation and the output event
-        private static long[] Step(string post, string proc, string input, string op, int seconds, string output, int delay)
+        internal static long[] Step(string post, string proc, string input, string op, int seconds, string output, int delay)
         {
             long p = SimulationTests.NewPost(post, 1), bp = SimulationTests.NewProc(proc, p);
             long i = SimulationTests.AddBo(bp, 4, input), o = SimulationTests.AddBo(bp, 1, op), e = SimulationTests.AddBo(bp, 6, output);
@@ -42,13 +42,13 @@ namespace Tests
 
         // the control and the packing: arrivals 30..150, the control ends 100, 170, .., 380 (each batch waits 40 s
         // longer than the one before), the packing ends 125, 195, .., 405
-        private class Chain
+        internal class Chain
         {
             public string Tag, Key;
             public long[] A, B;
         }
 
-        private static Chain NewChain(int batches = 5, string key = null)
+        internal static Chain NewChain(int batches = 5, string key = null)
         {
             var c = new Chain { Tag = NewId().ToString() };
             c.A = SimulationTests.Model(c.Tag);
@@ -157,7 +157,8 @@ namespace Tests
         {
             Chain c = NewChain();
             Assert.Equal("40=80=120=160", Cl_MODELING.TAKE_STRING_TIME_QUEUE(Cs, c.Key));
-            Assert.Equal("", Cl_MODELING.TAKE_STRING_TIME_QUEUE_BUNKER(Cs, c.Key));
+            // no bunker: one 0, which the chart of the delays reads as none
+            Assert.Equal("0", Cl_MODELING.TAKE_STRING_TIME_QUEUE_BUNKER(Cs, c.Key));
             // the control's queue got 3 long, its longest wait 160 s; the packing never queued
             Assert.Equal(new[] { c.A[0] + "=М=3=160", c.B[0] + "=М=0=0" },
                 Cl_REPORT_AUX_DOP.StringLIST_QUEUE_SIZE_TO_ROLE_CHAIN(Cs, c.Key, c.A[1] + "=" + c.B[1]));
@@ -290,6 +291,19 @@ namespace Tests
             Assert.Equal(new[] { 4.0, 4.0, 4.0 }, Cl_MODELING.GET_MODELING_LIST_NONSUM_RESOURCE(Cs, key, b[1], b[3], "Плёнка ", "м"));
             Assert.Equal(new[] { 7.0, 7.0, 7.0 }, Cl_MODELING.GET_MODELING_LIST_NONSUM_PARAM(Cs, key, a[1], a[3], box, "Масса", "кг"));
             Assert.Empty(Cl_MODELING.GET_MODELING_LIST_NONSUM_PARAM(Cs, key, b[1], b[3], box, "Масса", "кг"));
+        }
+
+        // the run of ParamStatisticsTests: Масса 5 kg in A, 3 kg in B per token; token 3 only in A
+        [Fact]
+        public void SumOfParameterAlongChainOfRunPlanIsPerToken()
+        {
+            ParamStatisticsTests.Run r = ParamStatisticsTests.MakeRun();
+            Assert.Equal(new[] { 8.0, 8.0, 5.0 }, Cl_MODELING.GET_MODELING_LIST_SUM_PARAM(Cs, r.Key, r.InA, r.OutB, "Масса", "кг"));
+            // the chain from B's input: A comes before it and is left out
+            Assert.Equal(new[] { 3.0, 3.0 }, Cl_MODELING.GET_MODELING_LIST_SUM_PARAM(Cs, r.Key, r.InB, r.OutB, "Масса", "кг"));
+            // no chain from B's input to A's output; a parameter that is not summed
+            Assert.Empty(Cl_MODELING.GET_MODELING_LIST_SUM_PARAM(Cs, r.Key, r.InB, r.OutA, "Масса", "кг"));
+            Assert.Empty(Cl_MODELING.GET_MODELING_LIST_SUM_PARAM(Cs, r.Key, r.InA, r.OutB, "Температура", "C"));
         }
 
         [Fact]
