@@ -449,27 +449,28 @@ language sql as $$
     returning t_list_proc_run.id_proc, t_list_proc_run.h_kod
 $$;
 
--- FIND_PROC_FOR_TOKEN_FINISH_EVENT_NEW: the processes that the tokens which reached a finish event in a run went
--- through. Reads the rows of the run (t_modeling_data of area H, written by INSERT_MODELING_DATA: date_time, id_proc,
--- id_event, h_kod the token): plpgsql, as that table is area H's.
+-- FIND_PROC_FOR_TOKEN_FINISH_EVENT_NEW: the processes of the main plan that the tokens which reached an end event in a
+-- run went through on their way there (the rows of the run, t_modeling_data of area H: the end event happened, kind
+-- '6'). A process that calls a sub-process stands for it (the caller expands it from the catalogue); the procedures of
+-- sub-processes are not listed.
 create function dbo.valtavansp_get_list_proc_for_list_token_on_finish_new(parid_run varchar, parid_event_finish bigint)
 returns table (id_proc bigint)
-language plpgsql stable as $$
-begin
-    return query
-    select distinct d.id_proc from dbo.t_modeling_data d
+language sql stable as $$
+    select distinct d.id_proc
+    from dbo.t_modeling_data d
+    join (select f.h_kod, min(f.id_aux) as id_aux_out from dbo.t_modeling_data f
+          where f.date_time = parid_run and f.kind_event = '6' and f.id_event = parid_event_finish
+          group by f.h_kod) t on t.h_kod = d.h_kod and d.id_aux <= t.id_aux_out
+    join dbo.t_bp p on p.id_bp = d.id_proc and p.fk_id_sub_process is null
     where d.date_time = parid_run
-      and d.h_kod in (select f.h_kod from dbo.t_modeling_data f where f.date_time = parid_run and f.id_event = parid_event_finish)
-    order by d.id_proc;
-end $$;
+    order by d.id_proc
+$$;
 
 -- FIND_PROC_FOR_TOKEN_FINISH_EVENT: the same among the processes of a list (ProcRunType)
 create function dbo.valtavansp_get_list_proc_for_list_token_on_finish(parid_run varchar, parid_event_finish bigint,
     procrun dbo.procruntype[])
 returns table (id_proc bigint)
-language plpgsql stable as $$
-begin
-    return query
+language sql stable as $$
     select t.id_proc from dbo.valtavansp_get_list_proc_for_list_token_on_finish_new(parid_run, parid_event_finish) t
-    where t.id_proc in (select r.id_proc from unnest(procrun) r);
-end $$;
+    where t.id_proc in (select r.id_proc from unnest(procrun) r)
+$$;

@@ -455,5 +455,60 @@ namespace Tests
             Assert.Equal("Готово" + s.Tag + "@4$Сдано" + s.Tag + "@5", Cl_MODEL_GRAF_CHAIN_DOP.ListOutputEventProcOnGraf(Cs, key, s.P3));
             Assert.Equal("", Cl_MODEL_GRAF_CHAIN_DOP.ListOutputEventProcOnGraf(Cs, "19990101_000000", s.P3));
         }
+
+        // A run through a sub-process, as the simulator logs it: A ("Заказ" -> "Сборка") starts M, which calls
+        // sub-process S ("S<->Сборка"); S's procedure P ("Заявка" -> "Готово") leaves S at M's exit ("Готово<->Выпуск"),
+        // which starts C ("Выпуск" -> "Отгружено"). Token 1 goes the whole way, token 2 is still in A. The ids of A, M,
+        // P, C, of A's start event and of C's end event.
+        private static long[] SubprocessChainRun(string key)
+        {
+            string t = " " + NewId(), s = "Сборочный цех" + t;
+            long post = NewPost("Мастер" + t);
+            long a = NewId(), m = NewId(), c = NewId(), sub = NewSubprocess(s);
+            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(a, "Приёмка", post)));
+            long p = NewSubProc(sub, "Сборка", post);
+            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(m, "Выпуск изделия", post)));
+            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(c, "Отгрузка", post)));
+            long[] e = { NewId(), NewId(), NewId(), NewId(), NewId(), NewId(), NewId(), NewId() };
+            foreach (var b in new[] { Block(e[0], a, 4, "Заказ" + t), Block(e[1], a, 6, "Сборка" + t), Block(e[2], m, 11, s + "<->Сборка" + t),
+                Block(e[3], m, 12, "Готово" + t + "<->Выпуск" + t), Block(e[6], c, 4, "Выпуск" + t), Block(e[7], c, 6, "Отгружено" + t) })
+                Assert.Equal(0, WriteBD.INSERT_BO(Cs, b));
+            Assert.Equal(0, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, Block(e[4], p, 4, "Заявка" + t)));
+            Assert.Equal(0, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, Block(e[5], p, 6, "Готово" + t)));
+            var head = new Cl_MODELING_HEAD { propDATE_TIME = key, propNUMBER_EVENT = 2, propPERIOD = 1000, propSTRING_EVENT = "10=40=",
+                propTYPE_STREAM = 2, propSIGN_UNIT_TIME = 1, propID_START_EVENT = e[0], propMARK_RUN = 1 };
+            Assert.Equal(0, WriteBD.INSERT_MODELING_HEAD(Cs, head, Cl_MAKE_GRAPH_WITH_SUBPROCESS.MAKE_PROCESS_FROM_EVENT(Cs, a, e[0]), "<vroot/>"));
+            // token, process, event, time, kind
+            foreach (object[] r in new[] { new object[] { 1, a, e[0], 10, "4" }, new object[] { 1, a, e[0], 10, "-5" }, new object[] { 2, a, e[0], 40, "4" },
+                new object[] { 2, a, e[0], 40, "50" }, new object[] { 1, a, e[1], 70, "6" }, new object[] { 2, a, e[0], 70, "-6" },
+                new object[] { 1, m, e[2], 70, "11" }, new object[] { 1, p, e[4], 70, "4" }, new object[] { 1, p, e[4], 70, "-5" },
+                new object[] { 1, p, e[5], 100, "6" }, new object[] { 1, c, e[6], 100, "4" }, new object[] { 1, c, e[6], 100, "-5" },
+                new object[] { 1, c, e[7], 120, "6" } })
+                Assert.Equal(0, WriteBD.INSERT_MODELING_DATA(Cs, new Cl_MODELING_DATA { propDATE_TIME = key, propID_ROLE = post, propNAME_ROLE = "Мастер" + t,
+                    propITEM_RES = 0, propNAME_PROC = "-", propID_PROC = (long)r[1], propNAME_EVENT = "-", propID_EVENT = (long)r[2],
+                    propH_KOD = (int)r[0], propINT_TIME = (int)r[3], propKIND_EVENT = (string)r[4] }));
+            return new[] { a, m, p, c, e[0], e[7] };
+        }
+
+        [Fact]
+        public void ChainOfRunIsListedWithItsSubprocessExpanded()
+        {
+            string key = SimulationTests.NewKey();
+            long[] r = SubprocessChainRun(key);
+            long a = r[0], m = r[1], p = r[2], c = r[3], start = r[4], fin = r[5];
+            // the processes of the main plan on the way to the end event: M stands for its sub-process
+            Assert.Equal(a + "=" + m + "=" + c, Cl_MODEL_GRAF_CHAIN_DOP.FIND_PROC_FOR_TOKEN_FINISH_EVENT_NEW(Cs, key, fin));
+            Assert.Equal(a + "=" + c, Cl_MODEL_GRAF_CHAIN_DOP.FIND_PROC_FOR_TOKEN_FINISH_EVENT(Cs, key, new List<string> { c.ToString(), p.ToString(), a.ToString() }, fin));
+            Assert.Equal(a + "=" + p + "=" + c, Cl_MODEL_GRAF_CHAIN_DOP.GET_FULL_ROLL_PROC_CHAIN_NEW(Cs, key, a, start, fin));
+            // the processes that one token went through, the sub-process's procedure among them
+            Assert.Equal(a + "=" + m + "=" + p + "=" + c, Cl_MODEL_GRAF_CHAIN_DOP.SELECT_LIST_EVENT_PROC_BY_TOKEN_DOP(Cs, key, start, fin, 1));
+            Assert.Equal(a.ToString(), Cl_MODEL_GRAF_CHAIN_DOP.SELECT_LIST_EVENT_PROC_BY_TOKEN_DOP(Cs, key, start, fin, 2));
+
+            // an end event that no token reached: no process, and the chain cannot be found on the graph
+            Assert.Equal("0", Cl_MODEL_GRAF_CHAIN_DOP.FIND_PROC_FOR_TOKEN_FINISH_EVENT_NEW(Cs, key, start));
+            Assert.Equal("0", Cl_MODEL_GRAF_CHAIN_DOP.FIND_PROC_FOR_TOKEN_FINISH_EVENT(Cs, key, new List<string> { a.ToString() }, start));
+            Assert.StartsWith("GET_FULL_ROLL_PROC_CHAIN_NEW: 1 error", Assert.Throws<ApplicationException>(() =>
+                Cl_MODEL_GRAF_CHAIN_DOP.GET_FULL_ROLL_PROC_CHAIN_NEW(Cs, key, a, start, start)).Message);
+        }
     }
 }
