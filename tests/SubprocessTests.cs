@@ -190,6 +190,34 @@ namespace Tests
         }
 
         [Fact]
+        public void BlocksOfSubprocessProcedureAreSavedFromEditorAndGoWithTheSubprocess()
+        {
+            long sub = NewSubprocess("Монтаж " + NewId());
+            long bp = NewSubProc(sub, "Установка", NewPost("Монтажник"));
+            long start = AddSubBo(bp, 4, "Вызов"), work = AddSubBo(bp, 1, "Крепёж");
+            AddSubBo(bp, 6, "Готово");
+            SimulationTests.Operation(work, "Крепёж", 120);
+            Assert.Equal("120-120", ReadBD.TAKE_ATTRIB_BO_TIME(Cs, work, 1));
+
+            // the editor's string (after its 9-character head): the blocks anew, without their attributes
+            Assert.Equal(0, Cl_SUBPROCESS.PROC_INSERT_BO_FOR_SUB_PROCESS(Cs, bp, "Сохранить4=Вызов=" + start + "=10=20=0*1= Монтаж =" + work + "=55.5=66=1"));
+            Assert.Equal(start + ":Вызов:4:10:20:0#" + work + ":Монтаж:1:56:66:1", Cl_SUBPROCESS.GetDataProcedureSubprocess(Cs, bp));
+            Assert.Equal("0-0", ReadBD.TAKE_ATTRIB_BO_TIME(Cs, work, 1));
+            // the blocks that the editor no longer shows go
+            Assert.Equal(0, Cl_SUBPROCESS.PROC_DELETE_NOT_ACTIV_BO_FOR_SUBPROCESS(Cs, bp, "1>Монтажid" + work + "l56t66s_y1"));
+            Assert.Equal(work + ":Монтаж:1:56:66:1", Cl_SUBPROCESS.GetDataProcedureSubprocess(Cs, bp));
+            Assert.StartsWith("PROC_UPDATA_BO: 1 error", Assert.Throws<ApplicationException>(() =>
+                Cl_SUBPROCESS.PROC_INSERT_BO_FOR_SUB_PROCESS(Cs, bp, "4=Вызов")).Message);
+
+            // the sub-process goes with its procedure, the procedure's blocks and their attributes
+            SimulationTests.Operation(work, "Монтаж", 90);
+            Cl_SUBPROCESS.DELETE_SUBPROCESS_FOR_ID(Cs, sub);
+            Assert.Equal("", Cl_SUBPROCESS.GetDataProcedureSubprocess(Cs, bp));
+            Assert.Equal("0-0", ReadBD.TAKE_ATTRIB_BO_TIME(Cs, work, 1));
+            Assert.Single(Cl_SUBPROCESS.GET_LIST_BP_FOR_SUBPROCESS(Cs, sub));
+        }
+
+        [Fact]
         public void ConnectorsOfSubprocessProcedureAreSavedReadAndDeleted()
         {
             long bp = NewSubProc(NewSubprocess("Доставка " + NewId()), "Маршрут", NewPost("Водитель"));
