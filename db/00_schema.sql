@@ -426,6 +426,8 @@ create table dbo.t_version (
     name_version varchar(50) not null,
     date_version timestamp not null default localtimestamp
 );
+-- the version of this database as it is installed
+insert into dbo.t_version (name_version) values ('АСБМ 1.0');
 
 -- ===== Area A: MelvaLix =====
 -- The object store keeps three XML plans in dbo.t_plan under code 1: kind_plan 'CLASS' (root vclasses: classes with

@@ -16,6 +16,7 @@ namespace Example
                 return 2;
             }
 
+            Console.WriteLine("Version of the database: " + Cl_OBMEN_DAY.GetNameVERSION(cs));
             Console.WriteLine("MelvaLix new identifier: " + MelvaLix.ExchangeBD.GetIdentifier(cs));
             long idObject = (long)Cl_CommonFunc.GetIdentifier(cs);
             Console.WriteLine("GaldaZa new identifier: " + idObject);
