@@ -151,6 +151,47 @@ namespace Tests
             Assert.Equal(TimeLine(m[0], 40, 1, 0, 80, 1, 1, 110, 0, 1, 110, 1, 0, 180, 0, 0), CL_GRAPH_PROC.GET_MODELING_TIME_LINE(Cs, key));
         }
 
+        // A run through a sub-process: the reception ("Заказ" -> 60 s -> "Сборка") starts the release, which calls
+        // sub-process S ("S<->Сборка"); S's procedure (own post: 40 s, its "Готово" 5 s later) leaves S at the release's
+        // exit "Готово<->Выпуск", which starts the shipping (20 s). Orders at 30 and 60: the second waits for the
+        // reception until 90; S's procedure ends 135 and 195, the shipping 155 and 215.
+        [Fact]
+        public void RunGoesThroughSubprocessOfItsProcess()
+        {
+            string t = " " + NewId(), s = "Сборочный цех" + t;
+            long[] a = StatisticsTests.Step("Приёмщик" + t, "Приёмка" + t, "Заказ" + t, "Приёмка", 60, "Сборка" + t, 0);
+            long sub = NewId(), p = NewId(), m = NewProc("Выпуск изделия" + t, a[0]);
+            Assert.Equal(0, Cl_SUBPROCESS.INSERT_SUBPROCESS(Cs, sub, s));
+            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, new clPROCEDURE { propID_BP = p, propNAME_BP = "Сборка", propFULL_NAME_BP = "Сборка",
+                propPRIORITY = 1, propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = NewPost("Сборщик" + t, 1) }, sub));
+            int[] kinds = { 4, 1, 6 };
+            string[] names = { "Заявка" + t, "Сборка", "Готово" + t };
+            long[] e = kinds.Select(k => NewId()).ToArray();
+            for (int i = 0; i < 3; i++)
+                Assert.Equal(0, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, new clOPERATION { propID_BO = e[i], propFK_ID_BP = p, propNAME_BO = names[i],
+                    propKOD_TYPE_BO = kinds[i], propPOS_LEFT = 10, propPOS_TOP = 20, propDATE_CREATE = DateTime.Now }));
+            Assert.Equal(0, Cl_SUBPROCESS.INSERT_CONNECT_PROC_FOR_SUB_PROCESS(Cs, p, NewId() + ":1:" + e[0] + ":" + e[1] + ":0:*" + NewId() + ":1:" + e[1] + ":" + e[2] + ":0:"));
+            Operation(e[1], "Сборка", 40);
+            OutputDelay(e[2], names[2], 5, 5);
+            Cl_SUBPROCESS_DOP.CREATE_START_FIN_EVENT(Cs, Cl_SUBPROCESS_DOP.MAKE_XML_PLAN_FOR_SUBPRCESS(Cs, sub, p), sub);
+            AddBo(m, 11, s + "<->Сборка" + t);
+            AddBo(m, 12, "Готово" + t + "<->Выпуск" + t);
+            long c = StatisticsTests.Step("Экспедитор" + t, "Отгрузка" + t, "Выпуск" + t, "Отгрузка", 20, "Отгружено" + t, 0)[1];
+            // entries into S (kind 11) and the ends of the procedures: time, token, process
+            Func<string, string> steps = key => (string)Db.Scalar("SELECT STRING_AGG(KIND_EVENT || '@' || INT_TIME || '@' || H_KOD || '@' || ID_PROC, ' ' " +
+                "ORDER BY ID_AUX) FROM T_MODELING_DATA WHERE DATE_TIME = @k AND KIND_EVENT IN ('11', '6')", "@k", key);
+            string expected = string.Join(" ", "6@90@1@" + a[1], "11@90@1@" + m, "6@135@1@" + p, "6@150@2@" + a[1], "11@150@2@" + m,
+                "6@155@1@" + c, "6@195@2@" + p, "6@215@2@" + c);
+
+            string run = NewKey();
+            Assert.Equal("ok", CL_NEW_MODELING_RUN.ModelingRun(Cs, run, a[2], 1000, 2, 30, 2, 1, "0", 1));
+            Assert.Equal(expected, steps(run));
+            // the site's run is keyed by the second it starts in
+            System.Threading.Thread.Sleep(1000);
+            Assert.Equal("ok", Cl_MODEL_WITH_SUBPROCESS.RunModelSite(Cs, a[1], a[2], 0, 0, 1000, "", 2, 30, 2, 1, "0", 1));
+            Assert.Equal(expected, steps((string)Db.Scalar("SELECT DATE_TIME FROM T_MODELING_HEAD WHERE ID_START_EVENT_TOTAL_PROCESS = @e", "@e", a[2])));
+        }
+
         // a bunker process that collects orders and the process that ships the batch it lets go
         private const string BunkerGraph =
             "<vroot><layer id='1'><proc Name='Накопление' id='501' Role='Склад' idRole='601' type='2'/>" +

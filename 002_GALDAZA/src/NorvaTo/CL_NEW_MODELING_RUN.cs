@@ -459,6 +459,9 @@ namespace GaldaZa
                         graph_3.Id_Subprocess = Id_Subprocess_123;
                         graph_3.XML_GRAPH = xml_for_proc_123;
                         SPISOK_SUBPROCESS.Add(graph_3);
+                        List<VxodEvent> Spisok_VixodEvent_SP = new List<VxodEvent>();
+                        Cl_MODEL_CHANGE_LIST my_3 = new Cl_MODEL_CHANGE_LIST();
+                        my_3.ChangeWorkList(connectionString, Id_Subprocess_123, ref Spisok_VixodEvent_SP, ref Spisok_VxodEvent, ref SPISOK_CENTER, ref SPISOK_PROC_CENTER);
                         total_time_1 = 48;
                         Int64 id_Event_for_start = Cl_SUBPROCESS_DOP.GET_ID_START_EVENT_FOR_SUBPROCESS(connectionString, Id_Subprocess_123);
                         String sID_START_EVENT_FOR_SUBPROCESS = Convert.ToString(id_Event_for_start);
@@ -601,7 +604,7 @@ namespace GaldaZa
 
                             total_time_1 = 70;
                             total_time_1 = 71;
-                            var OutEvent_2 = xelement_main.Descendants("proc").Where(elemb => (string)elemb.Attribute("id") == Convert.ToString(vibProc_for_Event)).First();
+                            var OutEvent_2 = XElement.Parse(SPISOK_SUBPROCESS.First(graph_cur => graph_cur.Id_Invoke_Subprocess == vib_label_subprocess).XML_GRAPH).Descendants("proc").Where(elemb => (string)elemb.Attribute("id") == Convert.ToString(vibProc_for_Event)).First();
                             String idR_3 = OutEvent_2.Attribute("idRole").Value;
                             String NameRole_4 = OutEvent_2.Attribute("Role").Value;
                             String NameProc_4 = OutEvent_2.Attribute("Name").Value;

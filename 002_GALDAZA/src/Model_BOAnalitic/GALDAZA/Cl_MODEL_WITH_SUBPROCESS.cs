@@ -482,6 +482,9 @@ namespace GaldaZa
                         new_element_sp.XML_GRAPH = current_XML_graf_sub;
 
                         List_CL_GRAF_SUBPROCESS_DIN.Add(new_element_sp);
+                        List<VxodEvent> LIST_VIXOD_EVENT_SP = new List<VxodEvent>();
+                        Cl_MODEL_CHANGE_LIST elChangeSP = new Cl_MODEL_CHANGE_LIST();
+                        elChangeSP.ChangeWorkList(connectionString, IdCurrentProc_from_event, ref LIST_VIXOD_EVENT_SP, ref LIST_VXOD_EVENT, ref spCenter, ref List_ROLE_PROC);
 
                         ipassage = 48;
                         long ID_START_EVENT_FOR_SUBPROCESS = Cl_SUBPROCESS_DOP.GET_ID_START_EVENT_FOR_SUBPROCESS(connectionString, IdCurrentProc_from_event);
@@ -633,7 +636,7 @@ namespace GaldaZa
                             ipassage = 70;
 
                             ipassage = 71;
-                            IEnumerable<XElement> find_node_proc = root_proc_to_event.Descendants("proc").Where(elemb => (string)elemb.Attribute("id") == Convert.ToString(vibProc_for_Event));
+                            IEnumerable<XElement> find_node_proc = XElement.Parse(List_CL_GRAF_SUBPROCESS_DIN.First(graf_cur => graf_cur.Id_Invoke_Subprocess == vib_label_subprocess).XML_GRAPH).Descendants("proc").Where(elemb => (string)elemb.Attribute("id") == Convert.ToString(vibProc_for_Event));
                             XElement find_node_used_proc = find_node_proc.First();
                             string currIdRoll_for_bunkerw = find_node_used_proc.Attribute("idRole").Value;
                             string currNameRoll_for_bunkerw = find_node_used_proc.Attribute("Role").Value;
