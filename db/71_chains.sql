@@ -135,17 +135,32 @@ language sql stable as $$
 $$;
 
 -- DOC_MODEL_ZAGRUZKA_ROLE_CHAIN_BEST: the roles that worked for the tokens which reached the end event (on their way
--- there), in the order they first worked, with the post's name, its kind of pay (t_post.salary_type), the workplaces
--- of its centre in the run and the seconds they worked for those tokens within the static regime [START, FINISH]
+-- there: in the processes of the run's plan that lead to the end event, and in the procedures of the sub-processes that
+-- those call; a token that forks also works in processes that lead elsewhere), in the order they first worked, with the
+-- post's name, its kind of pay (t_post.salary_type), the workplaces of its centre in the run and the seconds they
+-- worked for those tokens within the static regime [START, FINISH]
 create function dbo.doc_model_zagruzka_role_chain_best(parid_run varchar, parpoint_start_static_mode bigint,
     parpoint_finish_static_mode bigint, parid_event_finish bigint)
 returns table (id_role bigint, position_name text, salary_type integer, count_vacancy integer, count_roll integer)
 language sql stable as $$
+    with recursive
+    ev as (select * from dbo.f_run_plan_event(parid_run)),
+    lead_to (id_proc) as (
+        select e.id_proc from ev e where e.type_event = 'out' and e.id_event = parid_event_finish
+        union
+        select o.id_proc from lead_to l join ev i on i.id_proc = l.id_proc and i.type_event = 'in'
+        join ev o on o.type_event = 'out' and o.h_kod = i.h_kod),
+    way (id_proc) as (
+        select l.id_proc from lead_to l
+        union
+        select p.id_bp from way c join dbo.t_subprocess s on s.name_sub_process = dbo.f_subprocess_called(c.id_proc)
+        join dbo.t_bp p on p.fk_id_sub_process = s.id_sub_process)
     select w.id_role, coalesce(r.name_post, m.short_name_post)::text, r.salary_type,
            dbo.f_chain_vacancy(parid_run, w.id_role),
            sum(dbo.f_chain_overlap(w.time_start, w.time_end, parpoint_start_static_mode, parpoint_finish_static_mode))::integer
     from dbo.f_chain_token(parid_run, null, parid_event_finish) t
     join dbo.f_chain_work(parid_run) w on w.h_kod = t.h_kod and w.time_end <= t.time_out
+        and w.id_proc in (select y.id_proc from way y)
     left join dbo.t_post r on r.id_post = w.id_role
     left join dbo.t_modeling_post m on m.date_time = parid_run and m.fk_id_post = w.id_role
     group by w.id_role, r.name_post, m.short_name_post, r.salary_type

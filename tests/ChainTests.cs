@@ -130,6 +130,31 @@ namespace Tests
                 Cl_MODEL_GRAF_CHAIN.CHAIN_MAKE_TABLE_LABOR_COST_MINUS_FACTOR(Cs, c.Key, c.Packed, roles, 0, 0, 7200));
         }
 
+        // A chain of hours (the chain above takes seconds, which its hours round away): orders every hour from 1 h on (four);
+        // the checker (one workplace) checks one 30 min, the packer (two workplaces) packs it 30 min more. The first order
+        // is packed at 2 h, the last comes at 4 h: 2 h of static regime, four runs of the chain.
+        [Fact]
+        public void LabourCostOfChainFromItsStaticRegimeAndRuns()
+        {
+            string tag = NewId().ToString();
+            long[] a = StatisticsTests.Step("Контролёр " + tag, "Контроль " + tag, "Партия " + tag, "Проверка", 1800, "Проверено " + tag, 0);
+            long post = SimulationTests.NewPost("Упаковщик " + tag, 2), b = SimulationTests.NewProc("Упаковка " + tag, post);
+            long input = SimulationTests.AddBo(b, 4, "Проверено " + tag), pack = SimulationTests.AddBo(b, 1, "Упаковка"),
+                 packed = SimulationTests.AddBo(b, 6, "Упаковано " + tag);
+            SimulationTests.Connect(b, new[] { input, pack, 0L }, new[] { pack, packed, 0L });
+            SimulationTests.Operation(pack, "Упаковка партии", 1800);
+            Db.Scalar("UPDATE T_POST SET PAY_FROM_POSITION = 8200, PAY_FROM_POSITION_UP = 16400 WHERE ID_POST = @p", "@p", a[0]);
+            Db.Scalar("UPDATE T_POST SET PAY_FROM_POSITION = 16400, PAY_FROM_POSITION_UP = 32800 WHERE ID_POST = @p", "@p", post);
+            string key = SimulationTests.NewKey();
+            Assert.Equal("ok", CL_NEW_MODELING_RUN.ModelingRun(Cs, key, a[2], 100000, 2, 3600, 4, 1, "0", 1));
+
+            // a quarter of the 2 h for each workplace: the checker 0.5 h at 75 an hour, the packer 2 x 0.5 h at 150; a role
+            // of two processes of the list once
+            Assert.Equal(new[] { "1=Контролёр " + tag + "=1=" + N(0.5) + "=" + N(37.5), "2=Упаковщик " + tag + "=2=1=150",
+                "2=Итого:=3=" + N(1.5) + "=" + N(187.5) },
+                Cl_MODEL_GRAF_CHAIN.CHAIN_MAKE_TABLE_LABOR_COST_MINUS_FACTOR_OLD(Cs, key, a[2], packed, a[1] + "=" + b + "=" + a[1]));
+        }
+
         [Fact]
         public void FinishedEventsAreCounted()
         {

@@ -265,6 +265,41 @@ namespace Tests
             Assert.Empty(Cl_REPORT_AUX_PERF.UNITED_LIST_ZAGRUZKA_NOT_BASIC_CHAIN_FOR_FINISH_EVENT(Cs, key, 0, 0, a[4], "280"));
         }
 
+        // the same model: the control (time pay 8200-16400), the packing (piece pay 16400-32800) and the weighing (time pay
+        // 8200-16400); 3 batches: the control works 30..240, the packing 100..125, 170..195, 240..265, the weighing 100..140,
+        // 170..210, 240..280
+        [Fact]
+        public void RoleLoadAndLabourCostOfModelForOneFinishEvent()
+        {
+            string tag = NewId().ToString(), a0 = "=Контролёр " + tag, b0 = "=Упаковщик " + tag, w0 = "=Весовщик " + tag;
+            long[] a = SimulationTests.Model(tag);
+            long[] b = Step("Упаковщик " + tag, "Упаковка " + tag, "Проверено " + tag, "Упаковка", 20, "Упаковано " + tag, 5);
+            long[] w = Step("Весовщик " + tag, "Взвешивание " + tag, "Проверено " + tag, "Взвешивание", 40, "Взвешено " + tag, 0);
+            // no job writes the pay of a post or its kind
+            Action<long, int> pay = (post, kind) => Db.Scalar("UPDATE T_POST SET PAY_FROM_POSITION = 8200 * @t, " +
+                "PAY_FROM_POSITION_UP = 16400 * @t, SALARY_TYPE = @t WHERE ID_POST = @p", "@t", kind, "@p", post);
+            pay(a[0], 1);
+            pay(b[0], 2);
+            pay(w[0], 1);
+            string key = Run(a, 3);
+
+            // the packing's chain in the static regime 100..200: the control works 70 + 30 s of it, the packing 25 + 25 s; the
+            // weighing serves its own finish event alone: the load of the whole run, 3 x 40 s of 280 s
+            List<string> loads = Cl_REPORT_AUX_PERF.UNITED_LIST_ZAGRUZKA_ALL_CHAIN_FOR_MAKE_TABLE(Cs, key, 100, 200, b[4], "280");
+            Assert.Equal(new[] { "1=" + a[0] + a0 + "=1=1=1", "2=" + b[0] + b0 + "=2=1=" + Convert.ToString(0.5),
+                "3=" + w[0] + w0 + "=1=1=" + string.Format("{0:0.######}", 120.0 / 280) }, loads);
+            Assert.Equal(new[] { w[0] }, Cl_REPORT_AUX_PERF_DOP.LIST_ROLE_ONLY_SIDE_CHAIN(Cs, key, 100, 200, b[4], "280"));
+            Assert.Equal(new[] { b[0] }, Cl_REPORT_AUX_PERF_DOP.LIST_ROLE_ONLY_SIDE_CHAIN(Cs, key, 100, 200, w[4], "280"));
+
+            // the chain takes 2 h: the control 2 h at 75 an hour, the packing 2 h x its load 0.5 at 150; the weighing the
+            // run's 280 s at 75
+            double weighing = Math.Round(280.0 / 3600, 6);
+            Assert.Equal(new[] { "1" + a0 + "=Повременная=1=2=150", "2" + b0 + "=Сдельная=1=1=150",
+                "3" + w0 + "=Повременная=1=" + Convert.ToString(weighing) + "=" + Convert.ToString(Math.Round(weighing * 75, 6)),
+                "-=Итого:=-=3=" + Convert.ToString(3 + weighing) + "=" + Convert.ToString(300 + Math.Round(weighing * 75, 6)) },
+                Cl_REPORT_AUX_PERF_DOP.CHAIN_MAKE_TABLE_LABOR_COST_ALL_CHAIN(Cs, key, b[4], loads, 100, 200, 7200, "280"));
+        }
+
         [Fact]
         public void SumsOfSampledParametersAndResourcesArePerToken()
         {
