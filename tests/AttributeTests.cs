@@ -3,6 +3,7 @@ using System.Linq;
 using System.Xml.Linq;
 using GaldaZa;
 using Xunit;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -12,42 +13,17 @@ namespace Tests
     {
         private static readonly string Cs = Db.ConnectionString;
 
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
-
         // a process of a new post, written through the library's write jobs
         private static long NewProcess()
         {
-            long post = NewId(), process = NewId();
-            Assert.Equal(0, WriteBD.INSERT_POST(Cs, new CL_POST { propID_POST = post, propKOD_POST = "07",
-                propNAME_POST = "Диспетчер", propSHORT_NAME_POST = "Дисп.", propDATE_CREATE = DateTime.Today, propNUMBER_VACANCY = 1 }));
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = process, propNAME_BP = "Приём заявки",
-                propFULL_NAME_BP = "Приём и разбор заявки", propPRIORITY = 1, propDATE_CREATE = DateTime.Today,
-                propDESCRIPTION = "Заявки клиентов", propFK_ID_POST = post, propTYPE_BP = 0 }));
-            return process;
-        }
-
-        private static long NewBlock(long process, string name, int kind)
-        {
-            long block = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BO(Cs, new clOPERATION { propID_BO = block, propFK_ID_BP = process,
-                propNAME_BO = name, propKOD_TYPE_BO = kind, propPOS_LEFT = 10, propPOS_TOP = 20, propSYGN_Y = 1,
-                propDATE_CREATE = DateTime.Today }));
-            return block;
-        }
-
-        private static TimeSpan Min(int minutes)
-        {
-            return TimeSpan.FromMinutes(minutes);
+            return NewProc("Приём заявки", NewPost("Диспетчер"));
         }
 
         [Fact]
         public void OperationAndBunkerAttributesAreWrittenAndReadBack()
         {
             long process = NewProcess();
-            long operation = NewBlock(process, "Операция", 1), bunker = NewBlock(process, "Бункер", 9);
+            long operation = AddBo(process, 1, "Операция"), bunker = AddBo(process, 9, "Бункер");
 
             var bo = new CL_ATTR_BO { propID_BO = operation, propNAME_BO = "Проверить заявку", propSHORT_NAME_BO = "Проверка",
                 propKOD_BO = "OP1", propNUMBER_OPERATION = 3, propDESCRIPTION = "Сверка с договором",
@@ -80,7 +56,7 @@ namespace Tests
         public void OperationIsLinkedToObjectsItWorksOn()
         {
             long process = NewProcess();
-            long operation = NewBlock(process, "Сборка", 1);
+            long operation = AddBo(process, 1, "Сборка");
             long input = NewId(), output = NewId(), norm = NewId(), tool = NewId();
 
             // a link before any attribute: the operation reads with empty attributes
@@ -109,9 +85,9 @@ namespace Tests
         public void EventSubprocessAndSyncAttributesAreWrittenAndReadBack()
         {
             long process = NewProcess();
-            long input = NewBlock(process, "Вход", 4), sub = NewBlock(process, "Подпроцесс", 10),
-                 subIn = NewBlock(process, "Вход подпроцесса", 11), subOut = NewBlock(process, "Выход подпроцесса", 12),
-                 sync = NewBlock(process, "Синхронизатор", 13);
+            long input = AddBo(process, 4, "Вход"), sub = AddBo(process, 10, "Подпроцесс"),
+                 subIn = AddBo(process, 11, "Вход подпроцесса"), subOut = AddBo(process, 12, "Выход подпроцесса"),
+                 sync = AddBo(process, 13, "Синхронизатор");
 
             Func<long, string, CL_ATTR_EVENT_INPUT> attr = (id, name) => new CL_ATTR_EVENT_INPUT { propID_BO = id,
                 propNAME_BO = name, propSHORT_NAME_BO = name.Substring(0, 3), propKOD_BO = "E" + name.Length,
@@ -140,8 +116,8 @@ namespace Tests
         public void EventAttributesByKindAreWrittenAndReadBack()
         {
             long process = NewProcess();
-            long middle = NewBlock(process, "Промежуточное", 8), output = NewBlock(process, "Выход", 6),
-                 timed = NewBlock(process, "Вход по времени", 5), outTime = NewBlock(process, "Выход по времени", 7);
+            long middle = AddBo(process, 8, "Промежуточное"), output = AddBo(process, 6, "Выход"),
+                 timed = AddBo(process, 5, "Вход по времени"), outTime = AddBo(process, 7, "Выход по времени");
             var term = new DateTime(2025, 3, 5, 14, 30, 0);
 
             Assert.Equal(0, WriteBD.UPDATE_TATTRIB_EVENT_MIDDLE(Cs, new CL_ATTR_EVENT_MIDDLE { propID_BO = middle,
@@ -180,8 +156,8 @@ namespace Tests
         public void DecisionLoopQueueAndZeroBlockAttributesAreWrittenAndReadBack()
         {
             long process = NewProcess();
-            long decision = NewBlock(process, "Условие", 2), loop = NewBlock(process, "Цикл", 14),
-                 queue = NewBlock(process, "Очередь", 17), zero = NewBlock(process, "Нуль", 16), role = NewId();
+            long decision = AddBo(process, 2, "Условие"), loop = AddBo(process, 14, "Цикл"),
+                 queue = AddBo(process, 17, "Очередь"), zero = AddBo(process, 16, "Нуль"), role = NewId();
 
             Assert.Equal(0, WriteBD.UPDATE_TATTRIB_IF(Cs, new CL_ATTR_IF { propID_BO = decision, propNAME_BO = "Заявка полная?",
                 propSHORT_NAME_BO = "Полная?", propKOD_BO = "IF1", propNUMBER_OPERATION = 5, propDESCRIPTION = "Все поля",
@@ -217,8 +193,8 @@ namespace Tests
         public void DayAttributesAreWrittenAndReadOnBothScales()
         {
             long process = NewProcess();
-            long operation = NewBlock(process, "Поставка", 1), decision = NewBlock(process, "Принять?", 3),
-                 bunker = NewBlock(process, "Склад", 9), output = NewBlock(process, "Доставлено", 6), outTime = NewBlock(process, "К сроку", 7);
+            long operation = AddBo(process, 1, "Поставка"), decision = AddBo(process, 3, "Принять?"),
+                 bunker = AddBo(process, 9, "Склад"), output = AddBo(process, 6, "Доставлено"), outTime = AddBo(process, 7, "К сроку");
             TimeSpan twoDays = new TimeSpan(2, 3, 0, 0), day = TimeSpan.FromDays(1);
             var term = new DateTime(2025, 4, 1, 9, 0, 0);
 
@@ -313,7 +289,7 @@ namespace Tests
         public void BlockIsRenamedAndItsAttributesDropped()
         {
             long process = NewProcess();
-            long operation = NewBlock(process, "Звонок", 1);
+            long operation = AddBo(process, 1, "Звонок");
             Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BO(Cs, new CL_ATTR_BO { propID_BO = operation, propNAME_BO = "Звонок",
                 propSHORT_NAME_BO = "Зв", propKOD_BO = "C1", propNUMBER_OPERATION = 1, propDESCRIPTION = "Клиенту",
                 propMIN_TIME = Min(1), propMAX_TIME = Min(3) }));

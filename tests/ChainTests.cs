@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GaldaZa;
 using Xunit;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -11,11 +12,6 @@ namespace Tests
     public class ChainTests
     {
         private static readonly string Cs = Db.ConnectionString;
-
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
 
         // A chain of two processes, batches 30 s apart from 30 s on: the checker (one workplace, pay 8200-16400) checks a
         // batch 60 s and passes it on 10 s later ("Проверено"), which starts the packer's process (two workplaces, piece
@@ -31,14 +27,9 @@ namespace Tests
         {
             string tag = NewId().ToString();
             long[] m = SimulationTests.Model(tag);
-            var c = new Chain { Tag = tag, PostA = m[0], A = m[1], Start = m[2], Checked = m[4] };
-            c.PostB = SimulationTests.NewPost("Упаковщик " + tag, 2);
-            c.B = SimulationTests.NewProc("Упаковка " + tag, c.PostB);
-            c.Input = SimulationTests.AddBo(c.B, 4, "Проверено " + tag);
-            long pack = SimulationTests.AddBo(c.B, 1, "Упаковка");
-            c.Packed = SimulationTests.AddBo(c.B, 6, "Упаковано " + tag);
-            SimulationTests.Connect(c.B, new[] { c.Input, pack, 0L }, new[] { pack, c.Packed, 0L });
-            SimulationTests.Operation(pack, "Упаковка партии", 40);
+            long[] p = Packing(tag, 40);
+            var c = new Chain { Tag = tag, PostA = m[0], A = m[1], Start = m[2], Checked = m[4],
+                PostB = p[0], B = p[1], Input = p[2], Packed = p[4] };
             SimulationTests.OutputDelay(c.Packed, "Упаковано " + tag, 10, 10);
             // no job writes the pay of a post or its kind
             Db.Scalar("UPDATE T_POST SET PAY_FROM_POSITION = 8200, PAY_FROM_POSITION_UP = 16400 WHERE ID_POST = @p", "@p", c.PostA);
@@ -46,6 +37,17 @@ namespace Tests
             c.Key = SimulationTests.NewKey();
             Assert.Equal("ok", CL_NEW_MODELING_RUN.ModelingRun(Cs, c.Key, c.Start, 1000, 2, 30, batches, 1, "0", 1));
             return c;
+        }
+
+        // the packer's process (two workplaces): "Проверено" -> packing -> "Упаковано"; the ids of the post, the process,
+        // the input event, the operation and the output event
+        private static long[] Packing(string tag, int seconds)
+        {
+            long post = NewPost("Упаковщик " + tag, 2), bp = NewProc("Упаковка " + tag, post);
+            long input = AddBo(bp, 4, "Проверено " + tag), pack = AddBo(bp, 1, "Упаковка"), packed = AddBo(bp, 6, "Упаковано " + tag);
+            Connect(bp, new[] { input, pack, 0L }, new[] { pack, packed, 0L });
+            SimulationTests.Operation(pack, "Упаковка партии", seconds);
+            return new[] { post, bp, input, pack, packed };
         }
 
         private static string N(double value)
@@ -138,13 +140,9 @@ namespace Tests
         {
             string tag = NewId().ToString();
             long[] a = StatisticsTests.Step("Контролёр " + tag, "Контроль " + tag, "Партия " + tag, "Проверка", 1800, "Проверено " + tag, 0);
-            long post = SimulationTests.NewPost("Упаковщик " + tag, 2), b = SimulationTests.NewProc("Упаковка " + tag, post);
-            long input = SimulationTests.AddBo(b, 4, "Проверено " + tag), pack = SimulationTests.AddBo(b, 1, "Упаковка"),
-                 packed = SimulationTests.AddBo(b, 6, "Упаковано " + tag);
-            SimulationTests.Connect(b, new[] { input, pack, 0L }, new[] { pack, packed, 0L });
-            SimulationTests.Operation(pack, "Упаковка партии", 1800);
+            long[] b = Packing(tag, 1800);
             Db.Scalar("UPDATE T_POST SET PAY_FROM_POSITION = 8200, PAY_FROM_POSITION_UP = 16400 WHERE ID_POST = @p", "@p", a[0]);
-            Db.Scalar("UPDATE T_POST SET PAY_FROM_POSITION = 16400, PAY_FROM_POSITION_UP = 32800 WHERE ID_POST = @p", "@p", post);
+            Db.Scalar("UPDATE T_POST SET PAY_FROM_POSITION = 16400, PAY_FROM_POSITION_UP = 32800 WHERE ID_POST = @p", "@p", b[0]);
             string key = SimulationTests.NewKey();
             Assert.Equal("ok", CL_NEW_MODELING_RUN.ModelingRun(Cs, key, a[2], 100000, 2, 3600, 4, 1, "0", 1));
 
@@ -152,7 +150,7 @@ namespace Tests
             // of two processes of the list once
             Assert.Equal(new[] { "1=Контролёр " + tag + "=1=" + N(0.5) + "=" + N(37.5), "2=Упаковщик " + tag + "=2=1=150",
                 "2=Итого:=3=" + N(1.5) + "=" + N(187.5) },
-                Cl_MODEL_GRAF_CHAIN.CHAIN_MAKE_TABLE_LABOR_COST_MINUS_FACTOR_OLD(Cs, key, a[2], packed, a[1] + "=" + b + "=" + a[1]));
+                Cl_MODEL_GRAF_CHAIN.CHAIN_MAKE_TABLE_LABOR_COST_MINUS_FACTOR_OLD(Cs, key, a[2], b[4], a[1] + "=" + b[1] + "=" + a[1]));
         }
 
         [Fact]
@@ -208,7 +206,7 @@ namespace Tests
         [Fact]
         public void ProcessWithoutPostHasNoRoleForChainTables()
         {
-            long bp = SimulationTests.NewProc("Без должности", NewId());
+            long bp = NewProc("Без должности", NewId());
             var ex = Assert.Throws<ApplicationException>(() => Cl_MODEL_GRAF_CHAIN.GET_NAME_VACANCY_ROLE_BY_ID_BP(Cs, bp));
             Assert.StartsWith("GetNameCurrentRole error. Процесса " + bp + " с должностью нет", ex.Message);
             ex = Assert.Throws<ApplicationException>(() => Cl_MODEL_GRAF_CHAIN.CHAIN_MAKE_TABLE_RESOURCE(Cs, "", 0, 0, bp.ToString()));

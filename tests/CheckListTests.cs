@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using GaldaZa;
-using MelvaLix;
 using Xunit;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -13,46 +13,12 @@ namespace Tests
     {
         private static readonly string Cs = Db.ConnectionString;
 
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
-
-        private static long NewPost(string name)
-        {
-            long post = NewId();
-            Assert.Equal(0, WriteBD.INSERT_POST(Cs, new CL_POST { propID_POST = post, propKOD_POST = "01", propNAME_POST = name,
-                propSHORT_NAME_POST = name, propDATE_CREATE = new DateTime(2024, 1, 9), propNUMBER_VACANCY = 2 }));
-            return post;
-        }
-
         // a person on the post who is a user (id_user = id_person); gives the user's id
         private static long NewUser(long post, string family, string login)
         {
             long person = NewId();
-            Assert.Equal(0, WriteBD.INSERT_PERSON(Cs, new CL_PERSON { propID_PERSON = person, propFAMILY = family,
-                propNAME_PERSON = "Иван", propPATRONYMIC = "Петрович", propDATE_BIRTH = new DateTime(1990, 5, 1),
-                propDOC_GIVE_DATE = new DateTime(2010, 5, 1), propDATE_CREATE = new DateTime(2024, 1, 9) }));
-            Assert.Equal(0, WriteBD.INSERT_EMPLOYEE(Cs, new CL_EMPLOYEE { propID_EMPLOYEE = NewId(), propFK_ID_POST = post,
-                propFK_ID_PERSON = person, propDATE_CREATE = new DateTime(2024, 1, 9) }));
-            Cl_RELATE_LOG_USER.Insert_LOG_USER(Cs, (ulong)person, login, "pw", 1, new DateTime(2030, 1, 1));
+            WriteUser(person, family, login, "pw", new DateTime(2030, 1, 1), post);
             return person;
-        }
-
-        private static long NewProcess(long post, string name, int priority)
-        {
-            long bp = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = bp, propNAME_BP = name, propFULL_NAME_BP = name,
-                propPRIORITY = priority, propDATE_CREATE = new DateTime(2024, 1, 9), propDESCRIPTION = "", propFK_ID_POST = post }));
-            return bp;
-        }
-
-        private static long NewBlock(long bp, string name, int kind)
-        {
-            long bo = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BO(Cs, new clOPERATION { propID_BO = bo, propFK_ID_BP = bp, propNAME_BO = name,
-                propKOD_TYPE_BO = kind, propDATE_CREATE = new DateTime(2024, 1, 9) }));
-            return bo;
         }
 
         private static List<Cl_Row_Event_Check_for_Table> Table1(long post)
@@ -69,11 +35,11 @@ namespace Tests
         public void EventsOfPostsProcessesAreListedForCheckList()
         {
             long post = NewPost("Бухгалтер");
-            long low = NewProcess(post, "Сверка", 1), high = NewProcess(post, "Платеж", 5);
-            long inLow = NewBlock(low, "Акт пришел", 4);
-            long inHigh = NewBlock(high, "Счет пришел", 5);
-            NewBlock(high, "Счет оплачен", 6);
-            NewBlock(high, "Проверить", 1);
+            long low = NewProc("Сверка", post, 1), high = NewProc("Платеж", post, 5);
+            long inLow = AddBo(low, 4, "Акт пришел");
+            long inHigh = AddBo(high, 5, "Счет пришел");
+            AddBo(high, 6, "Счет оплачен");
+            AddBo(high, 1, "Проверить");
 
             List<Cl_Row_Event_Check> rows = new Cl_Roll_Event_Check(Cs).ReadRollEvent_Check(post);
             Assert.Equal(new[] { inHigh, inLow }, rows.Select(r => r.propID_EVENT));
@@ -87,8 +53,8 @@ namespace Tests
         public void EventIsRegisteredInPostsListAndLeavesIt()
         {
             long post = NewPost("Кассир");
-            long bp = NewProcess(post, "Выдача", 3);
-            long input = NewBlock(bp, "Заявка", 4);
+            long bp = NewProc("Выдача", post, 3);
+            long input = AddBo(bp, 4, "Заявка");
 
             Assert.Equal(0, Obmen_Check_List.NEW_WRITE_TREG_EVENT(Cs, post.ToString(), bp.ToString(), input.ToString(), "T1"));
             Assert.Equal(0, Obmen_Check_List.INSERT_TREG_EVENT(Cs, post, 0, input, "T2", 1, 0, 1, 0));
@@ -109,9 +75,9 @@ namespace Tests
         public void RegisterRefusesWhatIsNoEventOfPost()
         {
             long post = NewPost("Кладовщик");
-            long bp = NewProcess(post, "Приемка", 0);
-            long operation = NewBlock(bp, "Разгрузить", 1);
-            long input = NewBlock(bp, "Машина пришла", 4);
+            long bp = NewProc("Приемка", post, 0);
+            long operation = AddBo(bp, 1, "Разгрузить");
+            long input = AddBo(bp, 4, "Машина пришла");
 
             Assert.Equal(1, Obmen_Check_List.INSERT_TREG_EVENT(Cs, post, 0, operation, "T", 1, 0, 1, 0));
             Assert.Equal(2, Obmen_Check_List.INSERT_TREG_EVENT(Cs, post + 1000000, 0, input, "T", 1, 0, 1, 0));
@@ -124,8 +90,8 @@ namespace Tests
         public void RegisterIsEmptied()
         {
             long post = NewPost("Охранник");
-            long bp = NewProcess(post, "Обход", 0);
-            long input = NewBlock(bp, "Смена", 4);
+            long bp = NewProc("Обход", post, 0);
+            long input = AddBo(bp, 4, "Смена");
             Assert.Equal(0, Obmen_Check_List.NEW_WRITE_TREG_EVENT(Cs, post.ToString(), bp.ToString(), input.ToString(), "T"));
 
             Obmen_Check_List.TRUNCATE_TREG_EVENT(Cs);
@@ -138,8 +104,8 @@ namespace Tests
         {
             long post = NewPost("Диспетчер");
             long user = NewUser(post, "Сидоров", "chk" + NewId());
-            long bp = NewProcess(post, "Вызов", 2);
-            long input = NewBlock(bp, "Звонок", 4);
+            long bp = NewProc("Вызов", post, 2);
+            long input = AddBo(bp, 4, "Звонок");
             Assert.Equal(0, Obmen_Check_List.INSERT_USER_STATE_FOR_CHECKLIST(Cs, user));
             Assert.Equal(0, Obmen_Check_List.NEW_WRITE_TREG_EVENT(Cs, post.ToString(), bp.ToString(), input.ToString(), "T7"));
             long aux = Table1(post).Single().propID_AUX;
@@ -173,8 +139,8 @@ namespace Tests
         {
             long post = NewPost("Курьер");
             long user = NewUser(post, "Орлов", "chk" + NewId());
-            long bp = NewProcess(post, "Доставка", 0);
-            long input = NewBlock(bp, "Посылка", 5);
+            long bp = NewProc("Доставка", post, 0);
+            long input = AddBo(bp, 5, "Посылка");
             Assert.Equal(0, Obmen_Check_List.INSERT_USER_STATE_FOR_CHECKLIST(Cs, user));
             Assert.Equal(0, Obmen_Check_List.INSERT_TREG_EVENT(Cs, post, user, input, "K9", 2, 0, 2, 0));
             long aux = Table2(post, user).Single().propID_AUX;
@@ -192,11 +158,11 @@ namespace Tests
         {
             string tag = NewId().ToString();
             long post1 = NewPost("Менеджер"), post2 = NewPost("Бухгалтерия " + tag);
-            long sale = NewProcess(post1, "Продажа", 0), pay = NewProcess(post2, "Оплата", 0);
-            long order = NewBlock(sale, "Заказ " + tag, 4);
-            long invoice = NewBlock(sale, "Счет " + tag, 6);
-            long invoiceIn = NewBlock(pay, "Счет " + tag, 5);
-            NewBlock(pay, "Оплачено " + tag, 7);
+            long sale = NewProc("Продажа", post1, 0), pay = NewProc("Оплата", post2, 0);
+            long order = AddBo(sale, 4, "Заказ " + tag);
+            long invoice = AddBo(sale, 6, "Счет " + tag);
+            long invoiceIn = AddBo(pay, 5, "Счет " + tag);
+            AddBo(pay, 7, "Оплачено " + tag);
 
             Assert.Equal("Заказ " + tag + ":" + order, Obmen_Check_List.StringListInputEventReg(Cs, sale.ToString()));
             // an output event with the post, process and input event that it launches; one that launches none

@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using GaldaZa;
 using MelvaLix;
 using Xunit;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -12,11 +13,6 @@ namespace Tests
     public class DatabaseTests
     {
         private static readonly string Cs = Db.ConnectionString;
-
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
 
         [Fact]
         public void EachCallGivesNewIdentifier()
@@ -76,9 +72,7 @@ namespace Tests
         [Fact]
         public void PayOfRoleComesAsMinEqualsMax()
         {
-            long post = NewId();
-            Assert.Equal(0, WriteBD.INSERT_POST(Cs, new CL_POST { propID_POST = post, propKOD_POST = "01", propNAME_POST = "Инженер",
-                propSHORT_NAME_POST = "Инж.", propDATE_CREATE = new DateTime(2024, 1, 9), propNUMBER_VACANCY = 2 }));
+            long post = NewPost("Инженер");
             Db.Scalar("UPDATE T_POST SET PAY_FROM_POSITION = @min, PAY_FROM_POSITION_UP = @max WHERE ID_POST = @id",
                 "@min", 25000.0, "@max", 40000.5, "@id", post);
 

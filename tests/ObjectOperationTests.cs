@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using GaldaZa;
 using Xunit;
 using WebTreeView = System.Web.UI.WebControls.TreeView;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -13,20 +14,10 @@ namespace Tests
     {
         private static readonly string Cs = Db.ConnectionString;
 
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
-
         // an operation: a block of kind 1 of a new process, written through WriteBD
         private static long NewOperation()
         {
-            long bp = NewId(), bo = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = bp, propNAME_BP = "Сборка",
-                propFULL_NAME_BP = "Сборка узла", propDESCRIPTION = "", propDATE_CREATE = new DateTime(2024, 3, 1) }));
-            Assert.Equal(0, WriteBD.INSERT_BO(Cs, new clOPERATION { propID_BO = bo, propFK_ID_BP = bp, propNAME_BO = "Сварка",
-                propKOD_TYPE_BO = 1, propPOS_LEFT = 10, propPOS_TOP = 20, propDATE_CREATE = new DateTime(2024, 3, 1) }));
-            return bo;
+            return AddBo(NewProc("Сборка", 0), 1, "Сварка");
         }
 
         private static XElement Node(string structure, long id)
@@ -38,11 +29,6 @@ namespace Tests
         private static long IdByName(List<Cl_RowNameId> roll, string name)
         {
             return roll.Single(r => r.propNameObj == name).propIdObj;
-        }
-
-        private static string F4(double value)
-        {
-            return string.Format("{0:f4}", value);
         }
 
         [Fact]

@@ -6,10 +6,10 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using GaldaZa;
-using Cl_RELATE_LOG_USER = MelvaLix.Cl_RELATE_LOG_USER;
 using Xunit;
 using WebTreeView = System.Web.UI.WebControls.TreeView;
 using WinTreeView = System.Windows.Forms.TreeView;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -18,58 +18,18 @@ namespace Tests
     {
         private static readonly string Cs = Db.ConnectionString;
 
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
-
-        private static long Post(string name, int status, int vacancies)
-        {
-            long id = NewId();
-            WriteBD.INSERT_POST(Cs, new CL_POST { propID_POST = id, propKOD_POST = "01", propNAME_POST = name,
-                propSHORT_NAME_POST = name, propDATE_CREATE = DateTime.Today, propNUMBER_VACANCY = vacancies, propSTATUS = status });
-            return id;
-        }
-
-        private static CL_PERSON Person(long id, string family)
-        {
-            return new CL_PERSON { propID_PERSON = id, propCLOCK_NUMBER = "Т-" + id, propFAMILY = family, propNAME_PERSON = "Иван",
-                propPATRONYMIC = "Петрович", propINIT_NAME = "И.", propINIT_PATRON = "П.", propDATE_BIRTH = new DateTime(1980, 5, 17),
-                propTEL = "+7 900 000", propEMAIL = "ip@example.org", propDOC_NAME = "паспорт", propDOC_SERIES = "45 01",
-                propDOC_GIVE_ORG = "ОВД", propDOC_GIVE_DATE = new DateTime(2000, 6, 1), propEDUC = "высшее",
-                propEDUC_ORG = "МГТУ", propEDUC_GOD_FINISH = "2002", propDATE_CREATE = DateTime.Now };
-        }
-
-        // a GaldaZa user is a person (id_user = id_person); the user's posts are those of the person's employees
+        // a user on the posts, named "user<id>"; gives the login
         private static string User(long[] posts, string password = "Пароль-1", int daysLeft = 30)
         {
             long person = NewId();
             string login = "user" + person;
-            WriteBD.INSERT_PERSON(Cs, Person(person, login));
-            foreach (long post in posts)
-                WriteBD.INSERT_EMPLOYEE(Cs, new CL_EMPLOYEE { propID_EMPLOYEE = NewId(), propFK_ID_POST = post,
-                    propFK_ID_PERSON = person, propDATE_CREATE = DateTime.Now });
-            Cl_RELATE_LOG_USER.Insert_LOG_USER(Cs, (ulong)person, login, password, 1, DateTime.Now.AddDays(daysLeft));
+            WriteUser(person, login, login, password, DateTime.Now.AddDays(daysLeft), posts);
             return login;
         }
 
         private static long IdOfLogin(string login)
         {
             return long.Parse(login.Substring(4));
-        }
-
-        private static long Process(long post, string name)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = id, propNAME_BP = name, propFULL_NAME_BP = name,
-                propDATE_CREATE = DateTime.Now, propDESCRIPTION = "", propFK_ID_POST = post }));
-            return id;
-        }
-
-        private static clOPERATION Block(long id, long bp, string name, int type)
-        {
-            return new clOPERATION { propID_BO = id, propFK_ID_BP = bp, propNAME_BO = name, propKOD_TYPE_BO = type,
-                propPOS_LEFT = 10, propPOS_TOP = 20, propSYGN_Y = 0, propDATE_CREATE = DateTime.Now };
         }
 
         // The plan of the organisation: a director right under it, a unit with its chief, an engineer, an unknown post
@@ -81,9 +41,9 @@ namespace Tests
 
         private static Org WriteOrgPlan()
         {
-            var o = new Org { Root = NewId(), Director = Post("Директор", 0, 1), Unit = NewId(), Chief = Post("Начальник", 1, 1),
-                Engineer = Post("Инженер", 0, 3), Unknown = NewId(), Sector = NewId(), Technician = Post("Техник", 0, 2),
-                Admin = Post("Администратор", 9, 1) };
+            var o = new Org { Root = NewId(), Director = NewPost("Директор"), Unit = NewId(), Chief = NewPost("Начальник", status: 1),
+                Engineer = NewPost("Инженер", 3), Unknown = NewId(), Sector = NewId(), Technician = NewPost("Техник", 2),
+                Admin = NewPost("Администратор", status: 9) };
             Func<long, string, string, object[], XElement> V = (id, name, type, children) =>
                 new XElement("vroot", new XAttribute("id", id), new XAttribute("Name", name), new XAttribute("type", type), children);
             XElement plan = V(o.Root, "Организация", "org", new object[] {
@@ -109,7 +69,7 @@ namespace Tests
         public void OrganisationIsWrittenWithItsPersonsOrdersAndEmployees()
         {
             long unit = NewId(), department = NewId(), order = NewId(), person = NewId(), employee = NewId();
-            long post = Post("Инженер", 0, 2), other = Post("Техник", 0, 1);
+            long post = NewPost("Инженер", 2), other = NewPost("Техник");
             var u = new CL_UNIT { propID_UNIT = unit, propFULL_NAME = "Отдел главного механика", propSHORT_NAME = "ОГМ",
                 propDATE_CREATE = DateTime.Today, propDESCRIPT = "", propUNIT_FUNCT = "ремонт" };
             Assert.Equal(0, WriteBD.INSERT_UNIT(Cs, u));
@@ -202,8 +162,8 @@ namespace Tests
         public void RelationTablesOfReportsAreRebuiltFromOrgPlan()
         {
             Org o = WriteOrgPlan();
-            long design = Process(o.Engineer, "Проектирование"), repair = Process(o.Engineer, "Ремонт");
-            Process(o.Technician, "Наладка");
+            long design = NewProc("Проектирование", o.Engineer), repair = NewProc("Ремонт", o.Engineer);
+            NewProc("Наладка", o.Technician);
 
             Assert.Equal(0, Cl_REPORT_PROC.MAKE_TABLE_RELATE_UNIT_POST_PROC(Cs));
             Assert.Equal(3L, Convert.ToInt64(Db.Scalar("SELECT COUNT(*) FROM T_RELATE_UNIT_POST_PROC")));
@@ -291,7 +251,7 @@ namespace Tests
         [Fact]
         public void StatusVacanciesAndPostsOfUserAreLookedUp()
         {
-            long chief = Post("Начальник", 1, 1), engineer = Post("Инженер", 0, 3), admin = Post("Администратор", 9, 1);
+            long chief = NewPost("Начальник", status: 1), engineer = NewPost("Инженер", 3), admin = NewPost("Администратор", status: 9);
             string login = User(new[] { admin, engineer }), plain = User(new[] { engineer }), idle = User(new long[0]);
 
             Assert.True(Cl_CommonFunc.CHECK_ACCESS_USER_TO_ROLE(Cs, login, engineer));
@@ -314,8 +274,8 @@ namespace Tests
         [Fact]
         public void SessionKeepsCurrentProcessAndRoleWithTheirNames()
         {
-            long post = Post("Конструктор", 0, 1);
-            long bp = Process(post, "Разработка чертежа");
+            long post = NewPost("Конструктор");
+            long bp = NewProc("Разработка чертежа", post);
             string login = User(new[] { post });
             Assert.Equal(0L, Cl_CommonFunc.GetCurrentProcedure(Cs, login));
 
@@ -329,8 +289,7 @@ namespace Tests
             Assert.Equal("", Cl_CommonFunc.GetNameCurrentRole(Cs, NewId()));
             // a procedure of a sub-process has its own reader; it knows no procedure of the main plan
             long sub = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, new clPROCEDURE { propID_BP = sub, propNAME_BP = "Обводка",
-                propFULL_NAME_BP = "-", propDATE_CREATE = DateTime.Now, propDESCRIPTION = "", propFK_ID_POST = post }, NewId()));
+            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, Procedure(sub, "Обводка", post), NewId()));
             Assert.Equal("Конструктор#@$Обводка", Cl_CommonFunc.GET_NAME_ROLE_BY_ID_BP_FOR_SUBPROCESS(Cs, sub));
             Assert.Equal("#@$", Cl_CommonFunc.GET_NAME_ROLE_BY_ID_BP_FOR_SUBPROCESS(Cs, bp));
 
@@ -398,7 +357,7 @@ namespace Tests
         public void UserSelectsUnitOfOrgPlanAndGetsProcessesOfItsPosts()
         {
             Org o = WriteOrgPlan();
-            long design = Process(o.Engineer, "Проектирование"), setup = Process(o.Technician, "Наладка"), rule = Process(o.Director, "Руководство");
+            long design = NewProc("Проектирование", o.Engineer), setup = NewProc("Наладка", o.Technician), rule = NewProc("Руководство", o.Director);
             string login = User(new long[0]);
             long user = IdOfLogin(login);
 
@@ -418,8 +377,8 @@ namespace Tests
         [Fact]
         public void TimesOfOperationAreReadAndItsAttributesDropped()
         {
-            long bp = Process(Post("Сварщик", 0, 1), "Сварка"), op = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BO(Cs, Block(op, bp, "Шов", 1)));
+            long bp = NewProc("Сварка", NewPost("Сварщик")), op = NewId();
+            Assert.Equal(0, WriteBD.INSERT_BO(Cs, Bo(op, bp, 1, "Шов")));
             Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BO(Cs, new CL_ATTR_BO { propID_BO = op, propNAME_BO = "Шов", propSHORT_NAME_BO = "Ш",
                 propKOD_BO = "S1", propNUMBER_OPERATION = 1, propDESCRIPTION = "", propMIN_TIME = TimeSpan.FromMinutes(2),
                 propMAX_TIME = TimeSpan.FromMinutes(5) }));
@@ -433,18 +392,18 @@ namespace Tests
         [Fact]
         public void BlocksOfProcessAreWrittenChangedListedAndDeleted()
         {
-            long post = Post("Технолог", 0, 1);
-            long bp = Process(post, "Подготовка"), start = NewId(), report = NewId(), olap = NewId();
+            long post = NewPost("Технолог");
+            long bp = NewProc("Подготовка", post), start = NewId(), report = NewId(), olap = NewId();
             Assert.Equal(new[] { "Подготовка" }, ReadBD.ReadRollBPForReport(Cs, post.ToString()).Select(r => r.propNameObj));
-            Assert.Equal(0, WriteBD.INSERT_BO(Cs, Block(start, bp, "Начало", 1)));
-            Assert.Equal(0, WriteBD.INSERT_BO(Cs, Block(report, bp, "Отчет", 4)));
-            Assert.Equal(4, WriteBD.INSERT_BO(Cs, Block(NewId(), NewId(), "Без процесса", 1)));
+            Assert.Equal(0, WriteBD.INSERT_BO(Cs, Bo(start, bp, 1, "Начало")));
+            Assert.Equal(0, WriteBD.INSERT_BO(Cs, Bo(report, bp, 4, "Отчет")));
+            Assert.Equal(4, WriteBD.INSERT_BO(Cs, Bo(NewId(), NewId(), 1, "Без процесса")));
 
             // the editor sends the blocks back: changed ones are rewritten, new ones written
-            Assert.Equal(0, WriteBD.UPDATA_OPERATION(Cs, Block(start, bp, "Запуск", 5)));
-            Assert.Equal(1, WriteBD.UPDATA_OPERATION(Cs, Block(olap, bp, "Анализ", 5)));
-            Assert.Equal(0, WriteBD.UPDATA_BO(Cs, Block(report, bp, "Сводка", 4)));
-            Assert.Equal(1, WriteBD.UPDATA_BO(Cs, Block(NewId(), bp, "Нет", 4)));
+            Assert.Equal(0, WriteBD.UPDATA_OPERATION(Cs, Bo(start, bp, 5, "Запуск")));
+            Assert.Equal(1, WriteBD.UPDATA_OPERATION(Cs, Bo(olap, bp, 5, "Анализ")));
+            Assert.Equal(0, WriteBD.UPDATA_BO(Cs, Bo(report, bp, 4, "Сводка")));
+            Assert.Equal(1, WriteBD.UPDATA_BO(Cs, Bo(NewId(), bp, 4, "Нет")));
             List<Cl_RowNameIdKod> rows = ReadBD.ReadRollBO_TYPE_4_5_ForReport(Cs, bp.ToString());
             Assert.Equal(new[] { "Анализ=5", "Запуск=5", "Сводка=4" }, rows.Select(r => r.propNameObj + "=" + r.propKodObj));
             Assert.Equal(5, ReadBD.GET_KOD_TYPE_BO(Cs, start));
@@ -462,7 +421,7 @@ namespace Tests
         [Fact]
         public void PostsStatesAndFontSizeAreListed()
         {
-            long post = Post("Кладовщик", 0, 1), state = NewId();
+            long post = NewPost("Кладовщик"), state = NewId();
             Assert.Contains(new Cl_RollRole(Cs).ReadRollRole(), r => r.propIdObj == post && r.propNameObj == "Кладовщик");
 
             Assert.Equal(0, WriteBD.INSERT_STATE(Cs, state, "В отпуске"));
@@ -533,13 +492,13 @@ namespace Tests
         public void LayerStringOfThreadIsMadeFromBuiltPlan()
         {
             string tag = " " + NewId();
-            long post = Post("Кассир", 0, 1);
-            long pay = Process(post, "Оплата"), check = Process(post, "Чек");
+            long post = NewPost("Кассир");
+            long pay = NewProc("Оплата", post), check = NewProc("Чек", post);
             long[] events = { NewId(), NewId(), NewId(), NewId() };
-            WriteBD.INSERT_BO(Cs, Block(events[0], pay, "Покупка" + tag, 4));
-            WriteBD.INSERT_BO(Cs, Block(events[1], pay, "Оплачено" + tag, 6));
-            WriteBD.INSERT_BO(Cs, Block(events[2], check, "Оплачено" + tag, 4));
-            WriteBD.INSERT_BO(Cs, Block(events[3], check, "Чек выдан" + tag, 6));
+            WriteBD.INSERT_BO(Cs, Bo(events[0], pay, 4, "Покупка" + tag));
+            WriteBD.INSERT_BO(Cs, Bo(events[1], pay, 6, "Оплачено" + tag));
+            WriteBD.INSERT_BO(Cs, Bo(events[2], check, 4, "Оплачено" + tag));
+            WriteBD.INSERT_BO(Cs, Bo(events[3], check, 6, "Чек выдан" + tag));
             ClWriteRootClass.WritePlanProcess(Cs, 1, "<root />");
             WriteBD.BUILD_PROCESS(Cs);
             string thread = (string)XElement.Parse(ReadBD.READ_PLAN_PROCESS(Cs)).Elements("thread")

@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using GaldaZa;
 using Xunit;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -13,16 +14,6 @@ namespace Tests
     public class ParamStatisticsTests
     {
         private static readonly string Cs = Db.ConnectionString;
-
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
-
-        private static string F4(double value)
-        {
-            return string.Format("{0:f4}", value);
-        }
 
         // the run: A (Партия -> Проверка -> Проверено) then B (Проверено -> Упаковка -> Упаковано).
         // Per token: Масса (summed) 5 kg in A, 3 kg in B; Температура (not summed) 20 C in A, 26 C for token 3;
@@ -37,14 +28,10 @@ namespace Tests
         {
             string tag = NewId().ToString();
             long[] m = SimulationTests.Model(tag);
-            var r = new Run { ProcA = m[1], InA = m[2], OpA = m[3], OutA = m[4], Obj = NewId(), Key = SimulationTests.NewKey() };
-            r.ProcB = SimulationTests.NewProc("Упаковка " + tag, SimulationTests.NewPost("Упаковщик " + tag, 1));
-            r.InB = SimulationTests.AddBo(r.ProcB, 4, "Проверено " + tag);
-            r.OpB = SimulationTests.AddBo(r.ProcB, 1, "Упаковка");
-            r.OutB = SimulationTests.AddBo(r.ProcB, 6, "Упаковано " + tag);
-            SimulationTests.Connect(r.ProcB, new[] { r.InB, r.OpB, 0L }, new[] { r.OpB, r.OutB, 0L });
-            SimulationTests.Operation(r.OpB, "Упаковка партии", 20);
-            SimulationTests.OutputDelay(r.OutB, "Упаковано " + tag, 5, 5);
+            long[] b = StatisticsTests.Step("Упаковщик " + tag, "Упаковка " + tag, "Проверено " + tag, "Упаковка", 20, "Упаковано " + tag, 5,
+                "Упаковка партии");
+            var r = new Run { ProcA = m[1], InA = m[2], OpA = m[3], OutA = m[4], ProcB = b[1], InB = b[2], OpB = b[3], OutB = b[4],
+                Obj = NewId(), Key = SimulationTests.NewKey() };
 
             Cl_OBJECT_OPERATION.INSERT_OBJECT(Cs, r.Obj, "Деталь", 2);
             Assert.Equal(0, Cl_OBJECT_OPERATION.WRITE_OBJECT_WORK_PARAM_FOR_OPERATION(Cs, r.OpA, r.Obj, r.Obj, "1@Масса@кг@5@5# 0@Температура@C@20@20"));

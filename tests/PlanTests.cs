@@ -7,6 +7,7 @@ using GaldaZa;
 using Xunit;
 using WebTreeNode = System.Web.UI.WebControls.TreeNode;
 using WebTreeView = System.Web.UI.WebControls.TreeView;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -16,46 +17,6 @@ namespace Tests
     public class PlanTests
     {
         private static readonly string Cs = Db.ConnectionString;
-
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
-
-        private static long NewPost(string name)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_POST(Cs, new CL_POST { propID_POST = id, propKOD_POST = "E", propNAME_POST = name,
-                propSHORT_NAME_POST = name, propDATE_CREATE = DateTime.Now, propNUMBER_VACANCY = 1 }));
-            return id;
-        }
-
-        private static clPROCEDURE Procedure(long id, string name, long post)
-        {
-            return new clPROCEDURE { propID_BP = id, propNAME_BP = name, propFULL_NAME_BP = name, propPRIORITY = 1,
-                propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = post };
-        }
-
-        private static long NewProc(string name, long post)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(id, name, post)));
-            return id;
-        }
-
-        private static long Block(long bp, int kind, string name)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BO(Cs, new clOPERATION { propID_BO = id, propFK_ID_BP = bp, propNAME_BO = name,
-                propKOD_TYPE_BO = kind, propPOS_LEFT = 10, propPOS_TOP = 20, propSYGN_Y = 0, propDATE_CREATE = DateTime.Now }));
-            return id;
-        }
-
-        private static void Connect(long bp, long from, long to)
-        {
-            Assert.Equal(0, WriteBD.INSERT_CONNECT(Cs, new clCONNECTION { propID_CONNECT = NewId(), propFK_ID_BP = bp,
-                propTYPE_CONNECT = 1, propID_START_BO = from, propID_FIN_BO = to, propTAG_Y_N = 0, propDATA_FIGURES = "" }));
-        }
 
         // Two processes of their posts: A starts on S and finishes with M, B starts on M and finishes with F
         private class Chain
@@ -71,13 +32,13 @@ namespace Tests
             c.PostA = postA != 0 ? postA : NewPost("Сборщик");
             c.A = NewProc("Сборка", c.PostA);
             c.B = NewProc("Отгрузка", postB != 0 ? postB : NewPost("Кладовщик"));
-            c.S = Block(c.A, 4, c.NameS);
-            long work = Block(c.A, 1, "Собрать");
-            c.MA = Block(c.A, 6, c.NameM);
+            c.S = AddBo(c.A, 4, c.NameS);
+            long work = AddBo(c.A, 1, "Собрать");
+            c.MA = AddBo(c.A, 6, c.NameM);
             Connect(c.A, c.S, work);
             Connect(c.A, work, c.MA);
-            c.MB = Block(c.B, 4, c.NameM);
-            c.F = Block(c.B, 6, c.NameF);
+            c.MB = AddBo(c.B, 4, c.NameM);
+            c.F = AddBo(c.B, 6, c.NameF);
             Connect(c.B, c.MB, c.F);
             return c;
         }
@@ -95,19 +56,14 @@ namespace Tests
                 (string)p.Attribute("Name") + ":" + (string)p.Attribute("Role"))).ToArray();
         }
 
-        private static string StoredPlan(string kind, long kod)
-        {
-            return (string)Db.Scalar("SELECT CAST(PLAN AS TEXT) FROM T_PLAN WHERE KIND_PLAN = @k AND KOD_PLAN = @c", "@k", kind, "@c", kod);
-        }
-
         [Fact]
         public void GlobalPlanIsBuiltFromEventSavedAndRecoloured()
         {
             Chain c = NewChain();
             // A's timed finish event Q starts B too (timed start): both pairs of adjacent layers are matched
             string nameQ = "Срок" + c.Tag;
-            Block(c.A, 7, nameQ);
-            Block(c.B, 5, nameQ);
+            AddBo(c.A, 7, nameQ);
+            AddBo(c.B, 5, nameQ);
             ClWriteRootClass.WritePlanProcess(Cs, 1, "<root />");
 
             Assert.Equal(0L, WriteBD.BUILD_PROCESS_BY_EVENT(Cs, 0, 0, c.NameS));
@@ -138,7 +94,7 @@ namespace Tests
             // both processes belong to the post of the user's unit; a third one of another post starts on M too
             Chain c = NewChain(post, post);
             long other = NewProc("Учёт", NewPost("Бухгалтер"));
-            Block(other, 4, c.NameM);
+            AddBo(other, 4, c.NameM);
             Assert.Equal(0, WriteBD.INSERT_USER_UNIT_TO_TSELECT_UNIT(Cs, user, unit));
 
             Assert.Equal(0L, WriteBD.BUILD_PARTLY_PROCESS_BY_EVENT(Cs, 0, 0, c.NameS, user));
@@ -233,7 +189,7 @@ namespace Tests
 
             long sub = NewId(), subProc = NewId();
             Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, Procedure(subProc, "Проверка", c.PostA), sub));
-            long subEvent = Block(subProc, 11, "Вход в проверку" + c.Tag);
+            long subEvent = AddBo(subProc, 11, "Вход в проверку" + c.Tag);
             Assert.Equal("Вход в проверку" + c.Tag, CL_GRAPH_PROC.GetNameEventSubprocess(Cs, subProc, subEvent));
             Assert.Equal("Вход в проверку" + c.Tag, CL_GRAPH_PROC.GetNameEventByIdEvent(Cs, subEvent));
 
@@ -281,9 +237,7 @@ namespace Tests
         {
             Chain c = NewChain();
             // the output M of A has a delay: where M starts B, it is drawn as 9999
-            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_EVENT_OUTPUT(Cs, new CL_ATTR_EVENT_OUTPUT { propID_BO = c.MA, propNAME_BO = c.NameM,
-                propSHORT_NAME_BO = "Собр", propKOD_BO = "M", propDELAY_MIN = TimeSpan.FromMinutes(10),
-                propDELAY_MAX = TimeSpan.FromMinutes(20), propNUMBER_OPERATION = 1, propDESCRIPTION = "" }));
+            SimulationTests.OutputDelay(c.MA, c.NameM, 600, 1200);
             XElement plan = XElement.Parse(CL_GRAPH_PROC.DYNAMIC_BUILD_PROCESS_FROM_EVENT(Cs, c.A, c.S));
             string[] h = plan.Descendants("event").Select(e => (string)e.Attribute("h_kod")).ToArray();
 
@@ -300,9 +254,7 @@ namespace Tests
         public void DelayOfOutputEventIsChecked()
         {
             Chain c = NewChain();
-            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_EVENT_OUTPUT(Cs, new CL_ATTR_EVENT_OUTPUT { propID_BO = c.F, propNAME_BO = c.NameF,
-                propSHORT_NAME_BO = "Отгр", propKOD_BO = "F", propDELAY_MIN = TimeSpan.FromMinutes(10),
-                propDELAY_MAX = TimeSpan.FromMinutes(20), propNUMBER_OPERATION = 2, propDESCRIPTION = "" }));
+            SimulationTests.OutputDelay(c.F, c.NameF, 600, 1200);
             // the mean of the two delays, in ticks; a block without output attributes has none
             Assert.Equal(TimeSpan.FromMinutes(15).Ticks, Cl_GENERATE_GRAF.TAKE_DELAY_ATTRIB_EVENT_OUTPUT_DAY(Cs, c.F));
             Assert.Equal(0L, Cl_GENERATE_GRAF.TAKE_DELAY_ATTRIB_EVENT_OUTPUT_DAY(Cs, c.MA));
@@ -383,8 +335,8 @@ namespace Tests
         public void AdjacencyMatrixOfProcessIsWrittenToFiles()
         {
             long bp = NewProc("Приёмка", NewPost("Контролёр"));
-            long[] inputs = { Block(bp, 4, "Вход 1"), Block(bp, 4, "Вход 2"), Block(bp, 5, "Вход 3"), Block(bp, 4, "Вход 4") };
-            long check = Block(bp, 1, "Проверка"), done = Block(bp, 6, "Принято");
+            long[] inputs = { AddBo(bp, 4, "Вход 1"), AddBo(bp, 4, "Вход 2"), AddBo(bp, 5, "Вход 3"), AddBo(bp, 4, "Вход 4") };
+            long check = AddBo(bp, 1, "Проверка"), done = AddBo(bp, 6, "Принято");
             foreach (long input in inputs)
                 Connect(bp, input, check);
             Connect(bp, check, done);

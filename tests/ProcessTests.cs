@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using GaldaZa;
 using Xunit;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -21,52 +22,12 @@ namespace Tests
 
         private static readonly string Cs = Db.ConnectionString;
 
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
-
-        private static long NewPost(string name)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_POST(Cs, new CL_POST { propID_POST = id, propKOD_POST = "П", propNAME_POST = name,
-                propSHORT_NAME_POST = name, propDATE_CREATE = DateTime.Now, propNUMBER_VACANCY = 1 }));
-            return id;
-        }
-
-        private static clPROCEDURE Procedure(long id, string name, long post)
-        {
-            return new clPROCEDURE { propID_BP = id, propNAME_BP = name, propFULL_NAME_BP = name, propPRIORITY = 3,
-                propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = post };
-        }
-
-        private static long NewProc(string name, long post)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(id, name, post)));
-            return id;
-        }
-
-        private static long AddBo(long bp, int kind, string name, int left = 10, int top = 20, int sygn = 0)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BO(Cs, new clOPERATION { propID_BO = id, propFK_ID_BP = bp, propNAME_BO = name,
-                propKOD_TYPE_BO = kind, propPOS_LEFT = left, propPOS_TOP = top, propSYGN_Y = sygn, propDATE_CREATE = DateTime.Now }));
-            return id;
-        }
-
         // start event -> operation -> finish event, joined by connectors; the ids of the blocks
         private static long[] Chain(long bp, string start, string finish)
         {
             long[] b = { AddBo(bp, 4, start), AddBo(bp, 1, "Работа"), AddBo(bp, 6, finish) };
-            Assert.Equal(0, ObmenBD.PROC_INSERT_CONNECT(Cs, bp,
-                NewId() + ":1:" + b[0] + ":" + b[1] + ":0:" + "*" + NewId() + ":1:" + b[1] + ":" + b[2] + ":0:"));
+            Connect(bp, new[] { b[0], b[1], 0L }, new[] { b[1], b[2], 0L });
             return b;
-        }
-
-        private static string StoredPlan(string kind, long kod)
-        {
-            return (string)Db.Scalar("SELECT CAST(PLAN AS TEXT) FROM T_PLAN WHERE KIND_PLAN = @k AND KOD_PLAN = @c", "@k", kind, "@c", kod);
         }
 
         [Fact]
@@ -136,11 +97,9 @@ namespace Tests
             Assert.Equal(new[] { 1, 0 }, links.Select(l => l.propTAG_Y_N));
 
             // the same connector again, and one to a block of another process
-            var again = new clCONNECTION { propID_CONNECT = yes, propFK_ID_BP = bp, propID_START_BO = a, propID_FIN_BO = b, propDATA_FIGURES = "" };
-            Assert.Equal(1, WriteBD.INSERT_CONNECT(Cs, again));
+            Assert.Equal(1, WriteBD.INSERT_CONNECT(Cs, Link(yes, bp, a, b)));
             long alien = AddBo(NewProc("Чужой", 0), 1, "Чужая");
-            var bad = new clCONNECTION { propID_CONNECT = NewId(), propFK_ID_BP = bp, propID_START_BO = a, propID_FIN_BO = alien, propDATA_FIGURES = "" };
-            Assert.Equal(4, WriteBD.INSERT_CONNECT(Cs, bad));
+            Assert.Equal(4, WriteBD.INSERT_CONNECT(Cs, Link(NewId(), bp, a, alien)));
 
             WriteBD.DELETE_CONNECT(Cs, bp);
             Assert.Equal("", ReadBD.GetDataConnection(Cs, bp));
@@ -174,11 +133,6 @@ namespace Tests
             AddBo(bp, 6, "Брак");
             Assert.Equal(-1, CLASS_MISC_FUNC.FuncCheckConnectionOperationNew(Cs, bp));
             Assert.EndsWith("===2===1", CLASS_MISC_FUNC.CheckConnectionOperation(Cs, bp));
-        }
-
-        private static TimeSpan Min(int minutes)
-        {
-            return TimeSpan.FromMinutes(minutes);
         }
 
         [Fact]
@@ -215,7 +169,7 @@ namespace Tests
         [Fact]
         public void PriorityOfProcessIsReadAndUnknownProcessRefused()
         {
-            long bp = NewProc("Срочный ремонт", NewPost("Механик"));
+            long bp = NewProc("Срочный ремонт", NewPost("Механик"), 3);
             Assert.Equal(3, CLASS_MISC_FUNC.Get_priority_proc_by_IdProc(Cs, bp));
 
             long unknown = NewId();
@@ -228,8 +182,7 @@ namespace Tests
         {
             long post = NewPost("Менеджер " + NewId());
             long first = NewProc("Архивация", post), second = NewProc("Выдача", post);
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = NewId(), propNAME_BP = "Вызов подпроцесса",
-                propFULL_NAME_BP = "-", propDESCRIPTION = "-", propDATE_CREATE = DateTime.Now, propFK_ID_POST = post, propTYPE_BP = 10 }));
+            NewProc("Вызов подпроцесса", post, type: 10);
 
             CL_NAME_ROLE_ID row = ReadBD.GET_LIST_BP(Cs).Single(p => p.propIdProc == first);
             Assert.Equal("Архивация", row.propNameProc);
@@ -322,6 +275,7 @@ namespace Tests
             Assert.False(ReadBD.ReadHB_EVENT(Cs).ContainsKey("Внутреннее" + tag));
             Assert.DoesNotContain(ReadBD.GET_LIST_PROC_START_EVENT(Cs), e => e.propIdProc == subProc);
         }
+
         [Fact]
         public void ProcessPlanIsBuiltFromEventChainsAndItsThreadsListed()
         {
@@ -644,9 +598,7 @@ namespace Tests
             // a site's folder with the shipped list of templates in its ReportPatterns folder
             string site = Path.Combine(Path.GetTempPath(), "site" + NewId()) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(site + "ReportPatterns");
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(repo, "002_GALDAZA"))) repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
-            File.Copy(Path.Combine(repo, "002_GALDAZA", "ReportPatterns", "Patterns.xml"), Path.Combine(site, "ReportPatterns", "Patterns.xml"));
+            File.Copy(Path.Combine(Shipped("ReportPatterns"), "Patterns.xml"), Path.Combine(site, "ReportPatterns", "Patterns.xml"));
             Assert.Equal(new[] { "Выбор отчета:0", "Описание процедуры:1" },
                 ReadBD.ReadRollReportForCombobox(Cs, site, "0").Select(r => r.propNameObj + ":" + r.propIdObj));
             Directory.Delete(site, true);

@@ -13,6 +13,7 @@ using GaldaZa;
 using Xunit;
 using Color = System.Drawing.Color;
 using Point = System.Drawing.Point;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -24,48 +25,15 @@ namespace Tests
     {
         private static readonly string Cs = Db.ConnectionString;
 
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
-
-        // a post and its process, through the library's write jobs
-        private static long NewProcess(string name, out long post)
-        {
-            long process = NewId();
-            post = NewId();
-            Assert.Equal(0, WriteBD.INSERT_POST(Cs, new CL_POST { propID_POST = post, propKOD_POST = "12", propNAME_POST = "Оператор",
-                propSHORT_NAME_POST = "Опер.", propDATE_CREATE = DateTime.Today, propNUMBER_VACANCY = 1 }));
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = process, propNAME_BP = name, propFULL_NAME_BP = name,
-                propPRIORITY = 1, propDATE_CREATE = DateTime.Today, propDESCRIPTION = "-", propFK_ID_POST = post }));
-            return process;
-        }
-
-        private static long Block(long process, int kind, string name, int left = 10, int top = 10)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BO(Cs, new clOPERATION { propID_BO = id, propFK_ID_BP = process, propNAME_BO = name,
-                propKOD_TYPE_BO = kind, propPOS_LEFT = left, propPOS_TOP = top, propSYGN_Y = 0, propDATE_CREATE = DateTime.Today }));
-            return id;
-        }
-
-        private static void Connect(long process, int kind, long from, long to)
-        {
-            Assert.Equal(0, WriteBD.INSERT_CONNECT(Cs, new clCONNECTION { propID_CONNECT = NewId(), propFK_ID_BP = process,
-                propTYPE_CONNECT = kind, propID_START_BO = from, propID_FIN_BO = to, propTAG_Y_N = 0, propDATA_FIGURES = "" }));
-        }
-
         // a site's root folder with the report templates that ship in 002_GALDAZA; it is the working folder of the test
         // while it runs (App settings DirPatterns and FolderTemplate name folders from there), as a host's site root is
         private static string EnterSite(out string cwd)
         {
             string site = Path.Combine(Path.GetTempPath(), "galdaza_report_" + NewId()) + Path.DirectorySeparatorChar;
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(repo, "002_GALDAZA"))) repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
             foreach (string folder in new[] { "ReportPatterns", "ReportModeling", "ManualPatterns" })
             {
                 Directory.CreateDirectory(site + folder);
-                foreach (string file in Directory.GetFiles(Path.Combine(repo, "002_GALDAZA", folder)))
+                foreach (string file in Directory.GetFiles(Shipped(folder)))
                 {
                     File.Copy(file, Path.Combine(site, folder, Path.GetFileName(file)));
                     // the .docx as Mono opens pDirRootSite + folder + "\" + name: one file name in the site's folder
@@ -108,12 +76,12 @@ namespace Tests
         [Fact]
         public void ProcedureDiagramIsDrawnToPng()
         {
-            long post, process = NewProcess("Приём заявки", out post);
-            long start = Block(process, 4, "Заявка", 20, 100), work = Block(process, 1, "Проверка", 150, 80),
-                 check = Block(process, 2, "Полная?", 350, 80), end = Block(process, 6, "Готово", 550, 250);
-            Connect(process, 1, start, work);
-            Connect(process, 1, work, check);
-            Connect(process, 5, check, end);
+            long post = NewPost("Оператор"), process = NewProc("Приём заявки", post);
+            long start = AddBo(process, 4, "Заявка", 20, 100), work = AddBo(process, 1, "Проверка", 150, 80),
+                 check = AddBo(process, 2, "Полная?", 350, 80), end = AddBo(process, 6, "Готово", 550, 250);
+            Connect(process, start, work);
+            Connect(process, work, check);
+            Connect(process, check, end, 5);
             string site = Path.Combine(Path.GetTempPath(), "galdaza_pic_" + process) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(site);
             try
@@ -205,10 +173,10 @@ namespace Tests
         [Fact]
         public void ProcessModelPictureIsDrawnFromInputEvents()
         {
-            long post, process = NewProcess("Сборка", out post);
-            Block(process, 4, "Деталь А");
-            Block(process, 5, "Деталь Б");
-            Block(process, 1, "Сборка узла");
+            long post = NewPost("Оператор"), process = NewProc("Сборка", post);
+            AddBo(process, 4, "Деталь А");
+            AddBo(process, 5, "Деталь Б");
+            AddBo(process, 1, "Сборка узла");
             Graphics g;
             using (Bitmap b = WhiteBitmap(700, 300, out g))
             {
@@ -322,27 +290,6 @@ namespace Tests
             return dir;
         }
 
-        // orders every 30 s (four) into a bunker that collects them in pairs (30 s of work) and lets each pair go on as a
-        // batch to the shipping (one workplace, 20 s): the batches leave at 90 and 150, the shipping ends 110, 130, 170,
-        // 190. The ids of the order event, the bunker's batch event and the shipping's end event; the run's key
-        private static string BunkerRun(out long order, out long batch, out long shipped)
-        {
-            string tag = NewId().ToString();
-            long post = SimulationTests.NewPost("Кладовщик " + tag, 1), bunker = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = bunker, propNAME_BP = "Накопление " + tag, propFULL_NAME_BP = "Накопление",
-                propPRIORITY = 1, propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = post, propTYPE_BP = 2 }));
-            order = SimulationTests.AddBo(bunker, 4, "Заказ " + tag);
-            long block = SimulationTests.AddBo(bunker, 9, "Бункер");
-            batch = SimulationTests.AddBo(bunker, 6, "Партия " + tag);
-            SimulationTests.Connect(bunker, new[] { order, block, 0L }, new[] { block, batch, 0L });
-            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BUNKER(Cs, new CL_ATTR_BUNKER { propID_BO = block, propNAME_BO = "Сбор", propSHORT_NAME_BO = "Сбор",
-                propKOD_BO = "B", propDESCRIPTION = "-", propMIN_TIME = TimeSpan.FromSeconds(30), propMAX_TIME = TimeSpan.FromSeconds(30), propNUMBER_ORDER_COLLECT = 2 }));
-            shipped = StatisticsTests.Step("Экспедитор " + tag, "Отгрузка " + tag, "Партия " + tag, "Отгрузка", 20, "Отгружено " + tag, 0)[4];
-            string key = SimulationTests.NewKey();
-            Assert.Equal("ok", CL_NEW_MODELING_RUN.ModelingRun(Cs, key, order, 1000, 2, 30, 4, 1, "0", 1));
-            return key;
-        }
-
         [Fact]
         public void RunHistogramIsDrawnToJpeg()
         {
@@ -363,7 +310,7 @@ namespace Tests
         public void RunEventIntervalHistogramsAreDrawnToJpeg()
         {
             long order, batch, shipped;
-            string key = BunkerRun(out order, out batch, out shipped), dir = ChartFolder();
+            string key = StatisticsTests.BunkerRun(out order, out batch, out shipped), dir = ChartFolder();
             try
             {
                 // the orders come every 30 s: all in the last span
@@ -393,14 +340,9 @@ namespace Tests
         {
             string tag = NewId().ToString(), dir = ChartFolder();
             long[] a = SimulationTests.Model(tag);
-            long[] b = StatisticsTests.Step("Упаковщик " + tag, "Упаковка " + tag, "Проверено " + tag, "Упаковка", 20, "Упаковано " + tag, 5);
-            StatisticsTests.Step("Весовщик " + tag, "Взвешивание " + tag, "Проверено " + tag, "Взвешивание", 40, "Взвешено " + tag, 0);
-            long sync = NewId(), post = SimulationTests.NewPost("Отправитель " + tag, 1);
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = sync, propNAME_BP = "Сборка " + tag, propFULL_NAME_BP = "Сборка",
-                propPRIORITY = 1, propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = post, propTYPE_BP = 1 }));
-            long fromPacking = SimulationTests.AddBo(sync, 4, "Упаковано " + tag);
-            SimulationTests.AddBo(sync, 4, "Взвешено " + tag);
-            SimulationTests.AddBo(sync, 6, "Готово " + tag);
+            long[] b = StatisticsTests.Packing(tag);
+            StatisticsTests.Weighing(tag);
+            long fromPacking = StatisticsTests.Synchroniser(tag);
             string key = SimulationTests.NewKey();
             Assert.Equal("ok", CL_NEW_MODELING_RUN.ModelingRun(Cs, key, a[2], 1000, 2, 30, 5, 1, "0", 1));
             try
@@ -430,7 +372,7 @@ namespace Tests
         {
             StatisticsTests.Chain c = StatisticsTests.NewChain();
             long order, batch, shipped;
-            string bunker = BunkerRun(out order, out batch, out shipped), dir = ChartFolder();
+            string bunker = StatisticsTests.BunkerRun(out order, out batch, out shipped), dir = ChartFolder();
             try
             {
                 // the control's batches wait 40, 80, 120, 160 s
@@ -527,9 +469,9 @@ namespace Tests
         [Fact]
         public void ProcessDescriptionIsWrittenToTextFile()
         {
-            long post, process = NewProcess("Выдача справки", out post);
-            long work = Block(process, 1, "Работа"), check = Block(process, 2, "Условие"), input = Block(process, 4, "Вход"),
-                 timed = Block(process, 5, "Вход по времени"), output = Block(process, 6, "Выход"), outTime = Block(process, 7, "Срок");
+            long post = NewPost("Оператор"), process = NewProc("Выдача справки", post);
+            long work = AddBo(process, 1, "Работа"), check = AddBo(process, 2, "Условие"), input = AddBo(process, 4, "Вход"),
+                 timed = AddBo(process, 5, "Вход по времени"), output = AddBo(process, 6, "Выход"), outTime = AddBo(process, 7, "Срок");
             Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BO(Cs, new CL_ATTR_BO { propID_BO = work, propNAME_BO = "Подготовить справку",
                 propSHORT_NAME_BO = "Справка", propKOD_BO = "S1", propNUMBER_OPERATION = 3, propDESCRIPTION = "По форме 2",
                 propMIN_TIME = TimeSpan.FromMinutes(90), propMAX_TIME = TimeSpan.FromMinutes(150) }));
@@ -615,10 +557,10 @@ namespace Tests
         [Fact]
         public void BookmarkValuesComeFromTextFileAndQuery()
         {
-            long post, process = NewProcess("Учёт заявок", out post);
-            Block(process, 1, "Регистрация");
-            Block(process, 4, "Заявка");
-            Block(process, 1, "Передача");
+            long post = NewPost("Оператор"), process = NewProc("Учёт заявок", post);
+            AddBo(process, 1, "Регистрация");
+            AddBo(process, 4, "Заявка");
+            AddBo(process, 1, "Передача");
             string cwd, site = EnterSite(out cwd);
             try
             {

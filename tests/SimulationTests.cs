@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using GaldaZa;
 using Xunit;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -15,47 +16,11 @@ namespace Tests
     {
         private static readonly string Cs = Db.ConnectionString;
 
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
-
         // a run's key, "yyyyMMdd_HHmmss" in form, unique by a new identifier
         internal static string NewKey()
         {
             long id = NewId();
             return "19" + (id % 1000000).ToString("000000") + "_" + (id / 1000000 % 1000000).ToString("000000");
-        }
-
-        internal static long NewPost(string name, int vacancies)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_POST(Cs, new CL_POST { propID_POST = id, propKOD_POST = "М", propNAME_POST = name,
-                propSHORT_NAME_POST = name, propDATE_CREATE = DateTime.Now, propNUMBER_VACANCY = vacancies }));
-            return id;
-        }
-
-        internal static long NewProc(string name, long post)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = id, propNAME_BP = name, propFULL_NAME_BP = name,
-                propPRIORITY = 1, propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = post }));
-            return id;
-        }
-
-        internal static long AddBo(long bp, int kind, string name)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BO(Cs, new clOPERATION { propID_BO = id, propFK_ID_BP = bp, propNAME_BO = name,
-                propKOD_TYPE_BO = kind, propPOS_LEFT = 10, propPOS_TOP = 20, propSYGN_Y = 0, propDATE_CREATE = DateTime.Now }));
-            return id;
-        }
-
-        // arrows "from>to>tag" (tag 0 plain, 1 yes, 2 no) between blocks of the process
-        internal static void Connect(long bp, params long[][] arrows)
-        {
-            Assert.Equal(0, ObmenBD.PROC_INSERT_CONNECT(Cs, bp,
-                string.Join("*", arrows.Select(a => NewId() + ":1:" + a[0] + ":" + a[1] + ":" + a[2] + ":"))));
         }
 
         internal static void Operation(long bo, string name, int seconds)
@@ -75,13 +40,8 @@ namespace Tests
         // the ids of the post, the process and the blocks
         internal static long[] Model(string tag)
         {
-            long post = NewPost("Контролёр " + tag, 1);
-            long bp = NewProc("Контроль " + tag, post);
-            long start = AddBo(bp, 4, "Партия " + tag), check = AddBo(bp, 1, "Проверка"), finish = AddBo(bp, 6, "Проверено " + tag);
-            Connect(bp, new[] { start, check, 0L }, new[] { check, finish, 0L });
-            Operation(check, "Проверка партии", 60);
-            OutputDelay(finish, "Проверено " + tag, 10, 10);
-            return new[] { post, bp, start, check, finish };
+            return StatisticsTests.Step("Контролёр " + tag, "Контроль " + tag, "Партия " + tag, "Проверка", 60, "Проверено " + tag, 10,
+                "Проверка партии");
         }
 
         internal static void Head(string key, long startEvent, string centres)
@@ -162,14 +122,9 @@ namespace Tests
             long[] a = StatisticsTests.Step("Приёмщик" + t, "Приёмка" + t, "Заказ" + t, "Приёмка", 60, "Сборка" + t, 0);
             long sub = NewId(), p = NewId(), m = NewProc("Выпуск изделия" + t, a[0]);
             Assert.Equal(0, Cl_SUBPROCESS.INSERT_SUBPROCESS(Cs, sub, s));
-            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, new clPROCEDURE { propID_BP = p, propNAME_BP = "Сборка", propFULL_NAME_BP = "Сборка",
-                propPRIORITY = 1, propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = NewPost("Сборщик" + t, 1) }, sub));
-            int[] kinds = { 4, 1, 6 };
+            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, Procedure(p, "Сборка", NewPost("Сборщик" + t)), sub));
             string[] names = { "Заявка" + t, "Сборка", "Готово" + t };
-            long[] e = kinds.Select(k => NewId()).ToArray();
-            for (int i = 0; i < 3; i++)
-                Assert.Equal(0, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, new clOPERATION { propID_BO = e[i], propFK_ID_BP = p, propNAME_BO = names[i],
-                    propKOD_TYPE_BO = kinds[i], propPOS_LEFT = 10, propPOS_TOP = 20, propDATE_CREATE = DateTime.Now }));
+            long[] e = { AddSubBo(p, 4, names[0]), AddSubBo(p, 1, names[1]), AddSubBo(p, 6, names[2]) };
             Assert.Equal(0, Cl_SUBPROCESS.INSERT_CONNECT_PROC_FOR_SUB_PROCESS(Cs, p, NewId() + ":1:" + e[0] + ":" + e[1] + ":0:*" + NewId() + ":1:" + e[1] + ":" + e[2] + ":0:"));
             Operation(e[1], "Сборка", 40);
             OutputDelay(e[2], names[2], 5, 5);
@@ -236,7 +191,7 @@ namespace Tests
         [Fact]
         public void BunkerBlockAndItsAttributesAreFoundByItsProcess()
         {
-            long bp = NewProc("Накопление", NewPost("Кладовщик", 1));
+            long bp = NewProc("Накопление", NewPost("Кладовщик"));
             AddBo(bp, 4, "Заказ " + bp);
             long bunker = AddBo(bp, 9, "Бункер");
             Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BUNKER(Cs, new CL_ATTR_BUNKER { propID_BO = bunker, propNAME_BO = "Сбор заказов",
@@ -397,7 +352,7 @@ namespace Tests
         [Fact]
         public void OutputDelayOfEndEventIsReadInSecondsOrMinutes()
         {
-            long bp = NewProc("Выдача", NewPost("Кладовщик", 1));
+            long bp = NewProc("Выдача", NewPost("Кладовщик"));
             long end = AddBo(bp, 6, "Выдано " + bp), bare = AddBo(bp, 6, "Отказ " + bp);
             OutputDelay(end, "Выдано " + bp, 120, 180);
             Assert.Equal("120-180", CL_PERFOM_PROC_DAY.TAKE_ATTRIB_EVENT_OUTPUT_DELAY_DAY(Cs, end, 1));
@@ -410,7 +365,7 @@ namespace Tests
         public void OutputEventLeadsToInputEventOfSameName()
         {
             string tag = NewId().ToString();
-            long post = NewPost("Сборщик", 1);
+            long post = NewPost("Сборщик");
             AddBo(NewProc("Сборка", post), 6, "Собрано " + tag);
             long input = AddBo(NewProc("Упаковка", post), 4, "Собрано " + tag);
             Assert.Equal(input + "$Собрано " + tag, ReadBD.StringListOutputEventDop(Cs, "Собрано " + tag));
@@ -421,7 +376,7 @@ namespace Tests
         public void ProcedureWalkTakesBranchOfDecisionAndSumsItsBlocks()
         {
             string tag = NewId().ToString();
-            long bp = NewProc("Приёмка " + tag, NewPost("Мастер", 1));
+            long bp = NewProc("Приёмка " + tag, NewPost("Мастер"));
             long start = AddBo(bp, 4, "Привоз " + tag), ask = AddBo(bp, 2, "Партия полная?"), count = AddBo(bp, 1, "Пересчёт"),
                  back = AddBo(bp, 1, "Возврат"), done = AddBo(bp, 6, "Принято " + tag);
             Connect(bp, new[] { start, ask, 0L }, new[] { ask, count, 1L }, new[] { ask, back, 2L }, new[] { count, done, 0L }, new[] { back, done, 0L });
@@ -448,7 +403,7 @@ namespace Tests
         public void RunTimeOfProcedureRepeatsLoopAndLooksAtQueueOfRole()
         {
             string tag = NewId().ToString();
-            long role = NewPost("Диспетчер", 1), bp = NewProc("Обзвон " + tag, role);
+            long role = NewPost("Диспетчер"), bp = NewProc("Обзвон " + tag, role);
             long start = AddBo(bp, 4, "Список " + tag), loop = AddBo(bp, 14, "Ещё звонок?"), call = AddBo(bp, 1, "Звонок"),
                  queue = AddBo(bp, 17, "Очередь есть?"), urgent = AddBo(bp, 1, "Срочный разбор"), calm = AddBo(bp, 1, "Разбор"),
                  done = AddBo(bp, 6, "Обзвонено " + tag);
@@ -474,7 +429,7 @@ namespace Tests
         [Fact]
         public void ParameterOfLoopBlockIsCountedByRunAndStartedAgain()
         {
-            long bp = NewProc("Подзарядка", NewPost("Энергетик", 1));
+            long bp = NewProc("Подзарядка", NewPost("Энергетик"));
             long loop = AddBo(bp, 15, "Заряд накоплен?"), bare = AddBo(bp, 14, "Без параметра");
             Assert.Equal(0, WriteBD.UPDATE_TATTRIB_LOOP(Cs, new CL_ATTR_LOOP { propID_BO = loop, propNAME_BO = "Заряд накоплен?",
                 propSHORT_NAME_BO = "Заряд", propKOD_BO = "S", propDESCRIPTION = "-", propNAME_PARAM = "кВт·ч", propVALUE_PARAM = 2 }));

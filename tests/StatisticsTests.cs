@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using GaldaZa;
 using Xunit;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -15,21 +16,58 @@ namespace Tests
     {
         private static readonly string Cs = Db.ConnectionString;
 
-        private static long NewId()
+        // a process of one workplace of its own post: input event -> operation -> output event with a delay (the operation's
+        // attributes named as its block unless named apart); the ids of the post, the process, the input event, the
+        // operation and the output event
+        internal static long[] Step(string post, string proc, string input, string op, int seconds, string output, int delay, string work = null)
         {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
-
-        // a process of one workplace of its own post: input event -> operation -> output event with a delay;
-        // the ids of the post, the process, the input event, the operation and the output event
-        internal static long[] Step(string post, string proc, string input, string op, int seconds, string output, int delay)
-        {
-            long p = SimulationTests.NewPost(post, 1), bp = SimulationTests.NewProc(proc, p);
-            long i = SimulationTests.AddBo(bp, 4, input), o = SimulationTests.AddBo(bp, 1, op), e = SimulationTests.AddBo(bp, 6, output);
-            SimulationTests.Connect(bp, new[] { i, o, 0L }, new[] { o, e, 0L });
-            SimulationTests.Operation(o, op, seconds);
+            long p = NewPost(post), bp = NewProc(proc, p);
+            long i = AddBo(bp, 4, input), o = AddBo(bp, 1, op), e = AddBo(bp, 6, output);
+            Connect(bp, new[] { i, o, 0L }, new[] { o, e, 0L });
+            SimulationTests.Operation(o, work ?? op, seconds);
             SimulationTests.OutputDelay(e, output, delay, delay);
             return new[] { p, bp, i, o, e };
+        }
+
+        // the packing (one workplace, 20 s + 5 s) and the weighing (one workplace, 40 s) that the control's "Проверено" starts
+        internal static long[] Packing(string tag)
+        {
+            return Step("Упаковщик " + tag, "Упаковка " + tag, "Проверено " + tag, "Упаковка", 20, "Упаковано " + tag, 5);
+        }
+
+        internal static long[] Weighing(string tag)
+        {
+            return Step("Весовщик " + tag, "Взвешивание " + tag, "Проверено " + tag, "Взвешивание", 40, "Взвешено " + tag, 0);
+        }
+
+        // a synchroniser (process of type 1) that waits for the ends of the packing and of the weighing; the id of its input
+        // event from the packing
+        internal static long Synchroniser(string tag)
+        {
+            long sync = NewProc("Сборка " + tag, NewPost("Отправитель " + tag), type: 1);
+            long fromPacking = AddBo(sync, 4, "Упаковано " + tag);
+            AddBo(sync, 4, "Взвешено " + tag);
+            AddBo(sync, 6, "Готово " + tag);
+            return fromPacking;
+        }
+
+        // orders every 30 s (four) into a bunker that collects them in pairs (30 s of work) and lets each pair go on as a
+        // batch to the shipping (one workplace, 20 s): the batches leave at 90 and 150, the shipping ends 110, 130, 170,
+        // 190. The ids of the order event, the bunker's batch event and the shipping's end event; the run's key
+        internal static string BunkerRun(out long order, out long batch, out long shipped)
+        {
+            string tag = NewId().ToString();
+            long bunker = NewProc("Накопление " + tag, NewPost("Кладовщик " + tag), type: 2);
+            order = AddBo(bunker, 4, "Заказ " + tag);
+            long block = AddBo(bunker, 9, "Бункер");
+            batch = AddBo(bunker, 6, "Партия " + tag);
+            Connect(bunker, new[] { order, block, 0L }, new[] { block, batch, 0L });
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BUNKER(Cs, new CL_ATTR_BUNKER { propID_BO = block, propNAME_BO = "Сбор", propSHORT_NAME_BO = "Сбор",
+                propKOD_BO = "B", propDESCRIPTION = "-", propMIN_TIME = TimeSpan.FromSeconds(30), propMAX_TIME = TimeSpan.FromSeconds(30), propNUMBER_ORDER_COLLECT = 2 }));
+            shipped = Step("Экспедитор " + tag, "Отгрузка " + tag, "Партия " + tag, "Отгрузка", 20, "Отгружено " + tag, 0)[4];
+            string key = SimulationTests.NewKey();
+            Assert.Equal("ok", CL_NEW_MODELING_RUN.ModelingRun(Cs, key, order, 1000, 2, 30, 4, 1, "0", 1));
+            return key;
         }
 
         // a run of batches 30 s apart from the start event of the control
@@ -52,7 +90,7 @@ namespace Tests
         {
             var c = new Chain { Tag = NewId().ToString() };
             c.A = SimulationTests.Model(c.Tag);
-            c.B = Step("Упаковщик " + c.Tag, "Упаковка " + c.Tag, "Проверено " + c.Tag, "Упаковка", 20, "Упаковано " + c.Tag, 5);
+            c.B = Packing(c.Tag);
             c.Key = Run(c.A, batches, key);
             return c;
         }
@@ -133,14 +171,9 @@ namespace Tests
         {
             string tag = NewId().ToString();
             long[] a = SimulationTests.Model(tag);
-            long[] b = Step("Упаковщик " + tag, "Упаковка " + tag, "Проверено " + tag, "Упаковка", 20, "Упаковано " + tag, 5);
-            long[] w = Step("Весовщик " + tag, "Взвешивание " + tag, "Проверено " + tag, "Взвешивание", 40, "Взвешено " + tag, 0);
-            long sync = NewId(), post = SimulationTests.NewPost("Отправитель " + tag, 1);
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = sync, propNAME_BP = "Сборка " + tag, propFULL_NAME_BP = "Сборка",
-                propPRIORITY = 1, propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = post, propTYPE_BP = 1 }));
-            long fromPacking = SimulationTests.AddBo(sync, 4, "Упаковано " + tag);
-            SimulationTests.AddBo(sync, 4, "Взвешено " + tag);
-            SimulationTests.AddBo(sync, 6, "Готово " + tag);
+            long[] b = Packing(tag);
+            long[] w = Weighing(tag);
+            long fromPacking = Synchroniser(tag);
             string key = Run(a, 3);
 
             // the weighing ends at 140, 210, 280: the synchroniser lets the batches go then
@@ -164,17 +197,8 @@ namespace Tests
                 Cl_REPORT_AUX_DOP.StringLIST_QUEUE_SIZE_TO_ROLE_CHAIN(Cs, c.Key, c.A[1] + "=" + c.B[1]));
 
             // a bunker collecting orders in pairs (30 s of work) before the shipping: the first of a pair waits 30 s
-            string tag = NewId().ToString();
-            long post = SimulationTests.NewPost("Кладовщик " + tag, 1), bunker = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, new clPROCEDURE { propID_BP = bunker, propNAME_BP = "Накопление " + tag, propFULL_NAME_BP = "Накопление",
-                propPRIORITY = 1, propDATE_CREATE = DateTime.Now, propDESCRIPTION = "-", propFK_ID_POST = post, propTYPE_BP = 2 }));
-            long order = SimulationTests.AddBo(bunker, 4, "Заказ " + tag), block = SimulationTests.AddBo(bunker, 9, "Бункер"),
-                 batch = SimulationTests.AddBo(bunker, 6, "Партия " + tag);
-            SimulationTests.Connect(bunker, new[] { order, block, 0L }, new[] { block, batch, 0L });
-            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_BUNKER(Cs, new CL_ATTR_BUNKER { propID_BO = block, propNAME_BO = "Сбор", propSHORT_NAME_BO = "Сбор",
-                propKOD_BO = "B", propDESCRIPTION = "-", propMIN_TIME = TimeSpan.FromSeconds(30), propMAX_TIME = TimeSpan.FromSeconds(30), propNUMBER_ORDER_COLLECT = 2 }));
-            Step("Экспедитор " + tag, "Отгрузка " + tag, "Партия " + tag, "Отгрузка", 20, "Отгружено " + tag, 0);
-            string key = Run(new long[] { post, bunker, order }, 4);
+            long order, batch, shipped;
+            string key = BunkerRun(out order, out batch, out shipped);
             Assert.Equal("30=0=30=0", Cl_MODELING.TAKE_STRING_TIME_QUEUE_BUNKER(Cs, key));
             // the bunker lets its batches go at 90 and 150; the shipping queues the second order of each batch
             Assert.Equal("60", Cl_MODELING.TAKE_STRING_EVENT_OUT_MODELING(Cs, key, batch));
@@ -252,8 +276,8 @@ namespace Tests
         {
             string tag = NewId().ToString();
             long[] a = SimulationTests.Model(tag);
-            long[] b = Step("Упаковщик " + tag, "Упаковка " + tag, "Проверено " + tag, "Упаковка", 20, "Упаковано " + tag, 5);
-            long[] w = Step("Весовщик " + tag, "Взвешивание " + tag, "Проверено " + tag, "Взвешивание", 40, "Взвешено " + tag, 0);
+            long[] b = Packing(tag);
+            long[] w = Weighing(tag);
             string key = Run(a, 3);
 
             Assert.Equal(new[] { b[4], w[4] }, Cl_REPORT_AUX_PERF.LIST_FINISH_EVENT(Cs, key));
@@ -273,8 +297,8 @@ namespace Tests
         {
             string tag = NewId().ToString(), a0 = "=Контролёр " + tag, b0 = "=Упаковщик " + tag, w0 = "=Весовщик " + tag;
             long[] a = SimulationTests.Model(tag);
-            long[] b = Step("Упаковщик " + tag, "Упаковка " + tag, "Проверено " + tag, "Упаковка", 20, "Упаковано " + tag, 5);
-            long[] w = Step("Весовщик " + tag, "Взвешивание " + tag, "Проверено " + tag, "Взвешивание", 40, "Взвешено " + tag, 0);
+            long[] b = Packing(tag);
+            long[] w = Weighing(tag);
             // no job writes the pay of a post or its kind
             Action<long, int> pay = (post, kind) => Db.Scalar("UPDATE T_POST SET PAY_FROM_POSITION = 8200 * @t, " +
                 "PAY_FROM_POSITION_UP = 16400 * @t, SALARY_TYPE = @t WHERE ID_POST = @p", "@t", kind, "@p", post);
@@ -305,7 +329,7 @@ namespace Tests
         {
             string tag = NewId().ToString();
             long[] a = SimulationTests.Model(tag);
-            long[] b = Step("Упаковщик " + tag, "Упаковка " + tag, "Проверено " + tag, "Упаковка", 20, "Упаковано " + tag, 5);
+            long[] b = Packing(tag);
             // fixed values (min = max): "Весы" summed on both operations, "Плёнка" not summed, the mass of the batch's box
             Assert.Equal(0, Cl_OBJECT_OPERATION.INSERT_RESOURCE_OPERATION(Cs, a[1], a[3], "Весы", "ч", 2, 2, 1));
             Assert.Equal(0, Cl_OBJECT_OPERATION.INSERT_RESOURCE_OPERATION(Cs, b[1], b[3], "Весы", "ч", 3, 3, 1));
@@ -368,8 +392,8 @@ namespace Tests
         [Fact]
         public void UnitAndPostListsForCalendarPlan()
         {
-            long unit = NewId(), sector = NewId(), master = SimulationTests.NewPost("Мастер", 2), fitter = SimulationTests.NewPost("Слесарь", 3),
-                 welder = SimulationTests.NewPost("Сварщик", 4);
+            long unit = NewId(), sector = NewId(), master = NewPost("Мастер", 2), fitter = NewPost("Слесарь", 3),
+                 welder = NewPost("Сварщик", 4);
             Func<long, string, string, object[], XElement> V = (id, name, type, children) =>
                 new XElement("vroot", new XAttribute("id", id), new XAttribute("Name", name), new XAttribute("type", type), children);
             ClWriteRootClass.WritePlanOrg(Cs, 1, V(NewId(), "Завод", "org", new object[] { V(unit, "Цех", "unit", new object[] {

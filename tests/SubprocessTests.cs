@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 using GaldaZa;
 using Xunit;
+using static Tests.Make;
 
 namespace Tests
 {
@@ -13,25 +14,6 @@ namespace Tests
     {
         private static readonly string Cs = Db.ConnectionString;
 
-        private static long NewId()
-        {
-            return (long)Cl_CommonFunc.GetIdentifier(Cs);
-        }
-
-        private static long NewPost(string name, int vacancies = 1)
-        {
-            long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_POST(Cs, new CL_POST { propID_POST = id, propKOD_POST = "П", propNAME_POST = name,
-                propSHORT_NAME_POST = name, propDATE_CREATE = DateTime.Now, propNUMBER_VACANCY = vacancies }));
-            return id;
-        }
-
-        private static clPROCEDURE Procedure(long id, string name, long post)
-        {
-            return new clPROCEDURE { propID_BP = id, propNAME_BP = name, propFULL_NAME_BP = name + " полностью", propPRIORITY = 3,
-                propDATE_CREATE = new DateTime(2024, 3, 15), propDESCRIPTION = "-", propFK_ID_POST = post };
-        }
-
         private static long NewSubprocess(string name)
         {
             long id = NewId();
@@ -39,23 +21,13 @@ namespace Tests
             return id;
         }
 
+        // a procedure of the sub-process (its full name, priority and date are read back)
         private static long NewSubProc(long sub, string name, long post)
         {
             long id = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, Procedure(id, name, post), sub));
-            return id;
-        }
-
-        private static clOPERATION Block(long id, long bp, int kind, string name)
-        {
-            return new clOPERATION { propID_BO = id, propFK_ID_BP = bp, propNAME_BO = name, propKOD_TYPE_BO = kind,
-                propPOS_LEFT = 10, propPOS_TOP = 20, propSYGN_Y = 0, propDATE_CREATE = DateTime.Now };
-        }
-
-        private static long AddSubBo(long bp, int kind, string name)
-        {
-            long id = NewId();
-            Assert.Equal(0, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, Block(id, bp, kind, name)));
+            Assert.Equal(0, WriteBD.INSERT_BP_SUBPROCESS(Cs, new clPROCEDURE { propID_BP = id, propNAME_BP = name,
+                propFULL_NAME_BP = name + " полностью", propPRIORITY = 3, propDATE_CREATE = new DateTime(2024, 3, 15),
+                propDESCRIPTION = "-", propFK_ID_POST = post }, sub));
             return id;
         }
 
@@ -89,10 +61,9 @@ namespace Tests
             s.E[5] = AddSubBo(s.P3, 11, s.TName + "<->Проверено" + s.Tag);
             s.E[6] = AddSubBo(s.P3, 6, "Готово" + s.Tag);
             s.E[7] = AddSubBo(s.P3, 12, "Итог" + s.Tag + "<->Сдано" + s.Tag);
-            s.M = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(s.M, "Выпуск изделия", s.PostB)));
-            foreach (var b in new[] { Block(NewId(), s.M, 11, s.Name + "<->Запуск" + s.Tag), Block(NewId(), s.M, 6, "Выпуск" + s.Tag) })
-                Assert.Equal(0, WriteBD.INSERT_BO(Cs, b));
+            s.M = NewProc("Выпуск изделия", s.PostB);
+            AddBo(s.M, 11, s.Name + "<->Запуск" + s.Tag);
+            AddBo(s.M, 6, "Выпуск" + s.Tag);
             return s;
         }
 
@@ -126,8 +97,7 @@ namespace Tests
             Assert.Contains(name, Cl_SUBPROCESS.GetListSubProcessForTable(Cs).Split('#'));
             Assert.Contains(name + "&" + sub, Cl_SUBPROCESS.GetListSubProcessForExchange(Cs).Split('#'));
 
-            long proc = NewSubProc(sub, "Укладка", post), main = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(main, "Склад", post)));
+            long proc = NewSubProc(sub, "Укладка", post), main = NewProc("Склад", post);
             Assert.Equal("Укладка&" + name, Cl_SUBPROCESS.GetListProcedureSubProcessForPageBP(Cs, post));
             Assert.Equal(new[] { 0L, proc }, Cl_SUBPROCESS.GET_LIST_BP_FOR_SUBPROCESS(Cs, sub).Select(r => r.propIdObj));
             Assert.Equal(sub, Cl_SUBPROCESS.GET_ID_SUBPROCESS_FOR_PROCEDURE(Cs, proc));
@@ -166,9 +136,8 @@ namespace Tests
             long post = NewPost("Монтажник");
             long bp = NewSubProc(NewSubprocess("Монтаж " + NewId()), "Установка", post);
             long start = NewId(), work = NewId();
-            Assert.Equal(0, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, Block(start, bp, 4, "Вызов")));
-            var op = Block(work, bp, 1, "Крепёж");
-            op.propPOS_LEFT = 55; op.propPOS_TOP = 66; op.propSYGN_Y = 1;
+            Assert.Equal(0, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, Bo(start, bp, 4, "Вызов")));
+            var op = Bo(work, bp, 1, "Крепёж", 55, 66, 1);
             Assert.Equal(0, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, op));
             Assert.Equal(1, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, op));
 
@@ -176,10 +145,9 @@ namespace Tests
             Assert.Equal(1, Cl_SUBPROCESS.GET_KOD_TYPE_BO_SUBP(Cs, work));
 
             // a process of the main plan is not a procedure of a sub-process: its blocks are not written, read or deleted here
-            long main = NewId(), mainBo = NewId();
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(main, "Основной", post)));
-            Assert.Equal(4, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, Block(NewId(), main, 1, "Чужой")));
-            Assert.Equal(0, WriteBD.INSERT_BO(Cs, Block(mainBo, main, 1, "Свой")));
+            long main = NewProc("Основной", post), mainBo = NewId();
+            Assert.Equal(4, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, Bo(NewId(), main, 1, "Чужой")));
+            Assert.Equal(0, WriteBD.INSERT_BO(Cs, Bo(mainBo, main, 1, "Свой")));
             Assert.Equal(0, Cl_SUBPROCESS.GET_KOD_TYPE_BO_SUBP(Cs, mainBo));
             Assert.Equal("", Cl_SUBPROCESS.GetDataProcedureSubprocess(Cs, main));
             Cl_SUBPROCESS.DELETE_BO_FOR_SUBPROCESS(Cs, main);
@@ -229,11 +197,9 @@ namespace Tests
                 Cl_SUBPROCESS.GetDataConnectionSubprocess(Cs, bp));
 
             // the same connector again; one to a block of another procedure
-            var again = new clCONNECTION { propID_CONNECT = yes, propFK_ID_BP = bp, propID_START_BO = a, propID_FIN_BO = b, propDATA_FIGURES = "" };
-            Assert.Equal(1, Cl_SUBPROCESS.INSERT_CONNECT_FOR_SUBPROCESS(Cs, again));
+            Assert.Equal(1, Cl_SUBPROCESS.INSERT_CONNECT_FOR_SUBPROCESS(Cs, Link(yes, bp, a, b)));
             long alien = AddSubBo(NewSubProc(NewSubprocess("Чужой " + NewId()), "Чужая", 0), 1, "Чужой блок");
-            var bad = new clCONNECTION { propID_CONNECT = NewId(), propFK_ID_BP = bp, propID_START_BO = a, propID_FIN_BO = alien, propDATA_FIGURES = "" };
-            Assert.Equal(4, Cl_SUBPROCESS.INSERT_CONNECT_FOR_SUBPROCESS(Cs, bad));
+            Assert.Equal(4, Cl_SUBPROCESS.INSERT_CONNECT_FOR_SUBPROCESS(Cs, Link(NewId(), bp, a, alien)));
 
             Cl_SUBPROCESS.DELETE_CONNECT_PROC_FOR_SUB_PROCESS(Cs, bp);
             Assert.Equal("", Cl_SUBPROCESS.GetDataConnectionSubprocess(Cs, bp));
@@ -492,17 +458,11 @@ namespace Tests
         {
             string t = " " + NewId(), s = "Сборочный цех" + t;
             long post = NewPost("Мастер" + t);
-            long a = NewId(), m = NewId(), c = NewId(), sub = NewSubprocess(s);
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(a, "Приёмка", post)));
-            long p = NewSubProc(sub, "Сборка", post);
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(m, "Выпуск изделия", post)));
-            Assert.Equal(0, WriteBD.INSERT_BP(Cs, Procedure(c, "Отгрузка", post)));
-            long[] e = { NewId(), NewId(), NewId(), NewId(), NewId(), NewId(), NewId(), NewId() };
-            foreach (var b in new[] { Block(e[0], a, 4, "Заказ" + t), Block(e[1], a, 6, "Сборка" + t), Block(e[2], m, 11, s + "<->Сборка" + t),
-                Block(e[3], m, 12, "Готово" + t + "<->Выпуск" + t), Block(e[6], c, 4, "Выпуск" + t), Block(e[7], c, 6, "Отгружено" + t) })
-                Assert.Equal(0, WriteBD.INSERT_BO(Cs, b));
-            Assert.Equal(0, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, Block(e[4], p, 4, "Заявка" + t)));
-            Assert.Equal(0, Cl_SUBPROCESS.INSERT_BO_PROC_SUBPROCESS(Cs, Block(e[5], p, 6, "Готово" + t)));
+            long a = NewProc("Приёмка", post), p = NewSubProc(NewSubprocess(s), "Сборка", post);
+            long m = NewProc("Выпуск изделия", post), c = NewProc("Отгрузка", post);
+            long[] e = { AddBo(a, 4, "Заказ" + t), AddBo(a, 6, "Сборка" + t), AddBo(m, 11, s + "<->Сборка" + t),
+                AddBo(m, 12, "Готово" + t + "<->Выпуск" + t), AddSubBo(p, 4, "Заявка" + t), AddSubBo(p, 6, "Готово" + t),
+                AddBo(c, 4, "Выпуск" + t), AddBo(c, 6, "Отгружено" + t) };
             var head = new Cl_MODELING_HEAD { propDATE_TIME = key, propNUMBER_EVENT = 2, propPERIOD = 1000, propSTRING_EVENT = "10=40=",
                 propTYPE_STREAM = 2, propSIGN_UNIT_TIME = 1, propID_START_EVENT = e[0], propMARK_RUN = 1 };
             Assert.Equal(0, WriteBD.INSERT_MODELING_HEAD(Cs, head, Cl_MAKE_GRAPH_WITH_SUBPROCESS.MAKE_PROCESS_FROM_EVENT(Cs, a, e[0]), "<vroot/>"));
