@@ -101,6 +101,8 @@ namespace Tests
             long[] m = Model(tag);
             string p = "Партия " + tag, f = "Проверено " + tag;
 
+            // the site's run is keyed by the second it starts in: not the second of another test's site run
+            System.Threading.Thread.Sleep(1000);
             Assert.Equal("ok", Cl_MODEL_WITH_SUBPROCESS.RunModelSite(Cs, m[1], m[2], 0, 0, 1000, "", 2, 40, 2, 1, "0", 1));
             string key = (string)Db.Scalar("SELECT DATE_TIME FROM T_MODELING_HEAD WHERE ID_START_EVENT_TOTAL_PROCESS = @e", "@e", m[2]);
             Assert.Equal(DateTime.Now.ToString("yyyyMMdd"), key.Substring(0, 8));
