@@ -48,38 +48,39 @@ end $$;
 
 -- ===== operation (tattrib_bo) =====
 
+-- the operation's attributes written, its durations as intervals: 0 written, 1 no such block
+create function dbo.f_write_attrib_bo(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar, parkod_bo varchar,
+    parnumber_operation integer, pardescription varchar, parmin_time interval, parmax_time interval) returns integer
+language plpgsql as $$
+begin
+    if dbo.f_rename_block(parid_bo, parname_bo) <> 0 then
+        return 1;
+    end if;
+    insert into dbo.tattrib_bo (id_bo, short_name_bo, kod_bo, number_operation, description, min_time, max_time)
+    values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription, parmin_time, parmax_time)
+    on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
+        number_operation = excluded.number_operation, description = excluded.description,
+        min_time = excluded.min_time, max_time = excluded.max_time;
+    return 0;
+end $$;
+
 -- Task_1 WriteBD.UPDATE_TATTRIB_BO
 create function dbo.valtavansp_update_tattrib_bo(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, parmin_time time, parmax_time time,
     out parreturn_cod integer)
-language plpgsql as $$
-begin
-    parreturn_cod := dbo.f_rename_block(parid_bo, parname_bo);
-    if parreturn_cod = 0 then
-        insert into dbo.tattrib_bo (id_bo, short_name_bo, kod_bo, number_operation, description, min_time, max_time)
-        values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription, parmin_time, parmax_time)
-        on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
-            number_operation = excluded.number_operation, description = excluded.description,
-            min_time = excluded.min_time, max_time = excluded.max_time;
-    end if;
-end $$;
+language sql as $$
+    select dbo.f_write_attrib_bo(parid_bo, parname_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription,
+                                 parmin_time, parmax_time)
+$$;
 
 -- Cl_OBMEN_DAY.UPDATE_TATTRIB_BO_DAY: the same with the durations in ticks
 create function dbo.day_update_tattrib_bo(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, parmin_time_day bigint,
     parmax_time_day bigint, out parreturn_cod integer)
-language plpgsql as $$
-begin
-    parreturn_cod := dbo.f_rename_block(parid_bo, parname_bo);
-    if parreturn_cod = 0 then
-        insert into dbo.tattrib_bo (id_bo, short_name_bo, kod_bo, number_operation, description, min_time, max_time)
-        values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription,
-                dbo.f_interval_of(parmin_time_day), dbo.f_interval_of(parmax_time_day))
-        on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
-            number_operation = excluded.number_operation, description = excluded.description,
-            min_time = excluded.min_time, max_time = excluded.max_time;
-    end if;
-end $$;
+language sql as $$
+    select dbo.f_write_attrib_bo(parid_bo, parname_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription,
+                                 dbo.f_interval_of(parmin_time_day), dbo.f_interval_of(parmax_time_day))
+$$;
 
 -- the operation's link to an object of area G (kind: input, output, norm, instrument), its id and name kept as given
 create function dbo.f_link_operation(parkind varchar, parid_bo bigint, parid_object bigint, parname_object varchar)
@@ -146,43 +147,44 @@ language sql as $$ select a.min_time::time, a.max_time::time from dbo.tattrib_bo
 
 -- ===== bunker (tattrib_bunker) =====
 
+-- the bunker's attributes written, its durations as intervals: 0 written, 1 no such block
+create function dbo.f_write_attrib_bunker(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
+    parkod_bo varchar, parnumber_operation integer, pardescription varchar, parmin_time interval, parmax_time interval,
+    parnumber_order_collect integer) returns integer
+language plpgsql as $$
+begin
+    if dbo.f_rename_block(parid_bo, parname_bo) <> 0 then
+        return 1;
+    end if;
+    insert into dbo.tattrib_bunker (id_bo, short_name_bo, kod_bo, number_operation, description, min_time, max_time,
+                                    number_order_collect)
+    values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription, parmin_time, parmax_time,
+            parnumber_order_collect)
+    on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
+        number_operation = excluded.number_operation, description = excluded.description,
+        min_time = excluded.min_time, max_time = excluded.max_time,
+        number_order_collect = excluded.number_order_collect;
+    return 0;
+end $$;
+
 -- Task_1 WriteBD.UPDATE_TATTRIB_BUNKER
 create function dbo.valtavansp_update_tattrib_bunker(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, parmin_time time, parmax_time time,
     parnumber_order_collect integer, out parreturn_cod integer)
-language plpgsql as $$
-begin
-    parreturn_cod := dbo.f_rename_block(parid_bo, parname_bo);
-    if parreturn_cod = 0 then
-        insert into dbo.tattrib_bunker (id_bo, short_name_bo, kod_bo, number_operation, description, min_time, max_time,
-                                        number_order_collect)
-        values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription, parmin_time, parmax_time,
-                parnumber_order_collect)
-        on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
-            number_operation = excluded.number_operation, description = excluded.description,
-            min_time = excluded.min_time, max_time = excluded.max_time,
-            number_order_collect = excluded.number_order_collect;
-    end if;
-end $$;
+language sql as $$
+    select dbo.f_write_attrib_bunker(parid_bo, parname_bo, parshort_name_bo, parkod_bo, parnumber_operation,
+                                     pardescription, parmin_time, parmax_time, parnumber_order_collect)
+$$;
 
 -- Cl_OBMEN_DAY.UPDATE_TATTRIB_BUNKER_DAY
 create function dbo.day_update_tattrib_bunker(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, parmin_time_day bigint,
     parmax_time_day bigint, parnumber_order_collect integer, out parreturn_cod integer)
-language plpgsql as $$
-begin
-    parreturn_cod := dbo.f_rename_block(parid_bo, parname_bo);
-    if parreturn_cod = 0 then
-        insert into dbo.tattrib_bunker (id_bo, short_name_bo, kod_bo, number_operation, description, min_time, max_time,
-                                        number_order_collect)
-        values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription,
-                dbo.f_interval_of(parmin_time_day), dbo.f_interval_of(parmax_time_day), parnumber_order_collect)
-        on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
-            number_operation = excluded.number_operation, description = excluded.description,
-            min_time = excluded.min_time, max_time = excluded.max_time,
-            number_order_collect = excluded.number_order_collect;
-    end if;
-end $$;
+language sql as $$
+    select dbo.f_write_attrib_bunker(parid_bo, parname_bo, parshort_name_bo, parkod_bo, parnumber_operation,
+                                     pardescription, dbo.f_interval_of(parmin_time_day),
+                                     dbo.f_interval_of(parmax_time_day), parnumber_order_collect)
+$$;
 
 -- ReadDB.TAKE_ATTRIB_BUNKER
 create function dbo.valtavansp_take_attrib_bunker(parid_bo bigint)
@@ -206,41 +208,43 @@ $$;
 
 -- ===== decision (tattrib_if) =====
 
+-- the decision's attributes written, its durations as intervals: 0 written, 1 no such block
+create function dbo.f_write_attrib_if(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar, parkod_bo varchar,
+    parnumber_operation integer, pardescription varchar, parmin_time interval, parmax_time interval,
+    parprobability_yes integer) returns integer
+language plpgsql as $$
+begin
+    if dbo.f_rename_block(parid_bo, parname_bo) <> 0 then
+        return 1;
+    end if;
+    insert into dbo.tattrib_if (id_bo, short_name_bo, kod_bo, number_operation, description, min_time, max_time,
+                                probability_yes)
+    values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription, parmin_time, parmax_time,
+            parprobability_yes)
+    on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
+        number_operation = excluded.number_operation, description = excluded.description,
+        min_time = excluded.min_time, max_time = excluded.max_time, probability_yes = excluded.probability_yes;
+    return 0;
+end $$;
+
 -- ALRETIX WriteBD.UPDATE_TATTRIB_IF
 create function dbo.valtavansp_update_tattrib_if(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, parmin_time time, parmax_time time,
     parprobability_yes integer, out parreturn_cod integer)
-language plpgsql as $$
-begin
-    parreturn_cod := dbo.f_rename_block(parid_bo, parname_bo);
-    if parreturn_cod = 0 then
-        insert into dbo.tattrib_if (id_bo, short_name_bo, kod_bo, number_operation, description, min_time, max_time,
-                                    probability_yes)
-        values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription, parmin_time, parmax_time,
-                parprobability_yes)
-        on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
-            number_operation = excluded.number_operation, description = excluded.description,
-            min_time = excluded.min_time, max_time = excluded.max_time, probability_yes = excluded.probability_yes;
-    end if;
-end $$;
+language sql as $$
+    select dbo.f_write_attrib_if(parid_bo, parname_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription,
+                                 parmin_time, parmax_time, parprobability_yes)
+$$;
 
 -- Cl_OBMEN_DAY.UPDATE_TATTRIB_IF_DAY
 create function dbo.day_update_tattrib_if(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, parmin_time_day bigint,
     parmax_time_day bigint, parprobability_yes integer, out parreturn_cod integer)
-language plpgsql as $$
-begin
-    parreturn_cod := dbo.f_rename_block(parid_bo, parname_bo);
-    if parreturn_cod = 0 then
-        insert into dbo.tattrib_if (id_bo, short_name_bo, kod_bo, number_operation, description, min_time, max_time,
-                                    probability_yes)
-        values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription,
-                dbo.f_interval_of(parmin_time_day), dbo.f_interval_of(parmax_time_day), parprobability_yes)
-        on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
-            number_operation = excluded.number_operation, description = excluded.description,
-            min_time = excluded.min_time, max_time = excluded.max_time, probability_yes = excluded.probability_yes;
-    end if;
-end $$;
+language sql as $$
+    select dbo.f_write_attrib_if(parid_bo, parname_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription,
+                                 dbo.f_interval_of(parmin_time_day), dbo.f_interval_of(parmax_time_day),
+                                 parprobability_yes)
+$$;
 
 -- UMR ReadBD.TAKE_ATTRIB_IF
 create function dbo.valtavansp_take_attrib_if(parid_bo bigint)
@@ -439,40 +443,42 @@ $$;
 
 -- ===== output event (tattrib_event_output) =====
 
+-- the output event's attributes written, its delays as intervals: 0 written, 1 no such block
+create function dbo.f_write_attrib_event_output(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
+    parkod_bo varchar, parnumber_operation integer, pardescription varchar, pardelay_max interval,
+    pardelay_min interval) returns integer
+language plpgsql as $$
+begin
+    if dbo.f_rename_block(parid_bo, parname_bo) <> 0 then
+        return 1;
+    end if;
+    insert into dbo.tattrib_event_output (id_bo, short_name_bo, kod_bo, number_operation, description,
+                                          delay_max, delay_min)
+    values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription, pardelay_max, pardelay_min)
+    on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
+        number_operation = excluded.number_operation, description = excluded.description,
+        delay_max = excluded.delay_max, delay_min = excluded.delay_min;
+    return 0;
+end $$;
+
 -- ALRETIX WriteBD.UPDATE_TATTRIB_EVENT_OUTPUT
 create function dbo.valtavansp_update_tattrib_event_output(parid_bo bigint, parname_bo varchar,
     parshort_name_bo varchar, parkod_bo varchar, pardelay_max time, pardelay_min time, parnumber_operation integer,
     pardescription varchar, out parreturn_cod integer)
-language plpgsql as $$
-begin
-    parreturn_cod := dbo.f_rename_block(parid_bo, parname_bo);
-    if parreturn_cod = 0 then
-        insert into dbo.tattrib_event_output (id_bo, short_name_bo, kod_bo, number_operation, description,
-                                              delay_max, delay_min)
-        values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription, pardelay_max, pardelay_min)
-        on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
-            number_operation = excluded.number_operation, description = excluded.description,
-            delay_max = excluded.delay_max, delay_min = excluded.delay_min;
-    end if;
-end $$;
+language sql as $$
+    select dbo.f_write_attrib_event_output(parid_bo, parname_bo, parshort_name_bo, parkod_bo, parnumber_operation,
+                                           pardescription, pardelay_max, pardelay_min)
+$$;
 
 -- Cl_OBMEN_DAY.UPDATE_TATTRIB_EVENT_OUTPUT_DAY
 create function dbo.day_update_tattrib_event_output(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, pardelay_min_day bigint, pardelay_max_day bigint, parnumber_operation integer,
     pardescription varchar, out parreturn_cod integer)
-language plpgsql as $$
-begin
-    parreturn_cod := dbo.f_rename_block(parid_bo, parname_bo);
-    if parreturn_cod = 0 then
-        insert into dbo.tattrib_event_output (id_bo, short_name_bo, kod_bo, number_operation, description,
-                                              delay_max, delay_min)
-        values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription,
-                dbo.f_interval_of(pardelay_max_day), dbo.f_interval_of(pardelay_min_day))
-        on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
-            number_operation = excluded.number_operation, description = excluded.description,
-            delay_max = excluded.delay_max, delay_min = excluded.delay_min;
-    end if;
-end $$;
+language sql as $$
+    select dbo.f_write_attrib_event_output(parid_bo, parname_bo, parshort_name_bo, parkod_bo, parnumber_operation,
+                                           pardescription, dbo.f_interval_of(pardelay_max_day),
+                                           dbo.f_interval_of(pardelay_min_day))
+$$;
 
 -- UMR ReadBD.TAKE_ATTRIB_EVENT_OUTPUT: DELAY_MAX before DELAY_MIN
 create function dbo.valtavansp_take_attrib_event_output(parid_bo bigint)
@@ -495,43 +501,44 @@ $$;
 
 -- ===== timed output event (tattrib_event_out_time) =====
 
+-- the timed output event's attributes written, its delays as intervals: 0 written, 1 no such block
+create function dbo.f_write_attrib_event_out_time(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
+    parkod_bo varchar, parnumber_operation integer, pardescription varchar, partype_delay integer, parterm timestamp,
+    pardelay_max interval, pardelay_min interval) returns integer
+language plpgsql as $$
+begin
+    if dbo.f_rename_block(parid_bo, parname_bo) <> 0 then
+        return 1;
+    end if;
+    insert into dbo.tattrib_event_out_time (id_bo, short_name_bo, kod_bo, number_operation, description, type_delay,
+                                            term, delay_max, delay_min)
+    values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription, partype_delay, parterm,
+            pardelay_max, pardelay_min)
+    on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
+        number_operation = excluded.number_operation, description = excluded.description,
+        type_delay = excluded.type_delay, term = excluded.term, delay_max = excluded.delay_max,
+        delay_min = excluded.delay_min;
+    return 0;
+end $$;
+
 -- ALRETIX WriteBD.UPDATE_TATTRIB_EVENT_OUT_TIME
 create function dbo.valtavansp_update_tattrib_event_out_time(parid_bo bigint, parname_bo varchar,
     parshort_name_bo varchar, parkod_bo varchar, parnumber_operation integer, pardescription varchar,
     partype_delay integer, parterm timestamp, pardelay_max time, pardelay_min time, out parreturn_cod integer)
-language plpgsql as $$
-begin
-    parreturn_cod := dbo.f_rename_block(parid_bo, parname_bo);
-    if parreturn_cod = 0 then
-        insert into dbo.tattrib_event_out_time (id_bo, short_name_bo, kod_bo, number_operation, description, type_delay,
-                                                term, delay_max, delay_min)
-        values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription, partype_delay, parterm,
-                pardelay_max, pardelay_min)
-        on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
-            number_operation = excluded.number_operation, description = excluded.description,
-            type_delay = excluded.type_delay, term = excluded.term, delay_max = excluded.delay_max,
-            delay_min = excluded.delay_min;
-    end if;
-end $$;
+language sql as $$
+    select dbo.f_write_attrib_event_out_time(parid_bo, parname_bo, parshort_name_bo, parkod_bo, parnumber_operation,
+                                             pardescription, partype_delay, parterm, pardelay_max, pardelay_min)
+$$;
 
 -- Cl_OBMEN_DAY.UPDATE_TATTRIB_EVENT_OUT_TIME_DAY
 create function dbo.day_update_tattrib_event_out_time(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, partype_delay integer, parterm timestamp,
     pardelay_min_day bigint, pardelay_max_day bigint, out parreturn_cod integer)
-language plpgsql as $$
-begin
-    parreturn_cod := dbo.f_rename_block(parid_bo, parname_bo);
-    if parreturn_cod = 0 then
-        insert into dbo.tattrib_event_out_time (id_bo, short_name_bo, kod_bo, number_operation, description, type_delay,
-                                                term, delay_max, delay_min)
-        values (parid_bo, parshort_name_bo, parkod_bo, parnumber_operation, pardescription, partype_delay, parterm,
-                dbo.f_interval_of(pardelay_max_day), dbo.f_interval_of(pardelay_min_day))
-        on conflict (id_bo) do update set short_name_bo = excluded.short_name_bo, kod_bo = excluded.kod_bo,
-            number_operation = excluded.number_operation, description = excluded.description,
-            type_delay = excluded.type_delay, term = excluded.term, delay_max = excluded.delay_max,
-            delay_min = excluded.delay_min;
-    end if;
-end $$;
+language sql as $$
+    select dbo.f_write_attrib_event_out_time(parid_bo, parname_bo, parshort_name_bo, parkod_bo, parnumber_operation,
+                                             pardescription, partype_delay, parterm, dbo.f_interval_of(pardelay_max_day),
+                                             dbo.f_interval_of(pardelay_min_day))
+$$;
 
 -- UMR ReadBD.TAKE_ATTR_EVENT_OUT_TIME: DELAY_MAX before DELAY_MIN
 create function dbo.valtavansp_take_attr_event_out_time(parid_bo bigint)

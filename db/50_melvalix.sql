@@ -24,7 +24,7 @@ end $$;
 -- Get_IDuser_By_Login: the id of the user with this login, 0 when no user has it.
 create function dbo.valtavansp_get_iduser_by_login(parlogin_user varchar, out parid_user bigint)
 language sql as $$
-    select coalesce((select u.id_user from dbo.t_user u where u.log_user = parlogin_user), 0)
+    select coalesce(dbo.f_user_of_login(parlogin_user), 0)
 $$;
 
 -- ExchangeBD.Get_USER_STATUS: the name of a status of users; refuses a status that is not there.

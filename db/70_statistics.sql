@@ -75,6 +75,15 @@ language sql stable as $$
     where d.date_time = parid_run and d.id_event = parid_event and d.kind_event = '6' group by d.h_kod
 $$;
 
+-- the tokens that arrived at an input event and ended at an output event then: the arrival and the end of each
+create function dbo.f_token_pass(parid_run varchar, parid_event_in bigint, parid_event_out bigint)
+returns table (h_kod integer, time_in integer, time_out integer)
+language sql stable as $$
+    select a.h_kod, a.int_time, e.int_time
+    from dbo.f_token_arrival(parid_run, parid_event_in) a join dbo.f_token_end(parid_run, parid_event_out) e
+         on e.h_kod = a.h_kod and e.int_time >= a.int_time
+$$;
+
 -- when the synchroniser (a process of type 1) that an input event belongs to let each token go on (its output
 -- event, '6'); none for an input event of another process
 create function dbo.f_token_sync_release(parid_run varchar, parid_event_in bigint)
@@ -134,12 +143,14 @@ language sql stable as $$
     where t.date_time = parid_run and t.kind_event in ('-6', '72')
 $$;
 
--- the work of tokens on the workplaces of the centres: from the start of the work ('-5' at once, '-6' from the queue)
--- to the token's end event of the same process ('6', when the workplace is freed)
+-- the work of tokens on the workplaces of the centres: each start of work of a token on a process ('-5' at once, '-6'
+-- taken from the queue) up to the end event of that process that follows for the same token ('6', when the workplace is
+-- freed). The workplace is held from the start to the end (the end event's delay included), as the run's time line
+-- counts its busy workplaces.
 create function dbo.f_token_work(parid_run varchar)
-returns table (id_role bigint, id_proc bigint, h_kod integer, busy integer)
+returns table (h_kod integer, id_proc bigint, id_role bigint, time_start integer, time_end integer)
 language sql stable as $$
-    select s.id_role, s.id_proc, s.h_kod, e.int_time - s.int_time
+    select s.h_kod, s.id_proc, s.id_role, s.int_time, e.int_time
     from dbo.t_modeling_data s
     cross join lateral (select f.int_time from dbo.t_modeling_data f
                         where f.date_time = s.date_time and f.id_proc = s.id_proc and f.h_kod = s.h_kod
@@ -263,10 +274,7 @@ create function dbo.valtavansp_get_modeling_time_perfom_to_end(parid_run varchar
     parid_event_out bigint)
 returns table (time_perfom integer)
 language sql stable as $$
-    select dbo.f_token_duration(a.int_time, e.int_time)
-    from dbo.f_token_arrival(parid_run, parid_event_in) a join dbo.f_token_end(parid_run, parid_event_out) e
-         on e.h_kod = a.h_kod and e.int_time >= a.int_time
-    order by a.h_kod
+    select p.time_out - p.time_in from dbo.f_token_pass(parid_run, parid_event_in, parid_event_out) p order by p.h_kod
 $$;
 
 -- GET_MODELING_TIME_PERFOM: from the arrival at a process's input event to the arrival at the input event of the next
@@ -299,20 +307,14 @@ create function dbo.valtavansp_get_modeling_time_perfom_chain(parid_run varchar,
     parid_event_out bigint)
 returns table (time_perfom integer)
 language sql stable as $$
-    select dbo.f_token_duration(a.int_time, e.int_time)
-    from dbo.f_token_arrival(parid_run, parid_event_in) a join dbo.f_token_end(parid_run, parid_event_out) e
-         on e.h_kod = a.h_kod and e.int_time >= a.int_time
-    order by a.h_kod
+    select p.time_out - p.time_in from dbo.f_token_pass(parid_run, parid_event_in, parid_event_out) p order by p.h_kod
 $$;
 
 -- GET_MODELING_DO_TIME: "delta time" of a run from its entry event to its exit event, one row a token
 create function dbo.valtavansp_get_modeling_do_time(parid_run varchar, parid_event_in bigint, parid_event_out bigint)
 returns table (do_time integer)
 language sql stable as $$
-    select dbo.f_token_duration(a.int_time, e.int_time)
-    from dbo.f_token_arrival(parid_run, parid_event_in) a join dbo.f_token_end(parid_run, parid_event_out) e
-         on e.h_kod = a.h_kod and e.int_time >= a.int_time
-    order by a.h_kod
+    select p.time_out - p.time_in from dbo.f_token_pass(parid_run, parid_event_in, parid_event_out) p order by p.h_kod
 $$;
 
 -- GET_MODELING_DO_TIME_INTERIM_EVENT: "delta time" from the entry event until the tokens of an intermediate output
@@ -444,7 +446,7 @@ language sql stable as $$
              except
              select l.id_proc from lead_to l where l.id_event <> parid_event_finish)
     select m.fk_id_post, coalesce(m.short_name_post, p.name_post)::text, p.salary_type, m.number_vacancy,
-           sum(w.busy)::integer
+           sum(w.time_end - w.time_start)::integer
     from dbo.f_token_work(parid_run) w
     join dbo.t_modeling_post m on m.date_time = parid_run and m.fk_id_post = w.id_role
     left join dbo.t_post p on p.id_post = m.fk_id_post
@@ -618,9 +620,7 @@ language sql stable as $$ select max(x.int_time) from dbo.f_token_exit(parid_run
 create function dbo.f_take_time_point_finish_enter_to_static_chain(parid_run varchar, parid_event_start bigint,
     parid_event_finish bigint) returns integer
 language sql stable as $$
-    select min(e.int_time)
-    from dbo.f_token_arrival(parid_run, parid_event_start) a join dbo.f_token_end(parid_run, parid_event_finish) e
-         on e.h_kod = a.h_kod and e.int_time >= a.int_time
+    select min(p.time_out) from dbo.f_token_pass(parid_run, parid_event_start, parid_event_finish) p
 $$;
 
 -- F_TAKE_TIME_POINT_EXIT_FROM_STATIC_CHAIN: the start of exiting the static mode of a chain, the last arrival at its
@@ -628,9 +628,7 @@ $$;
 create function dbo.f_take_time_point_exit_from_static_chain(parid_run varchar, parid_event_start bigint,
     parid_event_finish bigint) returns integer
 language sql stable as $$
-    select max(a.int_time)
-    from dbo.f_token_arrival(parid_run, parid_event_start) a join dbo.f_token_end(parid_run, parid_event_finish) e
-         on e.h_kod = a.h_kod and e.int_time >= a.int_time
+    select max(p.time_in) from dbo.f_token_pass(parid_run, parid_event_start, parid_event_finish) p
 $$;
 
 -- F_GET_COUNT_VIX_EVENT_CHAIN: how many times the finish event of a chain happened up to a time point

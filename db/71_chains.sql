@@ -6,21 +6,6 @@
 
 -- ===== helpers =====
 
--- the work done at the centres of a run: each start of work of a token on a process (kind '-5' at once, '-6' taken from
--- the queue) up to the end event of that process that follows for the same token ('6'). The workplace is held from the
--- start to the end (the end event's delay included), as the run's time line counts its busy workplaces.
-create function dbo.f_chain_work(parid_run varchar)
-returns table (h_kod integer, id_proc bigint, id_role bigint, time_start integer, time_end integer)
-language sql stable as $$
-    select s.h_kod, s.id_proc, s.id_role, s.int_time, e.int_time
-    from dbo.t_modeling_data s
-    cross join lateral (select f.int_time from dbo.t_modeling_data f
-                        where f.date_time = s.date_time and f.h_kod = s.h_kod and f.id_proc = s.id_proc
-                          and f.kind_event = '6' and f.id_aux > s.id_aux
-                        order by f.id_aux limit 1) e
-    where s.date_time = parid_run and s.kind_event in ('-5', '-6')
-$$;
-
 -- the tokens of a run that reached the end event PARID_EVENT_FIN, with the time they reached the start event (their
 -- first arrival there before the end: '4'/'5', or '11' for the entry into a sub-process) and the time they reached the
 -- end. With no start event (NULL or 0) a token's first arrival in the run is its start.
@@ -108,7 +93,7 @@ create function dbo.valtavansp_get_modeling_zagruzka_role_chain(parid_run varcha
 language sql stable as $$
     select coalesce(sum(w.time_end - w.time_start), 0)::integer
     from dbo.f_chain_token(parid_run, parid_event_start, parid_event_finish) t
-    join dbo.f_chain_work(parid_run) w on w.h_kod = t.h_kod
+    join dbo.f_token_work(parid_run) w on w.h_kod = t.h_kod
     where w.id_role = parid_role and w.time_start >= t.time_in and w.time_end <= t.time_out
 $$;
 
@@ -126,7 +111,7 @@ language sql stable as $$
     select o.id_role, coalesce(r.name_post, m.short_name_post)::text, dbo.f_chain_vacancy(parid_run, o.id_role),
            coalesce((select sum(dbo.f_chain_overlap(w.time_start, w.time_end, parpoint_start_static_mode,
                                                     parpoint_finish_static_mode))
-                     from dbo.f_chain_work(parid_run) w
+                     from dbo.f_token_work(parid_run) w
                      where w.id_role = o.id_role and w.id_proc in (select l.id_proc from list l)), 0)::integer
     from roles o
     left join dbo.t_post r on r.id_post = o.id_role
@@ -159,7 +144,7 @@ language sql stable as $$
            dbo.f_chain_vacancy(parid_run, w.id_role),
            sum(dbo.f_chain_overlap(w.time_start, w.time_end, parpoint_start_static_mode, parpoint_finish_static_mode))::integer
     from dbo.f_chain_token(parid_run, null, parid_event_finish) t
-    join dbo.f_chain_work(parid_run) w on w.h_kod = t.h_kod and w.time_end <= t.time_out
+    join dbo.f_token_work(parid_run) w on w.h_kod = t.h_kod and w.time_end <= t.time_out
         and w.id_proc in (select y.id_proc from way y)
     left join dbo.t_post r on r.id_post = w.id_role
     left join dbo.t_modeling_post m on m.date_time = parid_run and m.fk_id_post = w.id_role

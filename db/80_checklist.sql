@@ -182,7 +182,7 @@ language sql as $$ select * from dbo.f_output_input_event_for_checklist(parname_
 
 -- GET_CURRENT_REC_USER_FOR_CHECKLIST: the user of a login; 0 for a login that is not there
 create function dbo.valtavansp_get_current_rec_user_for_checklist(parlogin varchar, out parcurrent_rec_user bigint)
-language sql as $$ select coalesce((select u.id_user from dbo.t_user u where u.log_user = parlogin), 0) $$;
+language sql as $$ select coalesce(dbo.f_user_of_login(parlogin), 0) $$;
 
 -- INSERT_USER_STATE_FOR_CHECKLIST: the user's state set to its start when the user comes in (no right to rewrite,
 -- free, no reason). RETURN_COD 0 set, 1 no such user.
