@@ -184,9 +184,9 @@ namespace Tests
                 string.Join("|", q.propNAME_BO, q.propSHORT_NAME_BO, q.propKOD_BO, q.propNUMBER_OPERATION, q.propDESCRIPTION,
                     q.propID_ROLE, q.propMAX_VALUE_QUEUE, q.propMIN_VALUE_QUEUE));
 
-            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_ZERO_BLOCK(Cs, new CL_ATTRIB_ZERO_BLOCK { propID_BO = zero, propNAME_BO = "Пусто", propKOD_BO = "Z0" }));
+            Assert.Equal(0, WriteBD.UPDATE_TATTRIB_ZERO_BLOCK(Cs, new CL_ATTRIB_ZERO_BLOCK { propID_BO = zero, propNAME_BO = "Слияние потоков", propKOD_BO = "Z0" }));
             CL_ATTRIB_ZERO_BLOCK z = ReadBD.TAKE_ATTRIB_ZERO_BLOCK(Cs, zero);
-            Assert.Equal("0|Пусто|Z0", string.Join("|", z.propID_BO, z.propNAME_BO, z.propKOD_BO));
+            Assert.Equal("0|Слияние потоков|Z0", string.Join("|", z.propID_BO, z.propNAME_BO, z.propKOD_BO));
         }
 
         [Fact]

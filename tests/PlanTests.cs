@@ -335,7 +335,7 @@ namespace Tests
         public void AdjacencyMatrixOfProcessIsWrittenToFiles()
         {
             long bp = NewProc("Приёмка", NewPost("Контролёр"));
-            long[] inputs = { AddBo(bp, 4, "Вход 1"), AddBo(bp, 4, "Вход 2"), AddBo(bp, 5, "Вход 3"), AddBo(bp, 4, "Вход 4") };
+            long[] inputs = { AddBo(bp, 4, "Вход 1"), AddBo(bp, 5, "Вход 2") };
             long check = AddBo(bp, 1, "Проверка"), done = AddBo(bp, 6, "Принято");
             foreach (long input in inputs)
                 Connect(bp, input, check);
@@ -355,10 +355,10 @@ namespace Tests
                 Environment.CurrentDirectory = current;
             }
             string[] matrix = File.ReadAllLines(Path.Combine(folder, "D:\\11\\AdjacencyMatrix.txt"));
-            Assert.Equal(new[] { "0123456", "0000010", "0000010", "0000010", "0000010", "0000001", "0000000" }, matrix);
+            Assert.Equal(new[] { "01234", "00010", "00010", "00001", "00000" }, matrix);
             string[] numbers = File.ReadAllLines(Path.Combine(folder, "D:\\11\\HB_BO.txt"));
-            Assert.Contains(check + ": 5 : Проверка", numbers);
-            Assert.Equal(6, numbers.Length);
+            Assert.Contains(check + ": 3 : Проверка", numbers);
+            Assert.Equal(4, numbers.Length);
             Directory.Delete(folder, true);
         }
     }

@@ -168,7 +168,7 @@ namespace GaldaZa
 
                 //Вычитка матрицы смежности
 
-                int iSt = lNumVertexStart[3];
+                int iSt = lNumVertexStart[0];
                 int ind = 0, VertX = iSt, flag = 1;
                 while (flag == 1)
                 {

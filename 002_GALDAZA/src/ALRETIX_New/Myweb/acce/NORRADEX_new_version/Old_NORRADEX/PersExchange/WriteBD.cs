@@ -140,7 +140,7 @@ namespace GaldaZa
             drCommand.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
             drCommand.Parameters["@parID_BO"].Value = P_CL_ATTRIB_ZERO_BLOCK.propID_BO;
 
-            drCommand.Parameters.Add(new SqlParameter("@parNAME_BO", System.Data.SqlDbType.VarChar, 10));
+            drCommand.Parameters.Add(new SqlParameter("@parNAME_BO", System.Data.SqlDbType.VarChar, 1000));
             drCommand.Parameters["@parNAME_BO"].Value = P_CL_ATTRIB_ZERO_BLOCK.propNAME_BO;
 
             drCommand.Parameters.Add(new SqlParameter("@parKOD_BO", System.Data.SqlDbType.VarChar, 10));
