@@ -328,8 +328,8 @@ $$;
 create function dbo.valtavansp_read_roll_bo_subprocess(parfk_id_bp bigint)
 returns table (name_bo varchar, id_bo bigint)
 language sql stable as $$
-    select o.name_bo, o.id_bo from dbo.t_bo o join dbo.t_bp p on p.id_bp = o.fk_id_bp
-    where o.fk_id_bp = parfk_id_bp and p.fk_id_sub_process is not null order by o.name_bo, o.id_bo
+    select * from dbo.valtavansp_read_roll_bo(parfk_id_bp)
+    where exists (select 1 from dbo.t_bp where id_bp = parfk_id_bp and fk_id_sub_process is not null)
 $$;
 
 -- Cl_RollBO.ReadRollBO_ADD, CLASS_MISC_FUNC.ReadRollBO_AUX: the blocks of a process with kind and sign, in their order.
@@ -344,8 +344,8 @@ $$;
 create function dbo.valtavansp_read_roll_bo_fullsubprocess(parfk_id_bp bigint)
 returns table (name_bo varchar, id_bo bigint, kod_type_bo integer, sygn_y integer)
 language sql stable as $$
-    select o.name_bo, o.id_bo, o.kod_type_bo, coalesce(o.sygn_y, 0) from dbo.t_bo o join dbo.t_bp p on p.id_bp = o.fk_id_bp
-    where o.fk_id_bp = parfk_id_bp and p.fk_id_sub_process is not null order by o.id_bo
+    select * from dbo.valtavansp_read_roll_bo_full(parfk_id_bp)
+    where exists (select 1 from dbo.t_bp where id_bp = parfk_id_bp and fk_id_sub_process is not null)
 $$;
 
 -- WriteBD.DELETE_ATTR_FOR_BO: the blocks of a process with their kinds, whose attributes go before the process.
@@ -359,8 +359,8 @@ $$;
 create function dbo.valtavansp_read_roll_bo_for_del_subprocess(parfk_id_bp bigint)
 returns table (id_bo bigint, kod_type_bo integer)
 language sql stable as $$
-    select o.id_bo, o.kod_type_bo from dbo.t_bo o join dbo.t_bp p on p.id_bp = o.fk_id_bp
-    where o.fk_id_bp = parfk_id_bp and p.fk_id_sub_process is not null order by o.id_bo
+    select * from dbo.valtavansp_read_roll_bo_for_del(parfk_id_bp)
+    where exists (select 1 from dbo.t_bp where id_bp = parfk_id_bp and fk_id_sub_process is not null)
 $$;
 
 -- ReadRollBO_TYPE_1: the operations of a process.

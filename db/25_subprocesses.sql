@@ -93,9 +93,7 @@ language sql as $$ delete from dbo.t_subprocess where id_sub_process = parid_sub
 create function dbo.valtavansp_read_data_procedure_subprocess(parid_bp bigint)
 returns table (id_bo bigint, name_bo varchar, kod_type_bo integer, pos_left integer, pos_top integer, sygn_y integer)
 language sql stable as $$
-    select o.id_bo, o.name_bo, o.kod_type_bo, coalesce(o.pos_left, 0), coalesce(o.pos_top, 0), coalesce(o.sygn_y, 0)
-    from dbo.t_bo o join dbo.t_bp p on p.id_bp = o.fk_id_bp
-    where o.fk_id_bp = parid_bp and p.fk_id_sub_process is not null order by o.id_bo
+    select * from dbo.valtavansp_read_data_procedure(parid_bp) where dbo.f_subprocess_of_proc(parid_bp) is not null
 $$;
 
 -- GetDataConnectionSubprocess: its connections
@@ -103,10 +101,7 @@ create function dbo.valtavansp_read_data_connection_subprocess(parid_bp bigint)
 returns table (id_connect bigint, type_connect integer, id_start_bo bigint, id_fin_bo bigint, tag_y_n integer,
                data_figures varchar)
 language sql stable as $$
-    select c.id_connect, coalesce(c.type_connect, 0), c.id_start_bo, c.id_fin_bo, coalesce(c.tag_y_n, 0),
-           coalesce(c.data_figures, '')::varchar
-    from dbo.t_connect c join dbo.t_bp p on p.id_bp = c.fk_id_bp
-    where c.fk_id_bp = parid_bp and p.fk_id_sub_process is not null order by c.id_connect
+    select * from dbo.valtavansp_read_data_connection(parid_bp) where dbo.f_subprocess_of_proc(parid_bp) is not null
 $$;
 
 -- GET_KOD_TYPE_BO_SUBP: the kind of a block of a procedure of a sub-process, 0 when there is none
@@ -123,15 +118,11 @@ create function dbo.valtavansp_insert_bo_proc_subprocess(
     parpos_top integer, parsygn_y integer, pardate_create timestamp, out parreturn_cod integer)
 language plpgsql as $$
 begin
-    if exists (select 1 from dbo.t_bo where id_bo = parid_bo) then
-        parreturn_cod := 1;
-    elsif dbo.f_subprocess_of_proc(parfk_id_bp) is null then
+    if dbo.f_subprocess_of_proc(parfk_id_bp) is null and not exists (select 1 from dbo.t_bo where id_bo = parid_bo) then
         parreturn_cod := 4;
     else
-        insert into dbo.t_bo (id_bo, fk_id_bp, name_bo, kod_type_bo, pos_left, pos_top, sygn_y, date_create)
-        values (parid_bo, parfk_id_bp, parname_bo, parkod_type_bo, parpos_left, parpos_top, coalesce(parsygn_y, 0),
-                pardate_create);
-        parreturn_cod := 0;
+        parreturn_cod := dbo.valtavansp_insert_bo(parid_bo, parfk_id_bp, parname_bo, parkod_type_bo, parpos_left, parpos_top,
+                                                  parsygn_y, pardate_create);
     end if;
 end $$;
 
@@ -150,16 +141,12 @@ create function dbo.valtavansp_insert_connect_for_subprocess(
     partag_y_n integer, pardata_figures varchar, out parreturn_cod integer)
 language plpgsql as $$
 begin
-    if exists (select 1 from dbo.t_connect where id_connect = parid_connect) then
-        parreturn_cod := 1;
-    elsif dbo.f_subprocess_of_proc(parfk_id_bp) is null
-          or (select count(*) from dbo.t_bo where fk_id_bp = parfk_id_bp and id_bo in (parid_start_bo, parid_fin_bo))
-             < (case when parid_start_bo = parid_fin_bo then 1 else 2 end) then
+    if dbo.f_subprocess_of_proc(parfk_id_bp) is null
+       and not exists (select 1 from dbo.t_connect where id_connect = parid_connect) then
         parreturn_cod := 4;
     else
-        insert into dbo.t_connect (id_connect, fk_id_bp, type_connect, id_start_bo, id_fin_bo, tag_y_n, data_figures)
-        values (parid_connect, parfk_id_bp, partype_connect, parid_start_bo, parid_fin_bo, partag_y_n, pardata_figures);
-        parreturn_cod := 0;
+        parreturn_cod := dbo.valtavansp_insert_connect(parid_connect, parfk_id_bp, partype_connect, parid_start_bo,
+                                                       parid_fin_bo, partag_y_n, pardata_figures);
     end if;
 end $$;
 
