@@ -26,8 +26,10 @@ namespace MelvaLix
             catch (Exception e)
             {
                 MessageBox.Show("Ошибка RepaintComboboxType > " + e.Message);
+                return;
             }
 
+            pComboBox.DataSource = null;
             pComboBox.Items.Clear();
             pComboBox.DataSource = ds.Tables[0];
             pComboBox.DisplayMember = "NameType";
