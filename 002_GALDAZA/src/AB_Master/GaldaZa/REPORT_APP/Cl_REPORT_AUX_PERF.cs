@@ -323,7 +323,7 @@ namespace GaldaZa
                         else
                             TIME_TO_LOAD = rdr.GetInt32(4);
 
-                        double LOADING_LEVEL_ROLE = TIME_TO_LOAD / ((double)VACANCY_ROLE * (double)lSPAN_MODELING_TOTAL_RUN); //будем хранить набирать в double и конвертить в строку при записи на диск
+                        double LOADING_LEVEL_ROLE = (VACANCY_ROLE == 0) ? 0 : TIME_TO_LOAD / ((double)VACANCY_ROLE * (double)lSPAN_MODELING_TOTAL_RUN); //будем хранить набирать в double и конвертить в строку при записи на диск
                         //
                         Cl_RowRoleLoad rowZAGRUZKA_ROLE = new Cl_RowRoleLoad();
                         rowZAGRUZKA_ROLE.propID_ROLE = RoleID;
