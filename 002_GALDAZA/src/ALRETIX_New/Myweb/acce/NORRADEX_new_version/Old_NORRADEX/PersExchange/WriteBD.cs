@@ -519,6 +519,14 @@ namespace GaldaZa
             {
                 iProcReturn = loc;
             }
+            catch (NullReferenceException)
+            {
+                iProcReturn = loc;
+            }
+            catch (InvalidOperationException)
+            {
+                iProcReturn = loc;
+            }
             return iProcReturn;
 
         }
