@@ -86,7 +86,7 @@ namespace Tests
             Assert.Equal("", Cl_DOC_OPERATION.TAKE_DOCUMENT_FOR_OPERATION(Cs, operation));
             Assert.DoesNotContain(Cl_DOC_OPERATION.ReadRollDoc(Cs), r => r.propIdObj == doc);
             // the tree of a deleted document is not there to edit
-            Assert.Equal("", Cl_DOC_OPERATION.READ_STRUCTURE_DOC(Cs, doc));
+            Assert.Throws<ApplicationException>(() => Cl_DOC_OPERATION.READ_STRUCTURE_DOC(Cs, doc));
             Assert.Equal(-2, Cl_DOC_OPERATION.RENAME_MAIN_DOCUMENT(Cs, doc, "Нет"));
             Assert.Equal(1, Cl_DOC_OPERATION.UPDATE_NAME_DOC(Cs, doc, "Нет"));
         }

@@ -210,6 +210,7 @@ namespace GaldaZa
             }
             catch (Exception g)
             {
+                throw new ApplicationException("READ_STRUCTURE_DOC: " + Convert.ToString(stageNumberLocal) + " error.>>" + g.Message);
             }
             return docOperationFromXML;
         }
@@ -260,20 +261,20 @@ namespace GaldaZa
                                select el).Single();
 
                 /// <summary>
-                /// Перед удалением элемента удаляем все документы соотвествующих документу элемента
+                /// После удаления элемента из структуры удаляем все документы соотвествующих документу элемента
                 /// </summary>
                 IEnumerable<XElement> AllNodeInDocDEL = DEL_ELEMENT.DescendantsAndSelf("vroot").Select(
                         delEl => delEl);
+                DEL_ELEMENT.Remove();
+                //СОЗДАЕМ РЕЗУЛЬТ
+                string RezStructura = allNodes.ToString();
+                UPDATE_STRUCTURE_DOC(pConnectionString, (long)pID_MAIN_DOC, RezStructura);
                 foreach (var itemFromAllNodeInDocDEL in AllNodeInDocDEL)
                 {
                     string sGetAttribID = itemFromAllNodeInDocDEL.Attribute("id").Value;
                     Int64 GetAttribID = Convert.ToInt64(sGetAttribID);
                     DELETE_DOCUMENT_with_SUB_ID(pConnectionString, GetAttribID);
                 }
-                DEL_ELEMENT.Remove();
-                //СОЗДАЕМ РЕЗУЛЬТ
-                string RezStructura = allNodes.ToString();
-                UPDATE_STRUCTURE_DOC(pConnectionString, (long)pID_MAIN_DOC, RezStructura);
             }
             catch (Exception f)
             {
