@@ -354,6 +354,7 @@ namespace Tests
             string marker = "Смена " + NewId(), copy = marker + " копия";
             Assert.Equal(0, A_MODIFIER_INTERVAL.INSERT_MODIFIER_INTERVAL(Cs, marker));
             Assert.Equal(1, A_MODIFIER_INTERVAL.INSERT_MODIFIER_INTERVAL(Cs, marker));
+            Assert.Equal("", A_MODIFIER_INTERVAL.GET_STRING_POINT_GRAPH_MODIFIER_INTERVAL(Cs, marker));
             Assert.Equal(0, A_MODIFIER_INTERVAL.INSERT_POINT_MODIFIER_INTERVAL(Cs, marker, "8", "0", "0", 1.0));
 
             Assert.Equal(0, A_MODIFIER_INTERVAL.CLONE_MODIFIER_INTERVAL(Cs, marker, copy));

@@ -415,6 +415,7 @@ namespace GaldaZa
                     // конец блока кода для чтения из БАЗЫ ДАННЫХ 
                 } // конец подключения к БД
 
+                if (list_POINT_MODIFIER.Count == 0) return point;
                 double max_value = list_POINT_MODIFIER.Max(p => p.propVALUE_POINT);
                 Int64 max_x = list_POINT_MODIFIER.Max(p => p.propTIME_POINT);
                 
@@ -425,10 +426,10 @@ namespace GaldaZa
                 int height = 500;
 
                 // коэффициент масштабирования по оси абсцисс
-                double kf_x1 = (double)width / max_x;
+                double kf_x1 = max_x != 0 ? (double)width / max_x : 0;
 
                 // тоже самое для оси ординат
-                double kf_y1 = height / max_value;
+                double kf_y1 = max_value != 0 ? height / max_value : 0;
 
 
                 // по порядку каждая точка 
