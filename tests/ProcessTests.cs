@@ -416,6 +416,10 @@ namespace Tests
                 "<event type='out' idp='21' Name='Возврат' id='" + plain + "' kind='6' h_kod='7'/></layer></vroot>";
             Assert.Equal("#p21:Сортировка:Сортировщик:0#e9999:8_" + delayed + ":Сдано&e8888:7_" + plain + ":Возврат" +
                 "%e7_201:p0_21&e8_202:p0_21&p0_21:e8_" + delayed + "&p0_21:e7_" + plain, CONNECT_GRAF.MAKING_STRING_CONNECT_GRAF(Cs, joined));
+
+            // a layer without output events: its row stays empty
+            Assert.Equal(new[] { "e4:9_301:Сдано", "" }, XElement.Parse(Cl_GENERATE_GRAF.CLEAN_NODE_GRAF("<vroot><layer id='1'><row sort='input_event'>" +
+                "e4:9_301:Сдано</row><row sort='output_event'></row></layer></vroot>")).Descendants("row").Select(r => r.Value));
         }
 
         [Fact]

@@ -82,7 +82,7 @@ namespace GaldaZa
                         pr_el.Remove();
 
                         IdError = 14;
-                        string[] sEvents = s_event_out.Split('&');
+                        string[] sEvents = s_event_out.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
                         IdError = 15;
                         foreach (string s in sEvents)
                         {
@@ -165,7 +165,7 @@ namespace GaldaZa
                     if (nLayer > 1)
                     {
 
-                        string[] sEvents = s_event_out.Split('&');
+                        string[] sEvents = s_event_out.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
                         foreach (string s in sEvents)
                         {
                             IdError = 22;
@@ -381,7 +381,7 @@ namespace GaldaZa
                         string s_row_srt = q_ev_node.Attribute("sort").Value;
 
                         IdError = 6;
-                        string[] ses = sDATA_ev.Split('&');
+                        string[] ses = sDATA_ev.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
                         IdError = 7;
                         foreach (string e in ses)
                         {
