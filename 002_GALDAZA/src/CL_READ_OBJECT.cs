@@ -69,9 +69,11 @@ namespace GaldaZa
                 CompGZip.Write(BufGZip, 0, BufGZip.Length);
                 iF = 4;
                 CompGZip.Close();
+                MS_GZIP.Position = 0;
                 }
             catch (System.Exception e)
                 {
+                throw;
                 }
             return MS_GZIP;
             }//READ_PLAN_Organization
