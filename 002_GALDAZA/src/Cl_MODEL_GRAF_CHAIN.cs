@@ -33,7 +33,7 @@ namespace GaldaZa
                         foreach (string s_id_proc in arr_proc)
                         {
                             string s_vibor_id_proc = s_id_proc + "=";
-                            int int_pos_str = s_ret_roll_proc_chain.IndexOf(s_vibor_id_proc);
+                            int int_pos_str = ("=" + s_ret_roll_proc_chain).IndexOf("=" + s_vibor_id_proc);
                             if (int_pos_str == -1)
                             {
                                 s_ret_roll_proc_chain = s_ret_roll_proc_chain + s_id_proc + "=";
@@ -120,7 +120,7 @@ namespace GaldaZa
                     string s_Pay_from_position = mass_name_vacancy_role[3];
                     string s_Pay_from_position_up = mass_name_vacancy_role[4];
                     string s_vibor_id_proc = s_idRole + "=";
-                    int int_pos_str = s_ret_roll_proc_chain.IndexOf(s_vibor_id_proc);
+                    int int_pos_str = ("=" + s_ret_roll_proc_chain).IndexOf("=" + s_vibor_id_proc);
                     if (int_pos_str == -1)
                     {
                         // Такого ролика еще нет
@@ -170,7 +170,7 @@ namespace GaldaZa
                     string s_count_vacancy = mass_name_vacancy_role[1];
                     string s_idRole = mass_name_vacancy_role[2];
                     string s_vibor_id_proc = s_idRole + "=";
-                    int int_pos_str = s_ret_roll_proc_chain.IndexOf(s_vibor_id_proc);
+                    int int_pos_str = ("=" + s_ret_roll_proc_chain).IndexOf("=" + s_vibor_id_proc);
                     if (int_pos_str == -1)
                     {
                         // Такого ролика еще нет
@@ -451,7 +451,7 @@ namespace GaldaZa
                     string s_count_vacancy = mass_name_vacancy_role[1];
                     string s_idRole = mass_name_vacancy_role[2];
                     string s_vibor_id_proc = s_idRole + "=";
-                    int int_pos_str = s_ret_roll_proc_chain.IndexOf(s_vibor_id_proc);
+                    int int_pos_str = ("=" + s_ret_roll_proc_chain).IndexOf("=" + s_vibor_id_proc);
                     if (int_pos_str == -1)
                     {
                         // Такого ролика еще нет
@@ -506,7 +506,7 @@ namespace GaldaZa
                     string s_count_vacancy = mass_name_vacancy_role[1];
                     string s_idRole = mass_name_vacancy_role[2];
                     string s_vibor_id_proc = s_idRole + "=";
-                    int int_pos_str = s_ret_roll_proc_chain.IndexOf(s_vibor_id_proc);
+                    int int_pos_str = ("=" + s_ret_roll_proc_chain).IndexOf("=" + s_vibor_id_proc);
                     if (int_pos_str == -1)
                     {
                         // Такого ролика еще нет
@@ -569,7 +569,7 @@ namespace GaldaZa
                     string s_Pay_from_position = mass_name_vacancy_role[3];
                     string s_Pay_from_position_up = mass_name_vacancy_role[4];
                     string s_vibor_id_proc = s_idRole + "=";
-                    int int_pos_str = s_ret_roll_proc_chain.IndexOf(s_vibor_id_proc);
+                    int int_pos_str = ("=" + s_ret_roll_proc_chain).IndexOf("=" + s_vibor_id_proc);
                     if (int_pos_str == -1)
                     {
                         // Такого ролика еще нет
@@ -743,7 +743,7 @@ namespace GaldaZa
                     string s_Pay_from_position = mass_name_vacancy_role[3];
                     string s_Pay_from_position_up = mass_name_vacancy_role[4];
                     string s_vibor_id_proc = s_idRole + "=";
-                    int int_pos_str = s_ret_roll_proc_chain.IndexOf(s_vibor_id_proc);
+                    int int_pos_str = ("=" + s_ret_roll_proc_chain).IndexOf("=" + s_vibor_id_proc);
                     if (int_pos_str == -1)
                     {
                         // Такого ролика еще нет
@@ -1148,7 +1148,7 @@ namespace GaldaZa
                 string sIdProcForEvent = Convert.ToString(lnID_PROC);
                 string sIdProcTTT = sIdProcForEvent + ";";
                 //сформируем список встречающихся процессов раньше условия выбора чтоб не выбралась чаща встречающаясь дважды
-                int pos_id_1 = s_id_proc_m.IndexOf(sIdProcTTT);
+                int pos_id_1 = (";" + s_id_proc_m).IndexOf(";" + sIdProcTTT);
                 if (pos_id_1 == -1)
                 {
                     s_id_proc_m = s_id_proc_m + sIdProcForEvent + ";";
