@@ -492,11 +492,10 @@ namespace Tests
             Assert.Equal(a + "=" + m + "=" + p + "=" + c, Cl_MODEL_GRAF_CHAIN_DOP.SELECT_LIST_EVENT_PROC_BY_TOKEN_DOP(Cs, key, start, fin, 1));
             Assert.Equal(a.ToString(), Cl_MODEL_GRAF_CHAIN_DOP.SELECT_LIST_EVENT_PROC_BY_TOKEN_DOP(Cs, key, start, fin, 2));
 
-            // an end event that no token reached: no process, and the chain cannot be found on the graph
+            // an end event that no token reached: no process, and so an empty chain
             Assert.Equal("0", Cl_MODEL_GRAF_CHAIN_DOP.FIND_PROC_FOR_TOKEN_FINISH_EVENT_NEW(Cs, key, start));
             Assert.Equal("0", Cl_MODEL_GRAF_CHAIN_DOP.FIND_PROC_FOR_TOKEN_FINISH_EVENT(Cs, key, new List<string> { a.ToString() }, start));
-            Assert.StartsWith("GET_FULL_ROLL_PROC_CHAIN_NEW: 1 error", Assert.Throws<ApplicationException>(() =>
-                Cl_MODEL_GRAF_CHAIN_DOP.GET_FULL_ROLL_PROC_CHAIN_NEW(Cs, key, a, start, start)).Message);
+            Assert.Equal("", Cl_MODEL_GRAF_CHAIN_DOP.GET_FULL_ROLL_PROC_CHAIN_NEW(Cs, key, a, start, start));
         }
     }
 }

@@ -60,6 +60,7 @@ namespace GaldaZa
                 {
 
                     // проверяем подпроцесс или нет
+                    if (id_itemProc == "0") continue;
                     id_sp = x_sub_tree.Descendants("proc").Where(el_procSP => (string)el_procSP.Attribute("id") == id_itemProc).First();
 
                         sub_type = id_sp.Attribute("type").Value;
