@@ -230,6 +230,13 @@ namespace Tests
                 new[] { "idwc", "Name", "Role", "idRole", "idp" }.Select(a => (string)first.Attribute(a)));
             Assert.Equal(c.A.ToString(), (string)first.Element("proc").Attribute("id"));
             Assert.Equal(2, centres.Elements("wcenter").Count());
+
+            // M starts B and, last, D of layer 1: B still makes layer 2
+            long d = NewProc("Контроль", c.PostA);
+            AddBo(d, 4, c.NameS);
+            AddBo(d, 4, c.NameM);
+            Assert.Equal(new[] { "1:Сборка:Сборщик", "1:Контроль:Сборщик", "2:Отгрузка:Кладовщик" },
+                Procs(XElement.Parse(CL_GRAPH_PROC.DYNAMIC_BUILD_PROCESS_FROM_EVENT(Cs, c.A, c.S))));
         }
 
         [Fact]
@@ -348,6 +355,13 @@ namespace Tests
             {
                 // the job writes to the fixed files D:\11\...: here, files of that name in the current folder
                 Environment.CurrentDirectory = folder;
+                // blocks in a loop, and a process without start events, are walked too
+                long loop = NewProc("Круг", NewPost("Контролёр")), a = AddBo(loop, 1, "А"), b = AddBo(loop, 1, "Б");
+                Connect(loop, AddBo(loop, 4, "Вход"), a);
+                Connect(loop, a, b);
+                Connect(loop, b, a);
+                Assert.True(System.Threading.Tasks.Task.Run(() => CL_GRAPH_PROC.FormAdjacencyMatrixProc(Cs, loop)).Wait(30000));
+                Assert.Equal(0, CL_GRAPH_PROC.FormAdjacencyMatrixProc(Cs, NewProc("Пусто", NewPost("Контролёр"))));
                 Assert.Equal(0, CL_GRAPH_PROC.FormAdjacencyMatrixProc(Cs, bp));
             }
             finally

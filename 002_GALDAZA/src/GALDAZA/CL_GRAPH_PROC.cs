@@ -55,6 +55,7 @@ namespace GaldaZa
             }
             //Запись отпечатка в файл
             ICollection c = hashProc.Keys;
+            Directory.CreateDirectory("D:\\11");
             using (StreamWriter sw = new StreamWriter("D:\\11\\HB_BO.txt"))
             {
                 foreach (Int64 lnKey in c)
@@ -168,17 +169,20 @@ namespace GaldaZa
 
                 //Вычитка матрицы смежности
 
-                int iSt = lNumVertexStart[0];
+                int iSt = lNumVertexStart.Count > 0 ? lNumVertexStart[0] : 0;
                 int ind = 0, VertX = iSt, flag = 1;
+                bool[] visited = new bool[I];
+                visited[iSt] = true;
                 while (flag == 1)
                 {
                     flag = 0;
                     for (int j = 0; j < I; j++)
                     {
                         ind = matrS[VertX, j];
-                        if (ind == 1)
+                        if (ind == 1 && !visited[j])
                         {
                             VertX = j;
+                            visited[j] = true;
                             flag = 1;
                         }
                     }
@@ -941,16 +945,17 @@ namespace GaldaZa
                         int checkEventCounter = checkEventInStartEvents.Count();
                         if (checkEventCounter > 0)
                         {
-                            var editEventChoice = xlProcStartEvent.Where(elem_PROC_EVENT => elem_PROC_EVENT.propEVENT == checkEventName).Last();
-
-                            Int64 vIdProcL = editEventChoice.propIdProc;
-                            string sVIdProcL = Convert.ToString(vIdProcL);
-                            string sProcReplaceCheck = "=" + sVIdProcL + "=";
-                            int nPosIndexTable = (IdProcFinded + "=").IndexOf(sProcReplaceCheck);
-
-                            if (nPosIndexTable == -1)
+                            foreach (var editEventChoice in checkEventInStartEvents)
                             {
-                                countIdProc++;
+                                Int64 vIdProcL = editEventChoice.propIdProc;
+                                string sVIdProcL = Convert.ToString(vIdProcL);
+                                string sProcReplaceCheck = "=" + sVIdProcL + "=";
+                                int nPosIndexTable = (IdProcFinded + "=").IndexOf(sProcReplaceCheck);
+
+                                if (nPosIndexTable == -1)
+                                {
+                                    countIdProc++;
+                                }
                             }
                         }
                     }
