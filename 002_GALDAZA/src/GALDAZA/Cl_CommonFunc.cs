@@ -751,7 +751,7 @@ namespace GaldaZa
                     }
                 }
             }
-            catch (SqlException myerror)
+            catch (Exception myerror)
             {
                 retVal = k * (-1);
             }
@@ -822,7 +822,7 @@ namespace GaldaZa
                     }
                 }
             }
-            catch (SqlException myerror)
+            catch (Exception myerror)
             {
                 retVal = k * (-1);
             }
@@ -902,7 +902,7 @@ namespace GaldaZa
                     }
                 }
             }
-            catch (SqlException myerror)
+            catch (Exception myerror)
             {
                 retVal = k * (-1);
             }
@@ -982,7 +982,7 @@ namespace GaldaZa
                     }
                 }
             }
-            catch (SqlException myerror)
+            catch (Exception myerror)
             {
                 retVal = k * (-1);
             }
@@ -1064,7 +1064,7 @@ namespace GaldaZa
                     }
                 }
             }
-            catch (SqlException myerror)
+            catch (Exception myerror)
             {
                 retVal = k * (-1);
             }
@@ -1146,7 +1146,7 @@ namespace GaldaZa
                     }
                 }
             }
-            catch (SqlException myerror)
+            catch (Exception myerror)
             {
                 retVal = k * (-1);
             }
@@ -1203,7 +1203,7 @@ namespace GaldaZa
 
                 XElement elParentUnit = parentPost.Parent;
 
-                string strTypeElParentUnit = elParentUnit.Attribute("type").Value;
+                string strTypeElParentUnit = (elParentUnit == null) ? null : (string)elParentUnit.Attribute("type");
 
                 
                 if(strTypeElParentUnit == "org")
@@ -1212,7 +1212,7 @@ namespace GaldaZa
                 }
 
             }
-            catch (SqlException myerror)
+            catch (Exception myerror)
             {
                 retVal = k * (-1);
             }
@@ -1287,7 +1287,7 @@ namespace GaldaZa
                     retVal = 0;
                 }
             }
-            catch (SqlException myerror)
+            catch (Exception myerror)
             {
                 retVal = k * (-1);
             }
@@ -1356,7 +1356,7 @@ namespace GaldaZa
                 }
 
             }
-            catch (SqlException myerror)
+            catch (Exception myerror)
             {
                 retVal = k * (-1);
             }
