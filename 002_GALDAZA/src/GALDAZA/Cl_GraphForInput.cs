@@ -150,6 +150,7 @@ namespace GaldaZa
             }// закрывает try
             catch (Exception)
             {
+                throw;
             }
         }// закрывает  public void ReadRoot_To_TreeView()
     }
