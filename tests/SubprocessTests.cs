@@ -231,6 +231,12 @@ namespace Tests
             XElement built = XElement.Parse(Cl_SUBPROCESS_DOP.BUILD_XML_PLAN_FOR_SUBPRCESS(Cs, s.Id, s.P1)).Elements("layer").Single();
             Assert.Equal(layers[0].Elements("proc").Select(p => p.ToString()), built.Elements("proc").Select(p => p.ToString()));
             Assert.Equal(s.E[3] + "/6/3 " + s.E[4] + "/6/4", Events(built, "out"));
+
+            // M, entering S at two events, stands once as S in the graph of the main plan
+            long go = AddBo(s.M, 4, "Пуск" + s.Tag);
+            AddBo(s.M, 11, s.Name + "<->Повтор" + s.Tag);
+            XElement m = XElement.Parse(Cl_MAKE_GRAPH_WITH_SUBPROCESS.MAKE_PROCESS_FROM_EVENT(Cs, s.M, go)).Descendants("proc").Single();
+            Assert.Equal(s.Name, (string)m.Attribute("Name"));
         }
 
         [Fact]

@@ -89,7 +89,8 @@ namespace GaldaZa
                         subProc.propNamePost = parentProc.propNamePost;
                         subProc.propIdPost = parentProc.propIdPost;
                         subProc.propTypeBP = 10;
-                        vListBP.Add(subProc);
+                        if (!vListBP.Any(x => x.propIdProc == IdParentProc_Subprocess && x.propTypeBP == 10))
+                            vListBP.Add(subProc);
 
                         vListBP.RemoveAll(x => x.propIdProc == IdParentProc_Subprocess && x.propTypeBP == 0);
                     }
@@ -303,17 +304,20 @@ namespace GaldaZa
                             // добавим еще одно условие - процесс, соединенный с конечным событием должен быть добавлен до этого
                             // связанный процесс может быть слева
 
-                            long IdFinProcForEvent_chekPos = listPROC_START_EVENT.Last(elem_PROC_EVENT => elem_PROC_EVENT.propEVENT == checkEventName).propIdProc;
-
-                            string strIdFinProcForEvent_Devloper = Convert.ToString(IdFinProcForEvent_chekPos);
-
-                            string checkEventPosition = "=" + strIdFinProcForEvent_Devloper + "=";
-
-                            int checkPosition = (SearchStringProcess + "=").IndexOf(checkEventPosition);
-
-                            if (checkPosition == -1)
+                            foreach (var item_c in listSesrchConectedOut)
                             {
-                                nInspa_out += 1;
+                                long IdFinProcForEvent_chekPos = item_c.propIdProc;
+
+                                string strIdFinProcForEvent_Devloper = Convert.ToString(IdFinProcForEvent_chekPos);
+
+                                string checkEventPosition = "=" + strIdFinProcForEvent_Devloper + "=";
+
+                                int checkPosition = (SearchStringProcess + "=").IndexOf(checkEventPosition);
+
+                                if (checkPosition == -1)
+                                {
+                                    nInspa_out += 1;
+                                }
                             }
 
                         }
