@@ -160,9 +160,9 @@ namespace Tests
             Assert.Equal(0, ReadBD.PaintPairTimePlanPartlyProcess(Cs, user));
             // unmatched before, K is a pair here too (22)
             Assert.Equal("10 11 20 4 22 11 22 10 20", Kinds(StoredPlan("PARTLY_PROCESS", user)));
-            // a user without a plan: nothing is written
+            // a user without a plan: nothing is written, and the step that failed comes back
             long none = NewId();
-            Assert.Equal(0, ReadBD.PaintPairTimePlanPartlyProcess(Cs, none));
+            Assert.Equal(5, ReadBD.PaintPairTimePlanPartlyProcess(Cs, none));
             Assert.Null(StoredPlan("PARTLY_PROCESS", none));
         }
 

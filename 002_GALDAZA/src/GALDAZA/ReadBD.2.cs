@@ -114,6 +114,7 @@ namespace GaldaZa
             }
             catch (Exception ex2)
             {
+                g = p;
             }
             return g;
         }
@@ -216,6 +217,7 @@ namespace GaldaZa
 
             catch (Exception ex2)
             {
+                g = p;
             }
             return g;
         }
@@ -305,6 +307,7 @@ namespace GaldaZa
             }
             catch (Exception ex2)
             {
+                g = p;
             }
             return g;
         }
