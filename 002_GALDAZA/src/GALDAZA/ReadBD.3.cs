@@ -62,6 +62,10 @@ namespace GaldaZa
                         {
                             NoteEvent = myReaderX.GetString(1);
                         }
+                        if (Str != "")
+                        {
+                            Str = Str + "#";
+                        }
                         Str = Str + NoteProcess + "$" + NoteEvent;
                     }
                     myReaderX.Close();
