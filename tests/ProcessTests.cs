@@ -325,7 +325,7 @@ namespace Tests
 
             Assert.Equal("Начальник цеха:Складирование:" + store + "#Начальник цеха:Отпуск:" + ship,
                 ReadBD.ReadRollProcForProcess(Cs, (string)process.Attribute("id")));
-            Assert.Equal("", ReadBD.ReadRollProcForProcess(Cs, "0"));
+            Assert.Throws<ApplicationException>(() => ReadBD.ReadRollProcForProcess(Cs, "0"));
         }
 
         private const string LayerPlan =

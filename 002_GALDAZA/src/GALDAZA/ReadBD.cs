@@ -624,8 +624,11 @@ namespace GaldaZa
                 all_Str = all_Str.Remove(i2 - 1, 1);
                 return all_Str;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                String obj_str8 = System.Convert.ToString(i);
+                throw new ApplicationException("ReadRollProcForProcess: " + obj_str8 +
+                                                " error.>>" + ex.Message);
             }
             return all_Str;
         }
@@ -762,8 +765,11 @@ namespace GaldaZa
                 }
                 StrisPatt = xeRoot1.ToString();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                String obj_str9 = System.Convert.ToString(i);
+                throw new ApplicationException("READ_PLAN_PROCESS: " + obj_str9 +
+                                                " error.>>" + ex.Message);
             }
             return StrisPatt;
         }
