@@ -87,7 +87,7 @@ namespace GaldaZa
                 if (TypeEvent_proc != 10)
                 {
                     // запоминаем информацию о центрах в отдельном списке
-                    int index = arrRollProc.IndexOf(RoleId);
+                    int index = ("=" + arrRollProc).IndexOf("=" + RoleId + "=");
                     ipassage = 8;
                     if (index == -1)
                     {
@@ -995,7 +995,7 @@ namespace GaldaZa
                             {
 
                                 string curent_idRole_e = Convert.ToString(vibId_Role_Center);
-                                int index_r = arrRollProc.IndexOf(curent_idRole_e);
+                                int index_r = ("=" + arrRollProc).IndexOf("=" + curent_idRole_e + "=");
                                 if (index_r == -1)
                                 {
                                     arrRollProc = arrRollProc + curent_idRole_e + "=";
@@ -1403,7 +1403,7 @@ namespace GaldaZa
                                                 FutureEvent12.item_resource = -1;
 
                                                 ipassage = 187;
-                                                CL_GRAF_SUBPROCESS_DIN el_find_graf = List_CL_GRAF_SUBPROCESS_DIN.FirstOrDefault(el_find_id_process => el_find_id_process.Id_Invoke_Subprocess == FutureEvent12.label_subprocess);
+                                                CL_GRAF_SUBPROCESS_DIN el_find_graf = List_CL_GRAF_SUBPROCESS_DIN.FirstOrDefault(el_find_id_process => el_find_id_process.Id_Invoke_Subprocess == vib_label_calling_subprocess);
                                                 if (el_find_graf != null)
                                                 {
                                                     FutureEvent12.subprocess = el_find_graf.Id_Subprocess;
