@@ -215,6 +215,7 @@ namespace GaldaZa
                     XElement xElement4 = item4.Descendants("leaf").Where((XElement elStart) => (string)elStart.Attribute("type") == "procedure").First();
                     text4 = xElement4.Attribute("id").Value;
                     lnIdEl_StartProc = Convert.ToInt64(text4);
+                    HashSet<long> visitedProc = new HashSet<long> { lnIdEl_StartProc };
 
                     num2 = 1;
                     while (num2 == 1)
@@ -234,6 +235,7 @@ namespace GaldaZa
                                                             select ElemStartEvent).First();
                             _ = cL_PROC_EVENT4.propEVENT;
                             num4 = cL_PROC_EVENT4.propIdProc;
+                            if (!visitedProc.Add(num4)) { num2 = 0; continue; }
                             text2 = Convert.ToString(num4);
                             XElement xElement5 = new XElement("leaf");
                             XAttribute content8 = new XAttribute("Name", "******");
@@ -399,6 +401,7 @@ namespace GaldaZa
                     List<CL_NAME_ROLE_ID> list5 = ReadBD.GET_LIST_BP(pConnectionString);
                     num4 = 0;
                     num2 = 1;
+                    HashSet<long> visitedLayerProc = new HashSet<long>();
 
                     while (num2 == 1)
                     {
@@ -417,6 +420,7 @@ namespace GaldaZa
                         {
                             text = item6.Attribute("id").Value;
                             long lnId_Proc_from_Layer = Convert.ToInt64(text);
+                            visitedLayerProc.Add(lnId_Proc_from_Layer);
                             var _item7 = from el_SE in list
                                          where el_SE.propIdProc == lnId_Proc_from_Layer
                                          select el_SE;
@@ -458,7 +462,7 @@ namespace GaldaZa
                                         break;
                                     }
                                 }
-                                if (num9 == 2)
+                                if (num9 == 2 && visitedLayerProc.Add(Id_BP))
                                 {
                                     int num13 = -1;
 
