@@ -82,7 +82,7 @@ namespace GaldaZa
                         p_step = 12;
                         oLastRow.Remove();
                         p_step = 14; 
-                        string[] mas = sLastRow.Split('&');
+                        string[] mas = sLastRow.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
                         p_step = 15; 
                         foreach (string wEl in mas)
                         {
@@ -145,7 +145,7 @@ namespace GaldaZa
                     if (k > 1)
                     {
 
-                        string[] massFirst = sLastRow.Split('&');
+                        string[] massFirst = sLastRow.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
 
                         foreach (string element in massFirst)
                         {
