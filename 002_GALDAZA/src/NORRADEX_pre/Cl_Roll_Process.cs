@@ -110,8 +110,9 @@ namespace GaldaZa
                 } // using connection
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new ApplicationException("ReadRollProcess: " + Convert.ToString(err) + " error.>>" + ex.Message, ex);
            
 
             }
