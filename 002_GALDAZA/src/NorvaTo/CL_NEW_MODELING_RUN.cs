@@ -80,7 +80,7 @@ namespace GaldaZa
                 Int32 Type_Role = Convert.ToInt32(type_role);
                 if (Type_Role != 10)
                 {
-                    Int32 i_Center = CenterCheck.IndexOf(str_Id_Role);
+                    Int32 i_Center = ("=" + CenterCheck).IndexOf("=" + str_Id_Role + "=");
                     total_time_1 = 8;
                     if (i_Center == -1)
                     {
@@ -967,7 +967,7 @@ namespace GaldaZa
                             if (vib_subprocess > 0)
                             {
                                 String str_Id_Role_Center = Convert.ToString(vibId_Role_Center);
-                                Int32 i_Center_sp = CenterCheck.IndexOf(str_Id_Role_Center);
+                                Int32 i_Center_sp = ("=" + CenterCheck).IndexOf("=" + str_Id_Role_Center + "=");
                                 if (i_Center_sp == -1)
                                 {
                                     CenterCheck = CenterCheck + str_Id_Role_Center + "=";
@@ -1325,7 +1325,7 @@ namespace GaldaZa
                                             FutureEventN.kind_event = kind;
                                             FutureEventN.item_resource = -1;
                                             total_time_1 = 187;
-                                            CL_GRAF_SUBPROCESS_DIN spro = SPISOK_SUBPROCESS.FirstOrDefault(el_find_id_process => el_find_id_process.Id_Invoke_Subprocess == FutureEventN.label_subprocess);
+                                            CL_GRAF_SUBPROCESS_DIN spro = SPISOK_SUBPROCESS.FirstOrDefault(el_find_id_process => el_find_id_process.Id_Invoke_Subprocess == vib_label_calling_subprocess);
                                             if (spro != null)
                                             {
                                                 FutureEventN.subprocess = spro.Id_Subprocess;
