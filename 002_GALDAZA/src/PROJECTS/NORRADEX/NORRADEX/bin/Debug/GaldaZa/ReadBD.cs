@@ -98,6 +98,7 @@ namespace GaldaZa
             }//try
             catch (Exception ex)
             {
+                r = k;
             }
             //done
             return r;
@@ -191,6 +192,7 @@ namespace GaldaZa
             }//try
             catch (Exception ex)
             {
+                r = k;
             }
             //done
             return r;
@@ -277,6 +279,7 @@ namespace GaldaZa
             }//try
             catch (Exception ex)
             {
+                r = k;
             }
             //done
             return r;
@@ -344,6 +347,7 @@ namespace GaldaZa
             }//try
             catch (Exception ex)
             {
+                r = k;
             }
             //done
             return r;
@@ -437,6 +441,7 @@ namespace GaldaZa
                         }//try
                                 catch (Exception ex)
                                 {
+                                    throw new System.ApplicationException("MAKING_STRING_JOIN: error." + ">>" + ex.Message, ex);
                                  } 
         return idProcDescendantsOut;
         }//MAKING_STRING_JOIN
