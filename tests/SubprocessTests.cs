@@ -438,7 +438,10 @@ namespace Tests
         [Fact]
         public void ProcessListIsSentAsTableValuedParameter()
         {
-            Assert.Equal("1111@1$2222@2$3333@3", new Cl_MODEL_DATA_TABLE_FOR_SUM_PARAM().INSERT_MODELING_TableListProcRun(Cs));
+            var table = new Cl_MODEL_DATA_TABLE_FOR_SUM_PARAM();
+            Assert.Equal("1111@1$2222@2$3333@3", table.INSERT_MODELING_TableListProcRun(Cs));
+            // a second call on the same instance sends the same list
+            Assert.Equal("1111@1$2222@2$3333@3", table.INSERT_MODELING_TableListProcRun(Cs));
         }
 
         [Fact]

@@ -241,9 +241,11 @@ namespace GaldaZa {
             long id_proc = 0;
             int h_kod = 0;
             //========================
-            dsMYDS1.Tables.Add(dTableListProc);
-            dTableListProc.Columns.Add("ID_PROC", typeof(System.Int64));
-            dTableListProc.Columns.Add("H_KOD", typeof(int));
+            if(dTableListProc.DataSet == null) {
+                dsMYDS1.Tables.Add(dTableListProc);
+                dTableListProc.Columns.Add("ID_PROC", typeof(System.Int64));
+                dTableListProc.Columns.Add("H_KOD", typeof(int));
+            }
             dTableListProc.Clear();
             //процесс ,код приоритета
             dTableListProc.Rows.Add(1111, 1);
