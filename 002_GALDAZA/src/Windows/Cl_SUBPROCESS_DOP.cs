@@ -145,7 +145,8 @@ namespace GaldaZa
                         newRowDBL_sa.propNamePost = vRow.propNamePost;
                         newRowDBL_sa.propIdPost = vRow.propIdPost;
                         newRowDBL_sa.propTypeBP = 10;
-                        ListOfAllProcWithStructure.Add(newRowDBL_sa);
+                        if (!ListOfAllProcWithStructure.Any(x => x.propIdProc == vIdProc && x.propTypeBP == 10))
+                            ListOfAllProcWithStructure.Add(newRowDBL_sa);
                         ListOfAllProcWithStructure.RemoveAll(x => x.propIdProc == vIdProc && x.propTypeBP == 0);
                     }
                 }    
@@ -334,13 +335,15 @@ namespace GaldaZa
                         int iLevel_check = levelValues_check.Count();
                         if (iLevel_check > 0)
                         {
-                            CL_PROC_EVENT_ID eventProc = ListOfEventsInSP.Where(elem_PROC_EVENT => elem_PROC_EVENT.propEVENT == checkEventName).Last();
-                            long idProc = eventProc.propIdProc;
-                            string sIdProc = Convert.ToString(idProc);
-                            string sSeekProc = "=" + sIdProc;
-                            int pos_d = sProcUsedInLayerPREV.IndexOf(sSeekProc);
-                            if (pos_d == -1)
-                                nRepitition_n = nRepitition_n + 1;
+                            foreach (CL_PROC_EVENT_ID eventProc in levelValues_check)
+                            {
+                                long idProc = eventProc.propIdProc;
+                                string sIdProc = Convert.ToString(idProc);
+                                string sSeekProc = "=" + sIdProc;
+                                int pos_d = (sProcUsedInLayerPREV + "=").IndexOf(sSeekProc + "=");
+                                if (pos_d == -1)
+                                    nRepitition_n = nRepitition_n + 1;
+                            }
                         }
                     }
 
@@ -368,7 +371,7 @@ namespace GaldaZa
                                 long vIdProcL = rowLevelProc.propIdProc;
                                 string sIdProcL = Convert.ToString(vIdProcL);
                                 string sSeek = "=" + sIdProcL;
-                                int pos_s = sProcUsedInLayerPREV.IndexOf(sSeek);
+                                int pos_s = (sProcUsedInLayerPREV + "=").IndexOf(sSeek + "=");
                                 if (pos_s == -1)
                                 {
                                     Cl_NameProc_IdP_NamePost_IdR el_PLastProc = ListOfAllProcWithStructure.Where(el_PL => el_PL.propIdProc == vIdProcL).Single();
@@ -526,7 +529,8 @@ namespace GaldaZa
                         newRowDBL_sa.propNamePost = vRow.propNamePost;
                         newRowDBL_sa.propIdPost = vRow.propIdPost;
                         newRowDBL_sa.propTypeBP = 10;
-                        ListOfAllProcWithStructure.Add(newRowDBL_sa);
+                        if (!ListOfAllProcWithStructure.Any(x => x.propIdProc == vIdProc && x.propTypeBP == 10))
+                            ListOfAllProcWithStructure.Add(newRowDBL_sa);
                         ListOfAllProcWithStructure.RemoveAll(x => x.propIdProc == vIdProc && x.propTypeBP == 0);
                     }
                 }    
@@ -739,13 +743,15 @@ namespace GaldaZa
                             if (iLevel_check > 0)
                             {
 
-                                CL_PROC_EVENT_ID eventProc = ListOfEventsInSP.Where(elem_PROC_EVENT => elem_PROC_EVENT.propEVENT == checkEventName).Last();
-                                long idProc = eventProc.propIdProc;
-                                string sIdProc = Convert.ToString(idProc);
-                                string sSeekProc = "=" + sIdProc;
-                                int pos_d = sProcUsedInLayerPREV.IndexOf(sSeekProc);
-                                if (pos_d == -1)
-                                    nRepitition_n = nRepitition_n + 1;
+                                foreach (CL_PROC_EVENT_ID eventProc in levelValues_check)
+                                {
+                                    long idProc = eventProc.propIdProc;
+                                    string sIdProc = Convert.ToString(idProc);
+                                    string sSeekProc = "=" + sIdProc;
+                                    int pos_d = (sProcUsedInLayerPREV + "=").IndexOf(sSeekProc + "=");
+                                    if (pos_d == -1)
+                                        nRepitition_n = nRepitition_n + 1;
+                                }
                             }
 
                         }
@@ -776,7 +782,7 @@ namespace GaldaZa
                                     long vIdProcL = rowLevelProc.propIdProc;
                                     string sIdProcL = Convert.ToString(vIdProcL);
                                     string sSeek = "=" + sIdProcL;
-                                    int pos_s = sProcUsedInLayerPREV.IndexOf(sSeek);
+                                    int pos_s = (sProcUsedInLayerPREV + "=").IndexOf(sSeek + "=");
                                     if (pos_s == -1)
                                     {
                                        
@@ -950,7 +956,8 @@ namespace GaldaZa
                         newRowDBL.propNamePost = vRow.propNamePost;
                         newRowDBL.propIdPost = vRow.propIdPost;
                         newRowDBL.propTypeBP = 10;
-                        ListOfAllProcWithStructure.Add(newRowDBL);
+                        if (!ListOfAllProcWithStructure.Any(x => x.propIdProc == vIdProc && x.propTypeBP == 10))
+                            ListOfAllProcWithStructure.Add(newRowDBL);
                         ListOfAllProcWithStructure.RemoveAll(x => x.propIdProc == vIdProc && x.propTypeBP == 0);
                     }
                 }
@@ -1160,13 +1167,15 @@ namespace GaldaZa
                             if (iLevel_check > 0)
                             {
 
-                                CL_PROC_EVENT_ID eventProc = ListOfEventsInSP.Where(elem_PROC_EVENT => elem_PROC_EVENT.propEVENT == checkEventName).Last();
-                                long idProc = eventProc.propIdProc;
-                                string sIdProc = Convert.ToString(idProc);
-                                string sSeekProc = "=" + sIdProc;
-                                int pos_d = sProcUsedInLayerPREV.IndexOf(sSeekProc);
-                                if (pos_d == -1)
-                                    nRepitition_n = nRepitition_n + 1;
+                                foreach (CL_PROC_EVENT_ID eventProc in levelValues_check)
+                                {
+                                    long idProc = eventProc.propIdProc;
+                                    string sIdProc = Convert.ToString(idProc);
+                                    string sSeekProc = "=" + sIdProc;
+                                    int pos_d = (sProcUsedInLayerPREV + "=").IndexOf(sSeekProc + "=");
+                                    if (pos_d == -1)
+                                        nRepitition_n = nRepitition_n + 1;
+                                }
                             }
 
                         }
@@ -1197,7 +1206,7 @@ namespace GaldaZa
                                     long vIdProcL = rowLevelProc.propIdProc;
                                     string sIdProcL = Convert.ToString(vIdProcL);
                                     string sSeek = "=" + sIdProcL;
-                                    int pos_s = sProcUsedInLayerPREV.IndexOf(sSeek);
+                                    int pos_s = (sProcUsedInLayerPREV + "=").IndexOf(sSeek + "=");
                                     if (pos_s == -1)
                                     {
                                         Cl_NameProc_IdP_NamePost_IdR el_PLast = ListOfAllProcWithStructure.Where(el_PL => el_PL.propIdProc == vIdProcL).Single();
@@ -1529,13 +1538,15 @@ namespace GaldaZa
                         if (iLevel_check > 0)
                         {
 
-                            CL_PROC_EVENT_ID eventProc = ListOfEventsInSP.Where(elem_PROC_EVENT => elem_PROC_EVENT.propEVENT == checkEventName).Last();
-                            long idProc = eventProc.propIdProc;
-                            string sIdProc = Convert.ToString(idProc);
-                            string sSeekProc = "=" + sIdProc;
-                            int pos_d = sProcUsedInLayerPREV.IndexOf(sSeekProc);
-                            if (pos_d == -1)
-                                nRepitition_n = nRepitition_n + 1;
+                            foreach (CL_PROC_EVENT_ID eventProc in levelValues_check)
+                            {
+                                long idProc = eventProc.propIdProc;
+                                string sIdProc = Convert.ToString(idProc);
+                                string sSeekProc = "=" + sIdProc;
+                                int pos_d = (sProcUsedInLayerPREV + "=").IndexOf(sSeekProc + "=");
+                                if (pos_d == -1)
+                                    nRepitition_n = nRepitition_n + 1;
+                            }
                         }
 
                     }
@@ -1566,7 +1577,7 @@ namespace GaldaZa
                                 long vIdProcL = rowLevelProc.propIdProc;
                                 string sIdProcL = Convert.ToString(vIdProcL);
                                 string sSeek = "=" + sIdProcL;
-                                int pos_s = sProcUsedInLayerPREV.IndexOf(sSeek);
+                                int pos_s = (sProcUsedInLayerPREV + "=").IndexOf(sSeek + "=");
                                 if (pos_s == -1)
                                 {
 
@@ -1810,7 +1821,7 @@ namespace GaldaZa
                                 int posc = chain6_kod_bo.IndexOf(h_kod_event);
                                 if (posc == -1)
                                 {
-                                    int posPe = chain4_event_gr.IndexOf(str2);
+                                    int posPe = chain4_event_gr.IndexOf(h_kod_event);
                                     if (posPe == -1)
                                     {
                                         out_str = "e" + kind_event + ":" + h_kod_event + "_" + id_event + ":" + name_event;
