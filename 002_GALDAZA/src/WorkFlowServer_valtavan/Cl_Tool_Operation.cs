@@ -177,8 +177,9 @@ namespace GaldaZa
                 sGraph = m_GRAPH.ToString();
             }
 
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new System.ApplicationException("READ_STRUCTURE_TOOL error. " + Convert.ToString(iC) + " " + ex.Message);
             }
 
             return sGraph;
@@ -228,15 +229,15 @@ namespace GaldaZa
                 string del_ID = "";
                 Int64 prm_del_ID;
 
+                 UpDel_Node.Remove();
+                string m_GRAPH = Root.ToString();
+                UPDATE_STRUCTURE_TOOL(pConnectionString, pID_MAIN_TOOL, m_GRAPH);
                 foreach (XElement index in DelItemsChild)
                 {
                     del_ID = index.Attribute("id").Value;  //ИД удаляемой подъинструкции.
                     prm_del_ID = Convert.ToInt64(del_ID);
                     DELETE_TOOL_with_SUB_ID(pConnectionString, prm_del_ID);
                  }
-                 UpDel_Node.Remove();
-                string m_GRAPH = Root.ToString();
-                UPDATE_STRUCTURE_TOOL(pConnectionString, pID_MAIN_TOOL, m_GRAPH);
             }
             catch (Exception)
             {
