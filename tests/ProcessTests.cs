@@ -133,6 +133,12 @@ namespace Tests
             AddBo(bp, 6, "Брак");
             Assert.Equal(-1, CLASS_MISC_FUNC.FuncCheckConnectionOperationNew(Cs, bp));
             Assert.EndsWith("===2===1", CLASS_MISC_FUNC.CheckConnectionOperation(Cs, bp));
+
+            // a process that starts on an event of kind 5
+            long bp5 = NewProc("Сборка", NewPost("Сборщик"));
+            long[] t = { AddBo(bp5, 5, "Смена " + bp5), AddBo(bp5, 1, "Работа"), AddBo(bp5, 6, "Изделие " + bp5) };
+            Connect(bp5, new[] { t[0], t[1], 0L }, new[] { t[1], t[2], 0L });
+            Assert.Equal(t[0] + "--" + t[1] + "--" + t[2] + "--===1===1", CLASS_MISC_FUNC.CheckConnectionOperation(Cs, bp5));
         }
 
         [Fact]

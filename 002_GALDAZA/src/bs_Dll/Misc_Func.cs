@@ -172,7 +172,8 @@ namespace GaldaZa
                 //определяем всех потомков для начала процесса
 
                 Cl_Name_Id_Kod_Sygn vOperiation_Start =
-                vListOperation.FirstOrDefault(find_CR => find_CR.propKOD_TYPE_BO == 4);
+                vListOperation.FirstOrDefault(find_CR => find_CR.propKOD_TYPE_BO == 4)
+                ?? vListOperation.FirstOrDefault(find_CR => find_CR.propKOD_TYPE_BO == 5);
                 long pId_Begin = vOperiation_Start.propID_BO;
                 vListNODE.Add(pId_Begin);
 
@@ -182,8 +183,12 @@ namespace GaldaZa
                     if (vListNODE.Count > 0)
                     {
                         vib_NODE = vListNODE[0];
-                        vibrated_NODE.Add(vib_NODE);
                         vListNODE.RemoveAt(0);
+                        if (vibrated_NODE.Contains(vib_NODE))
+                        {
+                            continue;
+                        }
+                        vibrated_NODE.Add(vib_NODE);
 
                         //получаем для операции тип события             
                         Cl_Name_Id_Kod_Sygn vCurrentRec =
