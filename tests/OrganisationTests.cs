@@ -149,7 +149,7 @@ namespace Tests
             XElement sector = XElement.Parse(ReadBD.READ_PLAN_UNIT(Cs, o.Sector));
             Assert.Equal("Сектор", (string)sector.Attribute("Name"));
             Assert.Equal(new[] { "Стажер", "Техник", "Администратор" }, sector.Elements("vroot").Select(p => (string)p.Attribute("Name")));
-            Assert.Equal("", ReadBD.READ_PLAN_UNIT(Cs, NewId()));
+            Assert.Throws<ApplicationException>(() => ReadBD.READ_PLAN_UNIT(Cs, NewId()));
 
             Assert.Equal("Начальник, Инженер", ReadBD.GET_GRAF_POST_FROM_UNIT(Cs, o.Unit.ToString()));
             Assert.Equal("Отсутствует", ReadBD.GET_GRAF_POST_FROM_UNIT(Cs, NewId().ToString()));
@@ -453,7 +453,7 @@ namespace Tests
             Assert.Equal(2, ReadBD.GET_RATE_TIME_FOR_RUN_PAR_STRING(Cs, key));
             Assert.Equal("мин.", ReadBD.GetNameUnitTime(Cs, key));
 
-            Assert.Equal("", ReadBD.READ_PLAN_PROCESS_RUN_BY_DATE_TIME(Cs, "19990101_000000"));
+            Assert.Throws<ApplicationException>(() => ReadBD.READ_PLAN_PROCESS_RUN_BY_DATE_TIME(Cs, "19990101_000000"));
             Assert.Equal(-1, ReadBD.GET_RATE_TIME_FOR_RUN_PAR_STRING(Cs, "19990101_000000"));
             Assert.Contains("Прогон " + key + " уже есть",
                 Assert.Throws<ApplicationException>(() => WriteBD.INSERT_MODELING_HEAD(Cs, head, plan, "<vroot/>")).Message);

@@ -50,8 +50,9 @@ namespace GaldaZa
                 p_xele1 = xele1.ToString();
 
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                throw new ApplicationException("READ_PLAN_PROCESS_MODEL: " + Convert.ToString(kod) + " error.>>" + e.Message);
             }
             return p_xele1;
 
@@ -91,8 +92,9 @@ namespace GaldaZa
                 p_xele1 = xele1.ToString();
 
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                throw new ApplicationException("READ_PLAN_PROCESS_RUN: " + Convert.ToString(kod) + " error.>>" + e.Message);
             }
             return p_xele1;
 
@@ -132,8 +134,9 @@ namespace GaldaZa
                 p_xele1 = xele1.ToString();
 
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                throw new ApplicationException("READ_PLAN_PROCESS_RUN_BY_DATE_TIME: " + Convert.ToString(kod) + " error.>>" + e.Message);
             }
             return p_xele1;
 
@@ -172,8 +175,9 @@ namespace GaldaZa
                 p_xele1 = xele1.ToString();
 
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                throw new ApplicationException("READ_PLAN_UNIT: " + Convert.ToString(kod) + " error.>>" + e.Message);
             }
             return p_xele1;
 

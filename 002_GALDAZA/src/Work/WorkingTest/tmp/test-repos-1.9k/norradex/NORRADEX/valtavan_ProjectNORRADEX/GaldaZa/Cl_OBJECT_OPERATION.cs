@@ -316,9 +316,9 @@ namespace GaldaZa
                 }
                 retStr = System.Convert.ToString(xmlStr);
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
-
+                throw new ApplicationException("READ_STRUCTURE_OBJECT: " + Convert.ToString(tNum) + " error.>>" + e.Message);
             }
             return retStr;
         }
