@@ -159,6 +159,7 @@ namespace GaldaZa
             }
             catch (Exception)
             {
+                throw;
             }
 
 

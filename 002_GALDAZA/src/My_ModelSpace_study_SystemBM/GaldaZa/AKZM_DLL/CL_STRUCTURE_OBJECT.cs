@@ -95,6 +95,7 @@ namespace GaldaZa
 			}
 			catch (Exception )
 			{
+				throw;
 			}
 		}
 	}

@@ -97,6 +97,7 @@ namespace GaldaZa
 			}
 			catch (Exception )
 			{
+				throw;
 			}
 		}
 
