@@ -933,7 +933,7 @@ public static List<double> GET_MODELING_LIST_SUM_PARAM(string pConnectionString,
             string sID_EVENT_IN = System.Convert.ToString(ID_EVENT_IN);
             // collect process with input event
             string sIN_EVENT = Cl_MODEL_SUM_PARAM_FOR_REPORT.ListInputEventForProc(pConnectionString, vz.propID1);
-            int nFind = sIN_EVENT.IndexOf(sID_EVENT_IN);
+            int nFind = Array.IndexOf(sIN_EVENT.Split('$'), sID_EVENT_IN);
             if (nFind == (-1))
             {
                 continue;
