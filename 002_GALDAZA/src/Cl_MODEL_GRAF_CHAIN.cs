@@ -181,7 +181,7 @@ namespace GaldaZa
                         //Формируем расчетные значения загрузки данной должности по данной последовательности
                         int int_zagruzka_rolic = GET_MODELING_ZAGRUZKA_ROLE_CHAIN(pConnectionString, pDATE_TIME_RUN, l_ID_ROLE, pSTART_EVENT, pFINISH_EVENT);
                         //
-                        double d_empl_zagruzka_rolic = System.Convert.ToDouble(int_zagruzka_rolic) / (System.Convert.ToInt32(s_count_vacancy) * int_vremya_statica);
+                        double d_empl_zagruzka_rolic = (s_count_vacancy == "0") ? 0 : System.Convert.ToDouble(int_zagruzka_rolic) / (System.Convert.ToInt32(s_count_vacancy) * int_vremya_statica);
                         string s_empl_zagruzka_rolic = String.Format("{0:0.####}", d_empl_zagruzka_rolic);
                         string s_text_row = Convert.ToString(i_N_r) + "=" + s_idRole + "=" + s_vacancy + "=" + s_count_vacancy + "=" + s_empl_zagruzka_rolic;
                         UnitedList.Add(s_text_row);
@@ -288,7 +288,7 @@ namespace GaldaZa
                         }
                         //
                         //Формируем расчетные значения загрузки данной должности по данной последовательности
-                        double d_empl_zagruzka_rolic = System.Convert.ToDouble(int_COUNT_ROLL) / (int_COUNT_VACANCY * interval);
+                        double d_empl_zagruzka_rolic = (int_COUNT_VACANCY == 0) ? 0 : System.Convert.ToDouble(int_COUNT_ROLL) / (int_COUNT_VACANCY * interval);
                         string s_empl_zagruzka_rolic = String.Format("{0:0.######}", d_empl_zagruzka_rolic);
                         //
                         //
@@ -462,7 +462,7 @@ namespace GaldaZa
                         //Формируем расчетные значения загрузки данной должности по данной последовательности
                         int int_zagruzka_rolic = GET_MODELING_ZAGRUZKA_ROLE_CHAIN(pConnectionString, pDATE_TIME_RUN, l_ID_ROLE, pSTART_EVENT, pFINISH_EVENT);
                         //
-                        double d_empl_zagruzka_rolic = (System.Convert.ToDouble(int_zagruzka_rolic) / (System.Convert.ToInt32(s_count_vacancy) * int_vremya_statica)) * 100;
+                        double d_empl_zagruzka_rolic = (s_count_vacancy == "0") ? 0 : (System.Convert.ToDouble(int_zagruzka_rolic) / (System.Convert.ToInt32(s_count_vacancy) * int_vremya_statica)) * 100;
                         string s_empl_zagruzka_rolic = String.Format("{0:0.####}", d_empl_zagruzka_rolic);
                         s_empl_zagruzka_rolic = s_empl_zagruzka_rolic + "%";
                         string s_text_row = Convert.ToString(i_N_r) + "=" + s_vacancy + "=" + s_count_vacancy + "=" + s_empl_zagruzka_rolic;
@@ -517,7 +517,7 @@ namespace GaldaZa
                         //Формируем расчетные значения загрузки данной должности по данной последовательности
                         int int_zagruzka_rolic = GET_MODELING_ZAGRUZKA_ROLE_CHAIN(pConnectionString, pDATE_TIME_RUN, l_ID_ROLE, pSTART_EVENT, pFINISH_EVENT);
                         //
-                        double d_empl_zagruzka_rolic = (System.Convert.ToDouble(int_zagruzka_rolic) / (System.Convert.ToInt32(s_count_vacancy) * int_vremya_statica));
+                        double d_empl_zagruzka_rolic = (s_count_vacancy == "0") ? 0 : (System.Convert.ToDouble(int_zagruzka_rolic) / (System.Convert.ToInt32(s_count_vacancy) * int_vremya_statica));
                         string s_empl_zagruzka_rolic = String.Format("{0:0.####}", d_empl_zagruzka_rolic);
                         string s_text_row = s_idRole + "=" + s_empl_zagruzka_rolic;
                         UnitedList.Add(s_text_row);
