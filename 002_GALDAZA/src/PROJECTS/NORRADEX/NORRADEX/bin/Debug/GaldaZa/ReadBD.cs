@@ -683,6 +683,10 @@ namespace GaldaZa
                             {
                                 NAME_EVENT = dr.GetString(1);
                             }
+                            if (sRes != "")
+                            {
+                                sRes = sRes + "#";
+                            }
                             sRes = sRes + ID_EVENT + "$" + NAME_EVENT;
                         }
                         dr.Close();
