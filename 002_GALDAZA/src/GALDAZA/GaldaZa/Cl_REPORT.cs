@@ -57,6 +57,7 @@ namespace GaldaZa
             DateTime dt = DateTime.Now;
             string _str = dt.ToString("HH_mm_ss");
             string pFileName = FileName + "LogFile_" + _str + @"_.txt";
+            Directory.CreateDirectory(FileName);
             _file = new FileStream(pFileName, FileMode.OpenOrCreate, FileAccess.Write);
             StreamWriter _write = new StreamWriter(_file, Encoding.GetEncoding(1251));
             SqlConnection mySelectQuery = new SqlConnection(pConnectionString);
