@@ -92,16 +92,16 @@ namespace GaldaZa
                 IEnumerable<XElement> elements_to_delete =
                     from delEl in currentNode.Descendants("vroot")
                     select delEl;
+                currentNode.Remove();
+                string sXmlForBD = gml.ToString();
+                long pKOD_GRAPH_NEW = 1;
+                ClWriteRootClass.WriteGraphInput(pConnectionString, pKOD_GRAPH_NEW, sXmlForBD);
                 foreach (var el in elements_to_delete)
                 {
                     string ID_del_Node = el.Attribute("id").Value;
                     long idel = Convert.ToInt64(ID_del_Node);
                     DELETE_GRAPH_ELEMENT(pConnectionString, idel);
                 }
-                currentNode.Remove();
-                string sXmlForBD = gml.ToString();
-                long pKOD_GRAPH_NEW = 1;
-                ClWriteRootClass.WriteGraphInput(pConnectionString, pKOD_GRAPH_NEW, sXmlForBD);
                 return iRes;
             }
             catch (System.Data.SqlClient.SqlException e)

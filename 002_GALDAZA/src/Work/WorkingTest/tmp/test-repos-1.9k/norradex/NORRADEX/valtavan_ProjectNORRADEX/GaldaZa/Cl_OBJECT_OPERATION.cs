@@ -254,6 +254,13 @@ namespace GaldaZa
                                      select el).Single();
 
 
+                //----------------------------
+                xmlTree1.Remove();
+
+                //----------------------------
+                string m_strBuilder = xm_str.ToString();
+
+                UPDATE_STRUCTURE_OBJECT(pConnectionString, pID_MAIN_OBJECT, m_strBuilder);
                 //--------Группируем в коллекцию для ID_OBJECT--------------
                 var delParamFromNode = from delEl in xmlTree1.DescendantsAndSelf("vroot") select delEl;
                 foreach (var itemDelParamFromNode in delParamFromNode)
@@ -265,13 +272,6 @@ namespace GaldaZa
                 }
 
 
-                //----------------------------
-                xmlTree1.Remove();
-
-                //----------------------------
-                string m_strBuilder = xm_str.ToString();
-
-                UPDATE_STRUCTURE_OBJECT(pConnectionString, pID_MAIN_OBJECT, m_strBuilder);
             }
             catch (System.Exception)
             {
