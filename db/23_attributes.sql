@@ -64,7 +64,7 @@ begin
     return 0;
 end $$;
 
--- Task_1 WriteBD.UPDATE_TATTRIB_BO
+-- WriteBD.UPDATE_TATTRIB_BO
 create function dbo.valtavansp_update_tattrib_bo(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, parmin_time time, parmax_time time,
     out parreturn_cod integer)
@@ -104,7 +104,7 @@ begin
     return 0;
 end $$;
 
--- Task_1 WriteBD.UPDATE_TATTRIB_BO_FOR_ID_INPUT/OUTPUT/NORM/INSTRUMENT
+-- WriteBD.UPDATE_TATTRIB_BO_FOR_ID_INPUT/OUTPUT/NORM/INSTRUMENT
 create function dbo.valtavansp_update_tattrib_bo_for_id_input(parid_bo bigint, parfk_id_input_object bigint,
     parname_input_object varchar, out parreturn_cod integer)
 language sql as $$ select dbo.f_link_operation('INPUT', parid_bo, parfk_id_input_object, parname_input_object) $$;
@@ -121,7 +121,7 @@ create function dbo.valtavansp_update_tattrib_bo_for_id_instrument(parid_bo bigi
     parinstrument varchar, out parreturn_cod integer)
 language sql as $$ select dbo.f_link_operation('INSTRUMENT', parid_bo, parfk_id_instrumment_object, parinstrument) $$;
 
--- AST_M ReadBD.TAKE_ATTRIB_BO: a row that only links have written yet gives empty texts and number 0
+-- ReadBD.TAKE_ATTRIB_BO: a row that only links have written yet gives empty texts and number 0
 create function dbo.valtavansp_take_attrib_bo(parid_bo bigint)
 returns table (name_bo varchar, short_name_bo varchar, kod_bo varchar, number_operation integer, description varchar,
                min_time time, max_time time)
@@ -141,7 +141,7 @@ language sql as $$
     from dbo.tattrib_bo a join dbo.t_bo b on b.id_bo = a.id_bo where a.id_bo = parid_bo
 $$;
 
--- AST_M ReadBD.TAKE_ATTRIB_BO_TIME (and _SUBPROCESS): MIN_TIME, MAX_TIME
+-- ReadBD.TAKE_ATTRIB_BO_TIME (and _SUBPROCESS): MIN_TIME, MAX_TIME
 create function dbo.valtavansp_take_attrib_bo_time(parid_bo bigint) returns table (min_time time, max_time time)
 language sql as $$ select a.min_time::time, a.max_time::time from dbo.tattrib_bo a where a.id_bo = parid_bo $$;
 
@@ -167,7 +167,7 @@ begin
     return 0;
 end $$;
 
--- Task_1 WriteBD.UPDATE_TATTRIB_BUNKER
+-- WriteBD.UPDATE_TATTRIB_BUNKER
 create function dbo.valtavansp_update_tattrib_bunker(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, parmin_time time, parmax_time time,
     parnumber_order_collect integer, out parreturn_cod integer)
@@ -227,7 +227,7 @@ begin
     return 0;
 end $$;
 
--- ALRETIX WriteBD.UPDATE_TATTRIB_IF
+-- WriteBD.UPDATE_TATTRIB_IF
 create function dbo.valtavansp_update_tattrib_if(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, parmin_time time, parmax_time time,
     parprobability_yes integer, out parreturn_cod integer)
@@ -246,7 +246,7 @@ language sql as $$
                                  parprobability_yes)
 $$;
 
--- UMR ReadBD.TAKE_ATTRIB_IF
+-- ReadBD.TAKE_ATTRIB_IF
 create function dbo.valtavansp_take_attrib_if(parid_bo bigint)
 returns table (name_bo varchar, short_name_bo varchar, kod_bo varchar, number_operation integer, description varchar,
                min_time time, max_time time, probability_yes integer)
@@ -256,7 +256,7 @@ language sql as $$
     from dbo.tattrib_if a join dbo.t_bo b on b.id_bo = a.id_bo where a.id_bo = parid_bo
 $$;
 
--- UMR ReadBD.TAKE_ATTRIB_IF_TIME: MIN_TIME, MAX_TIME, PROBABILITY_YES
+-- ReadBD.TAKE_ATTRIB_IF_TIME: MIN_TIME, MAX_TIME, PROBABILITY_YES
 create function dbo.valtavansp_take_attrib_if_time(parid_bo bigint)
 returns table (min_time time, max_time time, probability_yes integer)
 language sql as $$
@@ -275,7 +275,7 @@ $$;
 
 -- ===== loop, queue condition, zero block =====
 
--- ALRETIX WriteBD.UPDATE_TATTRIB_LOOP
+-- WriteBD.UPDATE_TATTRIB_LOOP
 create function dbo.valtavansp_update_tattrib_loop(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, parname_param varchar,
     parvalue_param integer, out parreturn_cod integer)
@@ -291,7 +291,7 @@ begin
     end if;
 end $$;
 
--- UMR ReadBD.TAKE_ATTRIB_LOOP
+-- ReadBD.TAKE_ATTRIB_LOOP
 create function dbo.valtavansp_take_attrib_loop(parid_bo bigint)
 returns table (name_bo varchar, short_name_bo varchar, kod_bo varchar, number_operation integer, description varchar,
                name_param varchar, value_param integer)
@@ -300,7 +300,7 @@ language sql as $$
     from dbo.tattrib_loop a join dbo.t_bo b on b.id_bo = a.id_bo where a.id_bo = parid_bo
 $$;
 
--- ALRETIX WriteBD.UPDATE_TATTRIB_IF_QUEUE
+-- WriteBD.UPDATE_TATTRIB_IF_QUEUE
 create function dbo.valtavansp_update_tattrib_if_queue(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, parid_role bigint,
     parmax_value_queue integer, parmin_value_queue integer, out parreturn_cod integer)
@@ -318,7 +318,7 @@ begin
     end if;
 end $$;
 
--- UMR ReadBD.TAKE_ATTRIB_IF_QUEUE
+-- ReadBD.TAKE_ATTRIB_IF_QUEUE
 create function dbo.valtavansp_take_attrib_if_queue(parid_bo bigint)
 returns table (name_bo varchar, short_name_bo varchar, kod_bo varchar, number_operation integer, description varchar,
                id_role bigint, max_value_queue integer, min_value_queue integer)
@@ -328,7 +328,7 @@ language sql as $$
     from dbo.tattrib_if_queue a join dbo.t_bo b on b.id_bo = a.id_bo where a.id_bo = parid_bo
 $$;
 
--- ALRETIX WriteBD.UPDATE_TATTRIB_ZERO_BLOCK
+-- WriteBD.UPDATE_TATTRIB_ZERO_BLOCK
 create function dbo.valtavansp_update_tattrib_zero_block(parid_bo bigint, parname_bo varchar, parkod_bo varchar,
     out parreturn_cod integer)
 language plpgsql as $$
@@ -340,13 +340,13 @@ begin
     end if;
 end $$;
 
--- UMR ReadBD.TAKE_ATTRIB_ZERO_BLOCK: NAME_BO, KOD_BO
+-- ReadBD.TAKE_ATTRIB_ZERO_BLOCK: NAME_BO, KOD_BO
 create function dbo.valtavansp_take_attrib_zero_block(parid_bo bigint) returns table (name_bo varchar, kod_bo varchar)
 language sql as $$
     select b.name_bo, a.kod_bo from dbo.tattrib_zero_block a join dbo.t_bo b on b.id_bo = a.id_bo where a.id_bo = parid_bo
 $$;
 
--- ===== the kinds with the common attributes only (Task_1 and ALRETIX writers, UMR readers) =====
+-- ===== the kinds with the common attributes only (the writers of WriteBD.OperationAndEventAttributes and WriteBD.EventAndDecisionAttributes, the readers of ReadBD.BlockAttributes) =====
 
 create function dbo.valtavansp_update_tattrib_sync(parid_bo bigint, parname_bo varchar, parshort_name_bo varchar,
     parkod_bo varchar, parnumber_operation integer, pardescription varchar, out parreturn_cod integer)
@@ -419,7 +419,7 @@ language sql as $$ select * from dbo.f_take_common_attrib('tattrib_event_out_sub
 
 -- ===== intermediate event (tattrib_event_middle) =====
 
--- ALRETIX WriteBD.UPDATE_TATTRIB_EVENT_MIDDLE
+-- WriteBD.UPDATE_TATTRIB_EVENT_MIDDLE
 create function dbo.valtavansp_update_tattrib_event_middle(parid_bo bigint, parname_bo varchar,
     parshort_name_bo varchar, parkod_bo varchar, pardelay_max time, pardelay_min time, out parreturn_cod integer)
 language plpgsql as $$
@@ -433,7 +433,7 @@ begin
     end if;
 end $$;
 
--- UMR ReadBD.TAKE_ATTRIB_EVENT_MIDDLE
+-- ReadBD.TAKE_ATTRIB_EVENT_MIDDLE
 create function dbo.valtavansp_take_attrib_event_middle(parid_bo bigint)
 returns table (name_bo varchar, short_name_bo varchar, kod_bo varchar, delay_max time, delay_min time)
 language sql as $$
@@ -461,7 +461,7 @@ begin
     return 0;
 end $$;
 
--- ALRETIX WriteBD.UPDATE_TATTRIB_EVENT_OUTPUT
+-- WriteBD.UPDATE_TATTRIB_EVENT_OUTPUT
 create function dbo.valtavansp_update_tattrib_event_output(parid_bo bigint, parname_bo varchar,
     parshort_name_bo varchar, parkod_bo varchar, pardelay_max time, pardelay_min time, parnumber_operation integer,
     pardescription varchar, out parreturn_cod integer)
@@ -480,7 +480,7 @@ language sql as $$
                                            dbo.f_interval_of(pardelay_min_day))
 $$;
 
--- UMR ReadBD.TAKE_ATTRIB_EVENT_OUTPUT: DELAY_MAX before DELAY_MIN
+-- ReadBD.TAKE_ATTRIB_EVENT_OUTPUT: DELAY_MAX before DELAY_MIN
 create function dbo.valtavansp_take_attrib_event_output(parid_bo bigint)
 returns table (name_bo varchar, short_name_bo varchar, kod_bo varchar, delay_max time, delay_min time,
                number_operation integer, description varchar)
@@ -521,7 +521,7 @@ begin
     return 0;
 end $$;
 
--- ALRETIX WriteBD.UPDATE_TATTRIB_EVENT_OUT_TIME
+-- WriteBD.UPDATE_TATTRIB_EVENT_OUT_TIME
 create function dbo.valtavansp_update_tattrib_event_out_time(parid_bo bigint, parname_bo varchar,
     parshort_name_bo varchar, parkod_bo varchar, parnumber_operation integer, pardescription varchar,
     partype_delay integer, parterm timestamp, pardelay_max time, pardelay_min time, out parreturn_cod integer)
@@ -540,7 +540,7 @@ language sql as $$
                                              dbo.f_interval_of(pardelay_min_day))
 $$;
 
--- UMR ReadBD.TAKE_ATTR_EVENT_OUT_TIME: DELAY_MAX before DELAY_MIN
+-- ReadBD.TAKE_ATTR_EVENT_OUT_TIME: DELAY_MAX before DELAY_MIN
 create function dbo.valtavansp_take_attr_event_out_time(parid_bo bigint)
 returns table (name_bo varchar, short_name_bo varchar, kod_bo varchar, number_operation integer, description varchar,
                type_delay integer, term timestamp, delay_max time, delay_min time)
@@ -550,7 +550,7 @@ language sql as $$
     from dbo.tattrib_event_out_time a join dbo.t_bo b on b.id_bo = a.id_bo where a.id_bo = parid_bo
 $$;
 
--- UMR ReadBD.TAKE_ATTR_EVENT_OUT_TIME_DELAY: TYPE_DELAY, TERM, DELAY_MAX, DELAY_MIN
+-- ReadBD.TAKE_ATTR_EVENT_OUT_TIME_DELAY: TYPE_DELAY, TERM, DELAY_MAX, DELAY_MIN
 create function dbo.valtavansp_take_attr_event_out_time_delay(parid_bo bigint)
 returns table (type_delay integer, term timestamp, delay_max time, delay_min time)
 language sql as $$

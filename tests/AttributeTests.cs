@@ -7,7 +7,7 @@ using static Tests.Make;
 
 namespace Tests
 {
-    // Attributes of the blocks of a process by kind (Task_1 and ALRETIX WriteBD, UMR/AST_M ReadBD, ReadDB,
+    // Attributes of the blocks of a process by kind (WriteBD, ReadBD, ReadDB,
     // Cl_OBMEN_DAY), the input graph's new node and the product's version
     public class AttributeTests
     {
