@@ -111,23 +111,23 @@ namespace MelvaLix
                         string[] person = strFIO.Split(' ');
                         //Предпринимаем попытку присвоения полям фамилии, имени и отчества;
                         //для этого подсчитываем количество частей, содержащихся в массиве
-                        int cheakMas = person.Length;
+                        int checkMas = person.Length;
 
-                        if (cheakMas == 1)
+                        if (checkMas == 1)
                         {
                             ClListUser.propSURNAME = person[0];
                             ClListUser.propNAME_USER = "Нет";
                             ClListUser.propPATRONYMIC = "Нет";
                         }
 
-                        if (cheakMas == 2)
+                        if (checkMas == 2)
                         {
                             ClListUser.propSURNAME = person[0];
                             ClListUser.propNAME_USER = person[1];
                             ClListUser.propPATRONYMIC = "Нет";
                         }
 
-                        if (cheakMas == 3)
+                        if (checkMas == 3)
                         {
                             ClListUser.propSURNAME = person[0];
                             ClListUser.propNAME_USER = person[1];
@@ -1378,11 +1378,11 @@ namespace MelvaLix
 
             DateTime dt1 = DateTime.Now;
             string newDir = dt1.ToString("HH_mm_ss");
-            string direcPath = pDirPrint + "LogFile_" + newDir + "_.txt";
+            string dirPath = pDirPrint + "LogFile_" + newDir + "_.txt";
 
             FileStream fs = null;
 
-            fs = new FileStream(direcPath, FileMode.OpenOrCreate, FileAccess.Write);
+            fs = new FileStream(dirPath, FileMode.OpenOrCreate, FileAccess.Write);
             StreamWriter file = new StreamWriter(fs, System.Text.Encoding.GetEncoding(1251));
 
             //2) Читаем DB

@@ -275,7 +275,7 @@ namespace MelvaLix
             string ParamPath = "";
             XElement NODEpath = null;
             int NPART = 0;
-            XDocument XDOCUMENET = null;
+            XDocument XDOCUMENT = null;
             string vID = "";
             string vName = "";
 
@@ -300,7 +300,7 @@ namespace MelvaLix
                     {
                         System.Data.SqlTypes.SqlXml xmTEST = myReader.GetSqlXml(0);
                         System.Xml.XmlReader XREADER = xmTEST.CreateReader();
-                        XDOCUMENET = XDocument.Load(XREADER);
+                        XDOCUMENT = XDocument.Load(XREADER);
                     }
                     myReader.Close();
                     myPdariedConnection.Close();
@@ -308,7 +308,7 @@ namespace MelvaLix
                     ExchangeBD.CLEAR_HAND_BOOK(pConnectionString, NREFER);
 
                     ParamPath = "//vobjectes";
-                    NODEpath = XDOCUMENET.XPathSelectElement(ParamPath);
+                    NODEpath = XDOCUMENT.XPathSelectElement(ParamPath);
                     foreach (XElement segment in NODEpath.Descendants())
                     {
                         NPART = 4;
@@ -337,7 +337,7 @@ namespace MelvaLix
             string ParamPath = "";
             XElement NODEpath = null;
             int NPART = 0;
-            XDocument XDOCUMENET = null;
+            XDocument XDOCUMENT = null;
 
             string vID = "";
             string vName = "";
@@ -363,7 +363,7 @@ namespace MelvaLix
                     {
                         System.Data.SqlTypes.SqlXml xmTEST = myReader.GetSqlXml(0);
                         System.Xml.XmlReader XREADER = xmTEST.CreateReader();
-                        XDOCUMENET = XDocument.Load(XREADER);
+                        XDOCUMENT = XDocument.Load(XREADER);
                     }
                     myReader.Close();
                     myPdariedConnection.Close();
@@ -371,7 +371,7 @@ namespace MelvaLix
                 ExchangeBD.CLEAR_HAND_BOOK(pConnectionString, NREFER);
 
                 ParamPath = "//vobjectes";
-                NODEpath = XDOCUMENET.XPathSelectElement(ParamPath);
+                NODEpath = XDOCUMENT.XPathSelectElement(ParamPath);
                 foreach (XElement segment in NODEpath.Descendants())
                 {
                     NPART = 4;
@@ -427,7 +427,7 @@ namespace MelvaLix
         {
             UInt64 rezult = 0;
             int iSTEP = 0;
-            XDocument XDOCUMENET = null;
+            XDocument XDOCUMENT = null;
             string Pathstr = "";
             string ParamProc = "";
             string ParamProcName = "";
@@ -468,14 +468,14 @@ namespace MelvaLix
                     {
                         System.Data.SqlTypes.SqlXml xmTEST = myReader.GetSqlXml(0);
                         System.Xml.XmlReader XREADER = xmTEST.CreateReader();
-                        XDOCUMENET = XDocument.Load(XREADER);
+                        XDOCUMENT = XDocument.Load(XREADER);
                     }
                     myReader.Close();
                     myPdariedConnectionZ.Close();
                 }
                 Pathstr = string.Format("//*[@id=\"{0}\"]", ID_ODJECT);
 
-                XElement NODEpath = XDOCUMENET.XPathSelectElement(Pathstr);
+                XElement NODEpath = XDOCUMENT.XPathSelectElement(Pathstr);
 
                 string vIDrezult = "0000";
                 try

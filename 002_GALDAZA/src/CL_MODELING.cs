@@ -179,9 +179,9 @@ public static string MAKING_STRING_LAYER_FOR_DRAW_MODEL(string pConnectionString
                             foreach (string substring in substrings)
                             {
                                 string[] substrings1 = substring.Split('_');
-                                string id_event_firts = substrings1[0];
+                                string id_event_first = substrings1[0];
                                 string idevent_end = substrings1[1];
-                                if (id_event_firts == sIndex_res_pr)
+                                if (id_event_first == sIndex_res_pr)
                                 {
                                     sIndex_res = "p" + Id_elemP + ":e" + sIndex_res_pr + "_" + idevent_end;
                                     list7.Add(sIndex_res);

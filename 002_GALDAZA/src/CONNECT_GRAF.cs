@@ -87,9 +87,9 @@ namespace GaldaZa
                         foreach (string wEl in mas)
                         {
                             string[] massFirst = wEl.Split(':');
-                            string Rigth_2 = massFirst[1];
-                            string[] masRigth_1 = Rigth_2.Split('_');
-                            oListLocal_for_on9999.Add(masRigth_1[0]);
+                            string Right_2 = massFirst[1];
+                            string[] masRight_1 = Right_2.Split('_');
+                            oListLocal_for_on9999.Add(masRight_1[0]);
                         }
                     }
                     oListLocal_for_on.Clear();
@@ -156,16 +156,16 @@ namespace GaldaZa
                             p_step = 23; 
                             string Left_1 = massSecond[0];
                             string Right_1 = massSecond[1];
-                            string Rigth_2 = massSecond[2];
-                            string[] masRigth_1 = Right_1.Split('_');
+                            string Right_2 = massSecond[2];
+                            string[] masRight_1 = Right_1.Split('_');
 
                             p_step = 24; 
-                            string num_kod = masRigth_1[0];
+                            string num_kod = masRight_1[0];
                             string snum_kod = "=" + num_kod;
                             int nRole = oListLocal_for_on.IndexOf(num_kod);
                             if (nRole <= -1)
                             {
-                                sWhere = Left_1 + ":" + Right_1 + ":" + Rigth_2;
+                                sWhere = Left_1 + ":" + Right_1 + ":" + Right_2;
                                 oListLocalEvent.Add(sWhere);
                             }
                         }

@@ -15,7 +15,7 @@ namespace GaldaZa
             string decode_mass = "xycdefghjk";
             int start_num = 8971354;
             int index = -1;
-            string str_valves = "";
+            string str_values = "";
             char source_char;
             int num_value;
             int num_result;
@@ -25,11 +25,11 @@ namespace GaldaZa
             {
                 source_char = s_c;
                 index = decode_mass.IndexOf(source_char);
-                str_valves = str_valves + Convert.ToString(index);
+                str_values = str_values + Convert.ToString(index);
 
             }
 
-            num_value = Convert.ToInt32(str_valves);
+            num_value = Convert.ToInt32(str_values);
 
             num_result = start_num - num_value;
 

@@ -217,32 +217,32 @@ namespace GaldaZa
         }
         public static int GetRandomValue()
         {
-            int out_rand_valve=0;
+            int out_rand_value=0;
             System.Threading.Thread.Sleep(10);
             Random randgen = new Random(unchecked((int)DateTime.Now.Ticks & 0x0000FFFF));
-            out_rand_valve = randgen.Next(0, 100); ;
+            out_rand_value = randgen.Next(0, 100); ;
 
 
-            return out_rand_valve;
+            return out_rand_value;
         }
         public static int GetRandomValueNew(Random rand)
         {
-            int out_rand_valve = 0;
+            int out_rand_value = 0;
             System.Threading.Thread.Sleep(10);
-            out_rand_valve = rand.Next(0, 100); ;
+            out_rand_value = rand.Next(0, 100); ;
 
 
-            return out_rand_valve;
+            return out_rand_value;
         }
 
         public static double GetRandomNormValue(double minValue, double maxValue)
         {
-         double out_Norm_Random_valve = 0;
+         double out_Norm_Random_value = 0;
              
           if (minValue != maxValue)
             {
-               double avg_valve =  (maxValue - minValue) / 6;
-               double avg_valve_index = (maxValue + minValue) / 2;
+               double avg_value =  (maxValue - minValue) / 6;
+               double avg_value_index = (maxValue + minValue) / 2;
                 
                double[] rand_mass = new double[6];
                double Sum_rand_value = 0;
@@ -253,16 +253,16 @@ namespace GaldaZa
                     Sum_rand_value = Sum_rand_value + rand_mass[i];
                     }
 
-                out_Norm_Random_valve = avg_valve * Math.Sqrt(2) * (Sum_rand_value - 3) + avg_valve_index; 
+                out_Norm_Random_value = avg_value * Math.Sqrt(2) * (Sum_rand_value - 3) + avg_value_index; 
 
             }
 
           else
             { 
-             out_Norm_Random_valve = minValue;
+             out_Norm_Random_value = minValue;
             }
 
-           return out_Norm_Random_valve;
+           return out_Norm_Random_value;
         }
 
         public static double DeltaTimePuassonValue(double Lymbda, Random rand)

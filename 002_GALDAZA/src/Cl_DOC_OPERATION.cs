@@ -511,15 +511,15 @@ namespace GaldaZa
             {
                 stageStep = 1;
                 sc.Open();
-                SqlDataReader drDcument = scCommand.ExecuteReader(CommandBehavior.SingleRow);
-                while (drDcument.Read())
+                SqlDataReader drDocument = scCommand.ExecuteReader(CommandBehavior.SingleRow);
+                while (drDocument.Read())
                 {
                     stageStep = 2;
-                    if (drDcument.IsDBNull(0))
+                    if (drDocument.IsDBNull(0))
                         rezString = "Не выбран";
-                    else rezString = drDcument.GetString(0);
+                    else rezString = drDocument.GetString(0);
                 }
-                drDcument.Close();
+                drDocument.Close();
 
             }
             catch (SqlException k)

@@ -17,12 +17,12 @@ namespace GaldaZa
         public static void InsertDraw(string selected_path)
         {
             int height = 886;
-            int widhtBitmap = 591;
+            int widthBitmap = 591;
             Pen blackPen = new Pen(Color.Black, 2);
             string name_architecture_file;
             name_architecture_file = selected_path + "\\picture1.png";
 
-            System.Drawing.Image bm = new System.Drawing.Bitmap(widhtBitmap, height);
+            System.Drawing.Image bm = new System.Drawing.Bitmap(widthBitmap, height);
 
             using (Graphics graf = Graphics.FromImage(bm))
             {

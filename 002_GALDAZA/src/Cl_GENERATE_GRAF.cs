@@ -361,11 +361,11 @@ namespace GaldaZa
                 nodeRootnCLEAN_GRAF.RemoveAll();
 
                 IdError = 2;
-                var ВсеLayers = from el in nodeRoot_.Elements("layer")
+                var allLayers = from el in nodeRoot_.Elements("layer")
                                 select el;
 
                 IdError = 3;
-                foreach (var layer in ВсеLayers)
+                foreach (var layer in allLayers)
                 {
                     string id_layer = layer.Attribute("id").Value;
 

@@ -154,7 +154,7 @@ namespace GaldaZa
 
                 nLayer = "1";
                 XElement newLayer = new XElement("layer", new XAttribute("id", nLayer));
-                List<Int64> procInEvenr = new List<Int64>();
+                List<Int64> procInEvent = new List<Int64>();
 
                
                 var _listInput_item = listPROC_START_EVENT.Where(item_s => item_s.propEVENT == inputEventName);
@@ -183,7 +183,7 @@ namespace GaldaZa
 
 
 
-                        procInEvenr.Add(vIdProc);
+                        procInEvent.Add(vIdProc);
 
                         SearchStringProcess = SearchStringProcess + "=" + Convert.ToString(vIdProc);
                     }
@@ -203,7 +203,7 @@ namespace GaldaZa
                     strpKOD_TYPE_BO = Convert.ToString(eventType); 
 
 
-                    var item_start_ = procInEvenr.Where(
+                    var item_start_ = procInEvent.Where(
                         procElem => procElem == IdStartProcForEvent);
                     int procStart_ns = item_start_.Count();
                     if (procStart_ns > 0)
@@ -234,7 +234,7 @@ namespace GaldaZa
                     eventType = item_sf1.propKOD_TYPE_BO;
                     strpKOD_TYPE_BO = Convert.ToString(eventType); 
 
-                    var item_fin_ = procInEvenr.Where(
+                    var item_fin_ = procInEvent.Where(
                         procElem => procElem == IdFinProcForEvent);
                     int procFin_ns = item_fin_.Count();
                     if (procFin_ns > 0)
@@ -294,9 +294,9 @@ namespace GaldaZa
                         string checkEventName = el.Attribute("Name").Value;
 
 
-                        var listSesrchConectedOut = listPROC_START_EVENT.Where(item_check =>
+                        var listSearchConnectedOut = listPROC_START_EVENT.Where(item_check =>
                             item_check.propEVENT == checkEventName);
-                        int listFindStartConOut = listSesrchConectedOut.Count();
+                        int listFindStartConOut = listSearchConnectedOut.Count();
                         if (listFindStartConOut > 0)
                         {
 
@@ -304,11 +304,11 @@ namespace GaldaZa
                             // добавим еще одно условие - процесс, соединенный с конечным событием должен быть добавлен до этого
                             // связанный процесс может быть слева
 
-                            foreach (var item_c in listSesrchConectedOut)
+                            foreach (var item_c in listSearchConnectedOut)
                             {
-                                long IdFinProcForEvent_chekPos = item_c.propIdProc;
+                                long IdFinProcForEvent_checkPos = item_c.propIdProc;
 
-                                string strIdFinProcForEvent_Devloper = Convert.ToString(IdFinProcForEvent_chekPos);
+                                string strIdFinProcForEvent_Devloper = Convert.ToString(IdFinProcForEvent_checkPos);
 
                                 string checkEventPosition = "=" + strIdFinProcForEvent_Devloper + "=";
 
@@ -335,19 +335,19 @@ namespace GaldaZa
 
                             List<Int64> listProcIn = new List<Int64>(); // если количество больше 1 - то процессы соединяются конъюнкцией
                             
-                                var listSesrchConecte = listPROC_START_EVENT.Where(item_sL =>
+                                var listSearchConnected = listPROC_START_EVENT.Where(item_sL =>
                                           item_sL.propEVENT == VixEventName); // ищем начала процессов с этим событием
-                                int listFindStartCon = listSesrchConecte.Count();
+                                int listFindStartCon = listSearchConnected.Count();
                                 if (listFindStartCon > 0)
                                 {
-                                    foreach (CL_PROC_EVENT_ID item_s in listSesrchConecte)
+                                    foreach (CL_PROC_EVENT_ID item_s in listSearchConnected)
                                     {
                                         Int64 vIdProc = item_s.propIdProc;
 
                                         string strvIdProc = Convert.ToString(vIdProc);
-                                        string seachSsymb = "=" + strvIdProc + "=";
-                                        int posSSYmb = (SearchStringProcess + "=").IndexOf(seachSsymb);
-                                        if (posSSYmb == -1) // если процесс уже был добавлен в граф, то игнорируем его
+                                        string searchSymb = "=" + strvIdProc + "=";
+                                        int posSymb = (SearchStringProcess + "=").IndexOf(searchSymb);
+                                        if (posSymb == -1) // если процесс уже был добавлен в граф, то игнорируем его
                                         {
                                             Cl_NameProc_IdP_NamePost_IdR vProcL = vListBP.Where(el_PL => el_PL.propIdProc == vIdProc).Single();
                                             strNameProc = vProcL.propNameProc; strNamePost = vProcL.propNamePost;

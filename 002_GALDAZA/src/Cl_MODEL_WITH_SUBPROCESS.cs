@@ -994,11 +994,11 @@ namespace GaldaZa
                             if (vib_subprocess > 0) // сканируем код процесса
                             {
 
-                                string curent_idRole_e = Convert.ToString(vibId_Role_Center);
-                                int index_r = ("=" + arrRollProc).IndexOf("=" + curent_idRole_e + "=");
+                                string current_idRole_e = Convert.ToString(vibId_Role_Center);
+                                int index_r = ("=" + arrRollProc).IndexOf("=" + current_idRole_e + "=");
                                 if (index_r == -1)
                                 {
-                                    arrRollProc = arrRollProc + curent_idRole_e + "=";
+                                    arrRollProc = arrRollProc + current_idRole_e + "=";
                                     Cl_MODEL_CHANGE_LIST elChange = new Cl_MODEL_CHANGE_LIST();
                                     elChange.ChangeListCenter(connectionString, vibProc_for_Event, vib_subprocess, ref spCenter);
 

@@ -17,7 +17,7 @@ namespace GaldaZa
         {
             Int32 count_busyCenterRole = 0;
 
-            List<ElementEvent> ListEventEnterToQuene = new List<ElementEvent>();
+            List<ElementEvent> ListEventEnterToQueue = new List<ElementEvent>();
             Int64 LargeIdProc = Convert.ToInt64(sId_Proc_Bunker); //идентификатор процедуры для бункера полученный в теле модели
 
             try
@@ -78,7 +78,7 @@ namespace GaldaZa
                     eventForPerf.kind_event = 4;
                     eventForPerf.item_resource = -1;
 
-                    ListEventEnterToQuene.Add(eventForPerf);
+                    ListEventEnterToQueue.Add(eventForPerf);
                     count_busyCenterRole = 8;
                     Cl_MODELING_DATA f1 = new Cl_MODELING_DATA();
                     count_busyCenterRole = 104;
@@ -141,7 +141,7 @@ namespace GaldaZa
             {
                 MessageBox.Show("Err BLOCK_PERFORM_PROCEDURE_FOR_BUNKER - " + Convert.ToString(count_busyCenterRole) + "  " + ex.Message);
             }
-            return ListEventEnterToQuene;
+            return ListEventEnterToQueue;
         }
 
         //Получение идентификатора планируемого объекта

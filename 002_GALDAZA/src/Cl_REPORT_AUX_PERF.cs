@@ -175,10 +175,10 @@ namespace GaldaZa
                     }//foreach - заканчивается обход UNITED_LIST_ZAGRUZKA_NOT_BASIC - все загрузки Role(AB) по строкам моделирования ещедвигаюсь по роли
 
                     string strrowLOADING_LEVEL_ROLE = string.Format("{0:0.######}", rowLOADING_LEVEL_ROLE);
-                    string ItemLoadintTotalTime = Convert.ToString(iAllCount) + "=" +
+                    string ItemLoadingTotalTime = Convert.ToString(iAllCount) + "=" +
                         Convert.ToString(lID_ROLE) + "=" + roleNAME + "=" + Convert.ToString(ijSALARY_TYPE_ROLE) + "=" +
                         Convert.ToString(ijVACANCY_ROLE) + "=" + strrowLOADING_LEVEL_ROLE;
-                    UNITED_LIST_ZAGRUZKA_ALL_CHAIN_FOR_MAKE_TABLE.Add(ItemLoadintTotalTime);
+                    UNITED_LIST_ZAGRUZKA_ALL_CHAIN_FOR_MAKE_TABLE.Add(ItemLoadingTotalTime);
                     //
                 }//foreach - заканчивается обход UNITED_LIST_ZAGRUZKA  - все загрузки Role(AB) по строкам моделирования ещедвигаюсь по роли
                 //---------- Здесь еще нужно посчитать роли которые относятся только к финишному событию...
@@ -228,11 +228,11 @@ namespace GaldaZa
                     iAllCount++;
                     iMessage = 19;
                     string strRoleNotBasicSide = string.Format("{0:0.######}", RoleNotBasicLoad);
-                    string WrkItemLoadintTotalTime = Convert.ToString(iAllCount)
+                    string WrkItemLoadingTotalTime = Convert.ToString(iAllCount)
                         + "=" + Convert.ToString(RoleNotBasicID) + "=" + RoleNotBasicSideName + "=" +
                         Convert.ToString(RoleNotBasicjSALARY_TYPE_ROLE) + "=" + Convert.ToString(RoleNotBasicjVACANCY_ROLE) + "=" + strRoleNotBasicSide;
                     iMessage = 20;
-                    UNITED_LIST_ZAGRUZKA_ALL_CHAIN_FOR_MAKE_TABLE.Add(WrkItemLoadintTotalTime);//элемент для одной роли - AB - ... - === =  =  =   =   =    =     = = ==   = =  = == = = ==
+                    UNITED_LIST_ZAGRUZKA_ALL_CHAIN_FOR_MAKE_TABLE.Add(WrkItemLoadingTotalTime);//элемент для одной роли - AB - ... - === =  =  =   =   =    =     = = ==   = =  = == = = ==
                 }//foreach (long RoleNotBasicSide in SideRoleList)
                 //+++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++
             }

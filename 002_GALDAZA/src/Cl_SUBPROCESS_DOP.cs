@@ -324,7 +324,7 @@ namespace GaldaZa
                     //Заведем объект - вновь вводимый "слой" для страта следующих процессов
                     IEnumerable<XElement> ListOfEventsOut = elProcLayer.Descendants("event").Where(el => (string)el.Attribute("type") == "out");
 
-                    int nRepitition_n = 0;
+                    int nRepetition_n = 0;
 
                     //Сначала посмотрим лейер на сколько там новых процесов
                     foreach (XElement elE_level_out in ListOfEventsOut)
@@ -342,12 +342,12 @@ namespace GaldaZa
                                 string sSeekProc = "=" + sIdProc;
                                 int pos_d = (sProcUsedInLayerPREV + "=").IndexOf(sSeekProc + "=");
                                 if (pos_d == -1)
-                                    nRepitition_n = nRepitition_n + 1;
+                                    nRepetition_n = nRepetition_n + 1;
                             }
                         }
                     }
 
-                    if (nRepitition_n == 0)
+                    if (nRepetition_n == 0)
                     {
                         iTerminatorGraphBuilding = 0;
                         continue;
@@ -730,7 +730,7 @@ namespace GaldaZa
                         //Заведем объект - вновь вводимый "слой" для страта следующих процессов
                         IEnumerable<XElement> ListOfEventsOut = elProcLayer.Descendants("event").Where(el => (string)el.Attribute("type") == "out");
 
-                        int nRepitition_n = 0;
+                        int nRepetition_n = 0;
 
                         //Сначала посмотрим лейер на сколько там новых процесов
                         foreach (XElement elE_level_out in ListOfEventsOut)
@@ -750,13 +750,13 @@ namespace GaldaZa
                                     string sSeekProc = "=" + sIdProc;
                                     int pos_d = (sProcUsedInLayerPREV + "=").IndexOf(sSeekProc + "=");
                                     if (pos_d == -1)
-                                        nRepitition_n = nRepitition_n + 1;
+                                        nRepetition_n = nRepetition_n + 1;
                                 }
                             }
 
                         }
 
-                        if (nRepitition_n == 0)
+                        if (nRepetition_n == 0)
                         {
                             iTerminatorGraphBuilding = 0;
                             continue;
@@ -1154,7 +1154,7 @@ namespace GaldaZa
                         //Заведем объект - вновь вводимый "слой" для страта следующих процессов
                         IEnumerable<XElement> ListOfEventsOut = elProcLayer.Descendants("event").Where(el => (string)el.Attribute("type") == "out");
 
-                        int nRepitition_n = 0;
+                        int nRepetition_n = 0;
 
                         //Сначала посмотрим лейер на сколько там новых процесов
                         foreach (XElement elE_level_out in ListOfEventsOut)
@@ -1174,13 +1174,13 @@ namespace GaldaZa
                                     string sSeekProc = "=" + sIdProc;
                                     int pos_d = (sProcUsedInLayerPREV + "=").IndexOf(sSeekProc + "=");
                                     if (pos_d == -1)
-                                        nRepitition_n = nRepitition_n + 1;
+                                        nRepetition_n = nRepetition_n + 1;
                                 }
                             }
 
                         }
 
-                        if (nRepitition_n == 0)
+                        if (nRepetition_n == 0)
                         {
                             iTerminatorGraphBuilding = 0;
                             continue;
@@ -1525,7 +1525,7 @@ namespace GaldaZa
                     //Заведем объект - вновь вводимый "слой" для страта следующих процессов
                     IEnumerable<XElement> ListOfEventsOut = elProcLayer.Descendants("event").Where(el => (string)el.Attribute("type") == "out");
 
-                    int nRepitition_n = 0;
+                    int nRepetition_n = 0;
 
                     //Сначала посмотрим лейер на сколько там новых процесов
                     foreach (XElement elE_level_out in ListOfEventsOut)
@@ -1545,13 +1545,13 @@ namespace GaldaZa
                                 string sSeekProc = "=" + sIdProc;
                                 int pos_d = (sProcUsedInLayerPREV + "=").IndexOf(sSeekProc + "=");
                                 if (pos_d == -1)
-                                    nRepitition_n = nRepitition_n + 1;
+                                    nRepetition_n = nRepetition_n + 1;
                             }
                         }
 
                     }
 
-                    if (nRepitition_n == 0)
+                    if (nRepetition_n == 0)
                     {
                         iTerminatorGraphBuilding = 0;
                         continue;

@@ -163,9 +163,9 @@ namespace GaldaZa
 
             float pole = 105;
             float vis = textWidth/pole;
-            float hight = textHeight*vis;
+            float height = textHeight*vis;
 
-            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (hight) + 8);
+            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (height) + 8);
 
             g.DrawString(TEXT, new Font("Calibri", 10), Brushes.Black, rect2, strFormat);
             strFormat.Dispose();
@@ -198,9 +198,9 @@ namespace GaldaZa
 
             float pole = 105;
             float vis = textWidth/pole;
-            float hight = textHeight*vis;
+            float height = textHeight*vis;
 
-            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (hight) + 5);
+            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (height) + 5);
 
             g.DrawString(TEXT, new Font("Calibri", 10), Brushes.Black, rect2, strFormat);
             strFormat.Dispose();
@@ -227,9 +227,9 @@ namespace GaldaZa
 
             float pole = 105;
             float vis = textWidth/pole;
-            float hight = textHeight*vis + textHeight;
+            float height = textHeight*vis + textHeight;
 
-            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (hight) + 5);
+            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (height) + 5);
 
             g.DrawString(TEXT, new Font("Calibri", 10), Brushes.Black, rect2, strFormat);
             strFormat.Dispose();
@@ -263,9 +263,9 @@ namespace GaldaZa
 
             float pole = 105;
             float vis = textWidth/pole;
-            float hight = textHeight*vis + textHeight;
+            float height = textHeight*vis + textHeight;
 
-            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (hight) + 5);
+            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (height) + 5);
 
             g.DrawString(TEXT, new Font("Calibri", 10), Brushes.Black, rect2, strFormat);
             strFormat.Dispose();
@@ -291,9 +291,9 @@ namespace GaldaZa
 
             float pole = 105;
             float vis = textWidth/pole;
-            float hight = textHeight*vis + textHeight;
+            float height = textHeight*vis + textHeight;
 
-            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (hight) + 5);
+            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (height) + 5);
 
             g.DrawString(TEXT, new Font("Calibri", 10), Brushes.Black, rect2, strFormat);
             strFormat.Dispose();
@@ -320,9 +320,9 @@ namespace GaldaZa
 
             float pole = 105;
             float vis = textWidth/pole;
-            float hight = textHeight*vis + textHeight;
+            float height = textHeight*vis + textHeight;
 
-            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (hight) + 5);
+            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (height) + 5);
 
             g.DrawString(TEXT, new Font("Calibri", 10), Brushes.Black, rect2, strFormat);
             strFormat.Dispose();
@@ -347,9 +347,9 @@ namespace GaldaZa
 
             float pole = 105;
             float vis = textWidth/pole;
-            float hight = textHeight*vis + textHeight;
+            float height = textHeight*vis + textHeight;
 
-            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (hight) + 5);
+            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (height) + 5);
 
             g.DrawString(TEXT, new Font("Calibri", 10), Brushes.Black, rect2, strFormat);
             strFormat.Dispose();

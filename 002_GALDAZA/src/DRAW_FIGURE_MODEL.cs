@@ -109,9 +109,9 @@ namespace GaldaZa
 
             float pole = 105;
             float vis = textWidth/pole;
-            float hight = textHeight*vis;
+            float height = textHeight*vis;
 
-            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, ((int) hight) + 8);
+            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, ((int) height) + 8);
 
             g.DrawString(TEXT, new Font("Calibri", 10), Brushes.Black, rect2, strFormat);
             strFormat.Dispose();
@@ -144,9 +144,9 @@ namespace GaldaZa
 
             float pole = 105;
             float vis = textWidth/pole;
-            float hight = textHeight*vis;
+            float height = textHeight*vis;
 
-            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, ((int) hight) + 5);
+            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, ((int) height) + 5);
 
             g.DrawString(TEXT, new Font("Calibri", 10), Brushes.Black, rect2, strFormat);
             strFormat.Dispose();
@@ -182,9 +182,9 @@ namespace GaldaZa
 
             float pole = 105;
             float vis = textWidth/pole;
-            float hight = textHeight*vis;
+            float height = textHeight*vis;
 
-            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, ((int) hight) + 5);
+            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, ((int) height) + 5);
 
             g.DrawString(TEXT, new Font("Calibri", 10), Brushes.Black, rect2, strFormat);
             strFormat.Dispose();
@@ -208,9 +208,9 @@ namespace GaldaZa
 
             float pole = 105;
             float vis = textWidth/pole;
-            float hight = textHeight*vis + textHeight;
+            float height = textHeight*vis + textHeight;
 
-            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (hight) + 5);
+            var rect2 = new Rectangle(xF - 30, yF + heightF + 8, (int) pole + 5, (int) (height) + 5);
 
             g.DrawString(TEXT, new Font("Calibri", 10), Brushes.Black, rect2, strFormat);
             strFormat.Dispose();

@@ -166,15 +166,15 @@ namespace GaldaZa
                 long vib_NODE = 0;
 
                 List<long> vListNODE = new List<long>();
-                List<long> vibrated_NODE = new List<long>();
+                List<long> visited_NODE = new List<long>();
 
 
                 //определяем всех потомков для начала процесса
 
-                Cl_Name_Id_Kod_Sygn vOperiation_Start =
+                Cl_Name_Id_Kod_Sygn vOperation_Start =
                 vListOperation.FirstOrDefault(find_CR => find_CR.propKOD_TYPE_BO == 4)
                 ?? vListOperation.FirstOrDefault(find_CR => find_CR.propKOD_TYPE_BO == 5);
-                long pId_Begin = vOperiation_Start.propID_BO;
+                long pId_Begin = vOperation_Start.propID_BO;
                 vListNODE.Add(pId_Begin);
 
                 while (exit == 1)
@@ -184,11 +184,11 @@ namespace GaldaZa
                     {
                         vib_NODE = vListNODE[0];
                         vListNODE.RemoveAt(0);
-                        if (vibrated_NODE.Contains(vib_NODE))
+                        if (visited_NODE.Contains(vib_NODE))
                         {
                             continue;
                         }
-                        vibrated_NODE.Add(vib_NODE);
+                        visited_NODE.Add(vib_NODE);
 
                         //получаем для операции тип события             
                         Cl_Name_Id_Kod_Sygn vCurrentRec =
@@ -220,7 +220,7 @@ namespace GaldaZa
                     }
                 }
 
-                foreach (Int64 curr_Id in vibrated_NODE)
+                foreach (Int64 curr_Id in visited_NODE)
                 {
                     vBPResult = vBPResult + curr_Id.ToString() + "--";
                 }
@@ -234,7 +234,7 @@ namespace GaldaZa
                 foreach (Cl_Name_Id_Kod_Sygn vItemEventEnd in query_BO_End)
                 {
                     Int64 idEventEnd = vItemEventEnd.propID_BO;
-                    bool exist_id = vibrated_NODE.Contains(idEventEnd);
+                    bool exist_id = visited_NODE.Contains(idEventEnd);
                     if (exist_id)
                     {
                         vCountverif++;

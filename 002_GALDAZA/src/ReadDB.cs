@@ -667,10 +667,10 @@ namespace GaldaZa
                     {
                         foreach (XElement el in elements)
                         {
-                            var elemntsInner = el.Elements("vroot")
+                            var elementsInner = el.Elements("vroot")
                                         .Where(elRole => //список вышестоящих, нас интересуют должности
                                             (String)elRole.Attribute("type") == "post");
-                            foreach (XElement innerEl in elemntsInner)
+                            foreach (XElement innerEl in elementsInner)
                             {
                                 String IdStr = innerEl.Attribute("id").Value;
                                 Int64 ID_POST = System.Convert.ToInt64(IdStr);
