@@ -17,10 +17,10 @@ namespace MelvaLix
             cmd.CommandType = CommandType.StoredProcedure;
             //-----------------------------------------
             cmd.Parameters.Add(new SqlParameter("@parID_APP", SqlDbType.BigInt, 8));
-            cmd.Parameters["@parID_APP"].Value = System.Convert.ToUInt64(pID_APP);
+            cmd.Parameters["@parID_APP"].Value = pID_APP;
             //-----------------------------------------
             cmd.Parameters.Add(new SqlParameter("@parID_FP", SqlDbType.BigInt, 8));
-            cmd.Parameters["@parID_FP"].Value = System.Convert.ToUInt64(pID_FP);
+            cmd.Parameters["@parID_FP"].Value = pID_FP;
             //-----------------------------------------
             try
             {

@@ -2327,8 +2327,8 @@ public static int MAKING_FILE_RUN_NEW(string pConnectionString, string ID_RUN, s
         nstep = 7;
         DateTime NewDate = MdP;
         string sNow = NewDate.ToString("dd MMMM yyyy | HH:mm:ss");
-        string test_1 = "-------------------------------------- \r\n Событий: " + Convert.ToString(sev)
-            + ", период: " + Convert.ToString(sspan) + "  " + sSpanMeasure + "  Строка событий (delta t) " 
+        string test_1 = "-------------------------------------- \r\n Событий: " + sev
+            + ", период: " + sspan + "  " + sSpanMeasure + "  Строка событий (delta t) " 
             + sline + "\r\n -------------------------\r\n";
         Cl_CommonFunc.WriteLogLine(test_1, file_name_run);
         string test_2 = "************  Моделирование  " + sDate + "   ************\r\n";

@@ -119,7 +119,7 @@ namespace GaldaZa
             ulong rez_gin = Cl_CommonFunc.GetIdentifier(pConnectionString);
             string sID_NEW_NODE = Convert.ToString(rez_gin);
             //Получаем документ по id главного документа. Структура документа при этом в формате XML.
-            string S_STRUCTURE = READ_STRUCTURE_DOC(pConnectionString, (long)pID_MAIN_DOC);
+            string S_STRUCTURE = READ_STRUCTURE_DOC(pConnectionString, pID_MAIN_DOC);
             //Загрузка данных XML из строки в структуру элементов
             XElement allNode = XElement.Parse(S_STRUCTURE);
             /// <summary> Поиск элемента. Получает ссылку на элемент, для которого вызвана команда Создать подчиненные</summary>
@@ -135,7 +135,7 @@ namespace GaldaZa
             SELECT_ELEMENT.Add(newElemNode);
             //СОЗДАЕМ РЕЗУЛЬТ
             tmp_XML = allNode.ToString();
-            UPDATE_STRUCTURE_DOC(pConnectionString, (long)pID_MAIN_DOC, tmp_XML);
+            UPDATE_STRUCTURE_DOC(pConnectionString, pID_MAIN_DOC, tmp_XML);
             return rez;
         }
         /// <summary>1)Переименование выбранного элемента по id в структуре документа.
@@ -149,7 +149,7 @@ namespace GaldaZa
             try
             {
                 //Получаем документ по id главного документа. Структура документа при этом в формате XML.
-                string STRUCTURE = READ_STRUCTURE_DOC(pConnectionString, (long)pID_MAIN_DOC);
+                string STRUCTURE = READ_STRUCTURE_DOC(pConnectionString, pID_MAIN_DOC);
                 //Загрузка структуры XML из строки в элементы STRUCTURE
                 XElement allNodes = XElement.Parse(STRUCTURE);
                 /// <summary>
@@ -164,7 +164,7 @@ namespace GaldaZa
                 //СОЗДАЕМ РЕЗУЛЬТ
                 string RezStructura = allNodes.ToString();
 
-                UPDATE_STRUCTURE_DOC(pConnectionString, (long)pID_MAIN_DOC, RezStructura);
+                UPDATE_STRUCTURE_DOC(pConnectionString, pID_MAIN_DOC, RezStructura);
             }
             catch (Exception f)
             {
@@ -249,7 +249,7 @@ namespace GaldaZa
             try
             {
                 //Получаем документ по id главного документа. Структура документа при этом в формате XML.
-                string STRUCTURE = READ_STRUCTURE_DOC(pConnectionString, (long)pID_MAIN_DOC);
+                string STRUCTURE = READ_STRUCTURE_DOC(pConnectionString, pID_MAIN_DOC);
                 //Загрузка структуры XML из строки в элементы STRUCTURE
                 XElement allNodes = XElement.Parse(STRUCTURE);
                 /// <summary>
@@ -268,7 +268,7 @@ namespace GaldaZa
                 DEL_ELEMENT.Remove();
                 //СОЗДАЕМ РЕЗУЛЬТ
                 string RezStructura = allNodes.ToString();
-                UPDATE_STRUCTURE_DOC(pConnectionString, (long)pID_MAIN_DOC, RezStructura);
+                UPDATE_STRUCTURE_DOC(pConnectionString, pID_MAIN_DOC, RezStructura);
                 foreach (var itemFromAllNodeInDocDEL in AllNodeInDocDEL)
                 {
                     string sGetAttribID = itemFromAllNodeInDocDEL.Attribute("id").Value;

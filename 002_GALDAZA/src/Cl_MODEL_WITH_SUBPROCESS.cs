@@ -1439,7 +1439,7 @@ namespace GaldaZa
                                 Center find_Free_FWWC = spCenter.FirstOrDefault(find_FWC => find_FWC.ID_ROLE == Id_Role_Center__4);
 
                                 ipassage = 193;
-                                int vibItemFree = (int)number_ev;
+                                int vibItemFree = number_ev;
                                 find_Free_FWWC.resources[vibItemFree] = 0;
 
                                 int sg1 = 0;
@@ -1561,10 +1561,10 @@ namespace GaldaZa
                                         List<ElementEvent> VXODBUNKER = bunker_queue_L.list_COLLECT_EVENT;
 
                                         string current_Id_Proc_BunkerW1 = Convert.ToString(vibProc_for_Event);
-                                        Cl_MODEL_WITH_SUBPROCESS_DOP.BLOCK_WRITE_MESSAGE_TAKE_RES_BUNKER(connectionString, PrefName, current_Id_Proc_BunkerW1, VXODBUNKER, (int)number_ev, root_proc_to_event, vib_time_event);
+                                        Cl_MODEL_WITH_SUBPROCESS_DOP.BLOCK_WRITE_MESSAGE_TAKE_RES_BUNKER(connectionString, PrefName, current_Id_Proc_BunkerW1, VXODBUNKER, number_ev, root_proc_to_event, vib_time_event);
                                         ipassage = 207;
                                         int itemFree_FOR_CENTER = 0;
-                                        List<ElementEvent> elMassBunker = Cl_MODEL_WITH_SUBPROCESS_DOP.BLOCK_PERFORM_PROCEDURE_FOR_BUNKER(connectionString, PrefName, minT, maxT, current_Id_Proc_BunkerW1, VXODBUNKER, (int)number_ev, spCenter, root_proc_to_event, current_tim_event, ref itemFree_FOR_CENTER);
+                                        List<ElementEvent> elMassBunker = Cl_MODEL_WITH_SUBPROCESS_DOP.BLOCK_PERFORM_PROCEDURE_FOR_BUNKER(connectionString, PrefName, minT, maxT, current_Id_Proc_BunkerW1, VXODBUNKER, number_ev, spCenter, root_proc_to_event, current_tim_event, ref itemFree_FOR_CENTER);
                                         ipassage = 2071;
                                         mySortedList.AddRange(elMassBunker);
 

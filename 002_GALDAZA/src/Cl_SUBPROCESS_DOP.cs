@@ -2685,7 +2685,7 @@ namespace GaldaZa
                 SqlCommand cmd = new SqlCommand("valtavanSP_GET_PARAMETER_BP_SUBPROCESS", cn);
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.Add(new SqlParameter("@parID_BP", SqlDbType.BigInt, 8));
-                cmd.Parameters["@parID_BP"].Value = Convert.ToInt64(pIdProc);
+                cmd.Parameters["@parID_BP"].Value = pIdProc;
 
                 using (cn)
                 {

@@ -241,7 +241,7 @@ namespace GaldaZa
                     }
                 }
 
-                vBPResult = vBPResult + "===" + System.Convert.ToInt32(vCountEventEnd) + "===" + System.Convert.ToInt32(vCountverif);
+                vBPResult = vBPResult + "===" + vCountEventEnd + "===" + vCountverif;
 
                 return vBPResult;
             }

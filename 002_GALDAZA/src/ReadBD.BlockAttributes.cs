@@ -15,7 +15,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -67,7 +67,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -119,7 +119,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -171,7 +171,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -223,7 +223,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -275,7 +275,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -384,7 +384,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -462,7 +462,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -530,7 +530,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -582,7 +582,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -644,7 +644,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -698,7 +698,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -756,7 +756,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -818,7 +818,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
@@ -853,7 +853,7 @@ namespace GaldaZa
                 CommandType = CommandType.StoredProcedure
             };
             command.Parameters.Add(new SqlParameter("@parID_BO", SqlDbType.BigInt, 8));
-            command.Parameters["@parID_BO"].Value = (long) pID_BO;
+            command.Parameters["@parID_BO"].Value = pID_BO;
             try
             {
                 num = 1;
