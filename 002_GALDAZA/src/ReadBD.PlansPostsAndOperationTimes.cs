@@ -298,7 +298,7 @@ namespace GaldaZa
         }
         public static int GET_RATE_TIME_FOR_RUN(string pConnectionString, long ID_MODELING)
         {
-            int Rate_Time = 0; //0 - часы, 1 - минуты, 2 - секунды
+            int Rate_Time = 0; //0 - часы, 1 - секунды, 2 - минуты
             SqlConnection con = new SqlConnection(pConnectionString);
             SqlCommand cmd = new SqlCommand("valtavanSP_GET_RATE_TIME_FOR_RUN", con);
             cmd.CommandType = CommandType.StoredProcedure;
@@ -318,7 +318,7 @@ namespace GaldaZa
 
         public static int GET_RATE_TIME_FOR_RUN_PAR_STRING(string pConnectionString, string DATE_TIME_RUN)
         {
-            int Rate_Time = 0; //0 - часы, 1 - минуты, 2 - секунды
+            int Rate_Time = 0; //0 - часы, 1 - секунды, 2 - минуты
             SqlConnection con = new SqlConnection(pConnectionString);
             SqlCommand cmd = new SqlCommand("valtavanSP_GET_RATE_TIME_FOR_RUN_PAR_STRING", con);
             cmd.CommandType = CommandType.StoredProcedure;
