@@ -630,7 +630,6 @@ namespace GaldaZa
                 throw new ApplicationException("ReadRollProcForProcess: " + obj_str8 +
                                                 " error.>>" + ex.Message);
             }
-            return all_Str;
         }
         //
         #endregion
