@@ -57,6 +57,10 @@ namespace Tests
         {
             // past the last point the interval repeats: 150 -> 30
             Assert.Equal(60.0, A_MODIFIER_INTERVAL.COMPUTATION_NEW_DELTA(0.5, 90, 150, Points()), 6);
+            // at the last point itself the interval starts again: 120 -> 0
+            Assert.Equal(90.0, A_MODIFIER_INTERVAL.COMPUTATION_NEW_DELTA(0.5, 90, 120, Points()), 6);
+            // before the first point: from the last point's value (1 at 0, 2 at 60)
+            Assert.Equal(60.0, A_MODIFIER_INTERVAL.COMPUTATION_NEW_DELTA(0.5, 90, 30, Points().Skip(1).ToList()), 6);
             // a modifier below the minimum multiplier gives way to the minimum
             Assert.Equal(30.0, A_MODIFIER_INTERVAL.COMPUTATION_NEW_DELTA(3.0, 90, 30, Points()), 6);
             var ex = Assert.Throws<ApplicationException>(() =>

@@ -589,13 +589,15 @@ namespace GaldaZa
             //получение максимально возможного time_point
             var vmax = list_POINT_MODIFIER.Max(p => p.propTIME_POINT);
             int max_point = System.Convert.ToInt32(vmax);
-            if (Tx > max_point)
+            if (Tx >= max_point)
             {
                 int div_1 = Tx / max_point;
                 znach = Tx - max_point * div_1;
             }
 
-            Cl_POINT_MODIFIER mod_last = list_POINT_MODIFIER.Last(a => a.propTIME_POINT <= znach);
+            // до первой точки - от значения последней точки, как при повторе интервала
+            Cl_POINT_MODIFIER mod_last = list_POINT_MODIFIER.LastOrDefault(a => a.propTIME_POINT <= znach)
+                ?? new Cl_POINT_MODIFIER { propVALUE_POINT = list_POINT_MODIFIER.Last(a => a.propTIME_POINT == max_point).propVALUE_POINT };
             Int64 time_fix = mod_last.propTIME_POINT;
             double value_fix = mod_last.propVALUE_POINT;            
 
