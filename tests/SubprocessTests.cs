@@ -176,6 +176,10 @@ namespace Tests
             Assert.Equal(work + ":Монтаж:1:56:66:1", Cl_SUBPROCESS.GetDataProcedureSubprocess(Cs, bp));
             Assert.StartsWith("PROC_UPDATA_BO: 1 error", Assert.Throws<ApplicationException>(() =>
                 Cl_SUBPROCESS.PROC_INSERT_BO_FOR_SUB_PROCESS(Cs, bp, "4=Вызов")).Message);
+            // a row that can't be read is refused before the old blocks are deleted: they stay
+            Assert.StartsWith("PROC_UPDATA_BO: 1 error", Assert.Throws<ApplicationException>(() =>
+                Cl_SUBPROCESS.PROC_INSERT_BO_FOR_SUB_PROCESS(Cs, bp, "Сохранить4=Вызов=" + start + "=10=20=0*1=Монтаж=" + work + "=55,5=66=1")).Message);
+            Assert.Equal(work + ":Монтаж:1:56:66:1", Cl_SUBPROCESS.GetDataProcedureSubprocess(Cs, bp));
 
             // the sub-process goes with its procedure, the procedure's blocks and their attributes
             SimulationTests.Operation(work, "Монтаж", 90);

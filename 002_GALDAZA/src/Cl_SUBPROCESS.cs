@@ -443,6 +443,10 @@ namespace GaldaZa
 
                     Int64 lnID_BO2 = Convert.ToInt64(sID_BO2);
                     Int32 lnKOD_TYPE_BO2 = Convert.ToInt32(sKOD_TYPE_BO2);
+                    // строка проверяется до удаления старых блоков: признак и целые координаты - как при записи ниже
+                    Convert.ToInt32(sSYGN_Y2);
+                    if (sPOS_LEFT2.IndexOf('.') == -1) Convert.ToInt32(sPOS_LEFT2);
+                    if (sPOS_TOP2.IndexOf('.') == -1) Convert.ToInt32(sPOS_TOP2);
                     //удалить атрибуты экрана
                     DELETE_ATTR_BO_FOR_SUBPROCESS(pConnectionString, lnID_BO2, lnKOD_TYPE_BO2);
                 }
